@@ -1,0 +1,7 @@
+namespace SimpleCoverSheetShared
+{
+    public static class LoaderStatus
+    {
+        public static bool isLoading = false;
+    }
+}

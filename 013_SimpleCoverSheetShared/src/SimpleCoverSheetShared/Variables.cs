@@ -1,0 +1,10 @@
+using System;
+
+namespace SimpleCoverSheetShared
+{
+    public static class Variables
+    {
+        public static Boolean IsTemplate = false;
+        
+    }
+}

@@ -1,0 +1,39 @@
+using System.ServiceProcess;
+
+namespace SimpleSendService
+{
+    partial class SimpleSendService : ServiceBase
+    {
+        private System.Timers.Timer EventTimer;
+        private System.ComponentModel.IContainer components;
+
+        /// <summary> 
+        /// Clean up any resources being used.
+        /// </summary>
+        /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Component Designer generated code
+
+        /// <summary> 
+        /// Required method for Designer support - do not modify 
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            // 
+            // SimpleSendService
+            // 
+            this.ServiceName = "SimpleSendService";
+        }
+
+        #endregion
+    }
+}
