@@ -12,7 +12,7 @@ export TESSDATA_PREFIX="${TESSDATA_PREFIX:-}"
 [ -n "$TESSDATA_PREFIX" ] || unset TESSDATA_PREFIX
 OUT="$ROOT/bin"                       # where each project's build output lies: bin/<Project>/
 
-APT_PACKAGES="mono-complete xvfb xauth matchbox-window-manager x11-utils imagemagick"
+APT_PACKAGES="mono-complete xvfb xauth matchbox-window-manager x11-utils imagemagick mariadb-server mariadb-client odbc-mariadb unixodbc tesseract-ocr tesseract-ocr-eng poppler-utils"
 
 install() {
   local missing=""
@@ -45,8 +45,35 @@ with_display() {
 }
 
 # services the tests and starts need, each on 127.0.0.1
+# MariaDB for the parts with a database: data under .run/mariadb, 127.0.0.1:3306, user frontend/frontend
+# (the settings name it); each part creates its own database
+MARIADB_DIR="$RUN/mariadb"
+mariadb_start() {
+  local me sock="$MARIADB_DIR/mysqld.sock"; me=$(id -un)
+  mariadb-admin --protocol=tcp -h127.0.0.1 -P3306 ping >/dev/null 2>&1 && return 0
+  mkdir -p "$MARIADB_DIR"
+  [ -d "$MARIADB_DIR/data/mysql" ] || mariadb-install-db --no-defaults --datadir="$MARIADB_DIR/data" --user="$me" \
+    --auth-root-authentication-method=socket --skip-test-db >"$MARIADB_DIR/install.log" 2>&1
+  setsid mariadbd --no-defaults --datadir="$MARIADB_DIR/data" --socket="$sock" --pid-file="$MARIADB_DIR/mysqld.pid" \
+    --bind-address=127.0.0.1 --port=3306 --user="$me" --skip-name-resolve --log-error="$MARIADB_DIR/error.log" \
+    </dev/null >/dev/null 2>&1 &
+  for _ in $(seq 60); do mariadb-admin --socket="$sock" -u"$me" ping >/dev/null 2>&1 && break; sleep 0.5; done
+  mariadb --socket="$sock" -u"$me" -e "CREATE USER IF NOT EXISTS 'frontend'@'%' IDENTIFIED BY 'frontend';
+    GRANT ALL ON *.* TO 'frontend'@'%';"
+}
+
+# 007's ODBC data source "coversheet": database coversheet with the example table, a DSN in .run/odbc.ini
+export ODBCINI="$RUN/odbc.ini"
+coversheet_db() {
+  printf '[coversheet]\nDriver=MariaDB Unicode\nServer=127.0.0.1\nPort=3306\nDatabase=coversheet\nUser=frontend\nPassword=frontend\n' >"$ODBCINI"
+  mariadb --protocol=tcp -h127.0.0.1 -P3306 -ufrontend -pfrontend -e "CREATE DATABASE IF NOT EXISTS coversheet"
+  mariadb --protocol=tcp -h127.0.0.1 -P3306 -ufrontend -pfrontend coversheet <007_SimpleCoverSheet/example/coversheet.sql
+}
+
 services() {
   :
+  mariadb_start
+  coversheet_db
 }
 
 run_tests() {
@@ -72,6 +99,37 @@ run_tests() {
 start() {
   local name="${1:-}"; shift || true
   case "$name" in
+    IxviZo)   # 012's WebJob.asmx on http://127.0.0.1:PORT/WebJob.asmx (PORT 8085)
+      exec mono "$OUT/IxviZo.Host/IxviZo.Host.exe" "${1:-8085}" "$RUN/ixvizo-site" ;;
+    ColumnsToRows)   # 009 on database columnstorows: loads the schema, then the SQL files given (default: the example)
+      local db=(mariadb --protocol=tcp -h127.0.0.1 -P3306 -ufrontend -pfrontend)
+      "${db[@]}" -e "CREATE DATABASE IF NOT EXISTS columnstorows"
+      for f in 009_ColumnsToRows/sql/schema.sql "${@:-009_ColumnsToRows/sql/example.sql}"; do "${db[@]}" columnstorows <"$f"; done
+      (cd "$OUT/ColumnsToRows" && mono ColumnsToRows.exe)
+      "${db[@]}" -t columnstorows -e "SELECT * FROM LPS_RowTable; SELECT OrderNo, Flag FROM LPS_ColumnTable" ;;
+    CoverSheetExample)   # 007's controls on a form: [mm|inch|pixel] [paper] [DSN] [table] [xml] [/filter:..] [/param:..]
+      with_display
+      (cd "$OUT/CoverSheetExample" && mono CoverSheetExample.exe "$@") ;;
+    ScanProcess)   # 008: pipe "saveFile" "configFile" -flags (default: a batch into .run/scan); licence-gated, then ScanError
+      with_display
+      [ $# -ge 4 ] || set -- SimpleScan "$RUN/scan/batch.tif" "" -b
+      (cd "$OUT/ScanProcess" && mono ScanProcess.exe "$@") || true
+      local f="$HOME/.mono/registry/CurrentUser/software/vb and vba program settings/jalnonix/values.xml"
+      echo; echo "ScanError: '$(tr -d '\n' <"$f" 2>/dev/null | sed -n 's/.*<value name="ScanError"[^>]*\/>.*//p; s/.*<value name="ScanError"[^>]*>\([^<]*\)<.*/\1/p')'" ;;
+    LanleTorExample)   # 011: polls a hot folder for SECONDS (default .run/lanletor/hot, 10) and names new files into OUT
+      with_display      # args: [hot folder] [out folder] [template] [seconds] [mask;mask]
+      mono "$OUT/LanleTorExample/LanleTorExample.exe" "${1:-$RUN/lanletor/hot}" "${@:2}" ;;
+    ImportContentverse)   # 005's plug-in as its host uses it: SERVER ROOM USER PASSWORD [INDEX-OF-TYPE]
+      # the client's install folder as an installed client writes it (HKLM ...\Contentverse\GENERAL AppPath)
+      local key="$MONO_REGISTRY_PATH/LocalMachine/software/computhink/contentverse/general"
+      mkdir -p "$key"
+      printf '<values>\n<value name="AppPath"\ntype="string">%s</value>\n</values>\n' \
+        "$ROOT/005_ImportContentverse/example/Contentverse" >"$key/values.xml"
+      [ $# -gt 0 ] || set -- 127.0.0.1 Sales anna secret
+      exec mono "$OUT/ImportContentverseExample/ImportContentverseExample.exe" "$@" ;;
+    OCRFineReader)   # 004: "Languages" writes the engine's language list; other args (pipe in out -flags) meet the licence check
+      (cd "$OUT/OCRFineReader" && mono OCRFineReader.exe "$@")
+      if [ $# -eq 0 ] || [[ "$1" == *Languages* ]]; then cat "${TMPDIR:-/tmp}/Brightwater Labs/FRLanguages.txt"; fi ;;
     *)
       echo "unknown NAME '$name': see README.md for the names" >&2; exit 2 ;;
   esac

@@ -1,3 +1,4 @@
+using Simple.FileFunctions;
 using System;
 using System.ComponentModel;
 using System.Diagnostics;

@@ -1,3 +1,4 @@
+using Simple.FileFunctions;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -95,9 +96,9 @@ namespace Simple.OCR.FineReader
         /// <returns></returns>
         public static bool EngineInstalled(OCREngines engine)
         {
-            // Installation is judged only by FREngine.dll in the Bin64 folder next to the
-            // executable. Every other engine reports false.
-            string fpath = Path.GetDirectoryName(ApplicationInfo.EXEPath);
+            // Installation is judged only by FREngine.dll in the Bin64 folder next to this
+            // assembly (the process file is the runtime's under Mono). Every other engine reports false.
+            string fpath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             switch (engine)
             {
@@ -504,7 +505,7 @@ namespace Simple.OCR.FineReader
             {
                 
                 // Relies on the enum order: Cloud and every engine after it get this fixed list.
-                if (this.ActiveEngine >= OCREngines.Cloud)
+                if (this.ActiveEngine >= OCREngines.CloudOCR)
                 {
                     outputList.Add("English");
                     outputList.Add("French");
@@ -662,7 +663,7 @@ namespace Simple.OCR.FineReader
                 // Black-and-white compression applies when an image that is actually 1 bit is
                 // auto-binarized with no conversion, or whenever conversion to black and white is
                 // forced.
-                if ((AtaFunctions.ActualColorDepth(e.Image) == 1 && this.AutoBinarize && this.ColorConvert == ConvertOption.Off) || this.ColorConvert == ConvertOption.BlackAndWhite)
+                if ((AtaFunctions.ActualColorDepth(e.Image) == 1 && this.AutoBinarize && this.ColorConvert == ConvertOption.None) || this.ColorConvert == ConvertOption.BlackAndWhite)
                 {
 					// Group 4 fax is used only for true bilevel data. Other images in this branch
 					// get Flate or adaptive Flate.
@@ -679,7 +680,7 @@ namespace Simple.OCR.FineReader
 						e.Compression = new PdfCodecCompression(PdfCompressionType.AdaptiveFlate);
 					}
                 }
-                else if (this.ColorCompression == CompressionType.Off)
+                else if (this.ColorCompression == CompressionType.None)
                 {
                     e.Compression = new PdfCodecCompression(PdfCompressionType.FlateEncode);
                 }
@@ -712,7 +713,7 @@ namespace Simple.OCR.FineReader
 
 				// Both comparisons are evaluated; either one makes the measured depth replace the
 				// declared ColorDepth.
-				if (this.ColorConvert == ConvertOption.Off | this.ColorConvert == ConvertOption.BlackAndWhite)
+				if (this.ColorConvert == ConvertOption.None | this.ColorConvert == ConvertOption.BlackAndWhite)
 				{
 					colorDepth = AtaFunctions.ActualColorDepth(e.Image, false);
 				}
@@ -794,7 +795,7 @@ namespace Simple.OCR.FineReader
 
 				// iSource keeps pointing at this source for OCRToPDF and OCRFineReader. The using
 				// block disposes it, and Close disposes it again.
-				using (OCRImageSource inImages = this.iSource = new OCRImageSource(FileList))
+				using (OCRImageSource inImages = this.iSource = new OCRImageSource(FileList, true, null))
 				{
 					//For Text OCR Modify Settings, checking file type
 					if (FileTypes.IsInType(OutFile, new string[] { "pdf" }) && this.ActiveEngine != OCREngines.Tesseract)
@@ -826,7 +827,7 @@ namespace Simple.OCR.FineReader
 
                 if (!this.CancelCurrentOp && File.Exists(tempFile))
                 {
-                    Files.WaitForFileInUse(tempFile, msRetryInterval: 50);
+                    Files.WaitForFileInUse(tempFile, Interval: 50);
                     System.IO.FileInfo fileInfo = new System.IO.FileInfo(tempFile);
 
                     // A file of 0 or 1 bytes is treated as an empty result.
@@ -1117,10 +1118,10 @@ namespace Simple.OCR.FineReader
             ProcLog.Append(string.Format("Result: {0}", pageText), "", DiagLevel.Verbose);
             string[] List = pageText.Split(new string[] { System.Environment.NewLine }, StringSplitOptions.None);
             
-            // GetUpperBound(0) is Length - 1, so the last split piece is never added. Position j
+            // Every split piece is taken, the last one included. Position j
             // is mapped back through Rmap to the zone's index in Zones. For example, regions for
             // zones 0 and 3 give Rmap {0 -> 0, 1 -> 3}.
-            for (int j = 0; j < List.GetUpperBound(0); j++)
+            for (int j = 0; j < List.Length; j++)
             {
                 if (j < Rmap.Count)
                 {
@@ -1216,7 +1217,7 @@ namespace Simple.OCR.FineReader
 
         private void OCRFineReader(string SaveFile)
         {
-            string fileExt = Simple.OCR.FileTypes.GetFileExtension(SaveFile).ToLower();
+            string fileExt = FileTypes.GetFileExtension(SaveFile).ToLower();
             FileStream _fsOut = this.fsOut = new FileStream(SaveFile, FileMode.Create, FileAccess.ReadWrite);
             try
             {
@@ -1316,7 +1317,7 @@ namespace Simple.OCR.FineReader
                     // The original is deleted only when its extension differs from the target.
                     // With the same extension the output has replaced the original path, and
                     // deleting would remove the result.
-                    if (RemoveOriginal && !this.CancelCurrentOp && !Simple.OCR.FileTypes.GetFileExtension(FileList[i]).ToLower().Contains(FileType.ToLower()))
+                    if (RemoveOriginal && !this.CancelCurrentOp && !FileTypes.GetFileExtension(FileList[i]).ToLower().Contains(FileType.ToLower()))
                     {
                         Files.Delete(FileList[i], true, false, 2000);
                     }

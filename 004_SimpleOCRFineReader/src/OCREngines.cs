@@ -1,6 +1,5 @@
 namespace Simple.OCR.FineReader;
 
-public enum DiagLevel { Off, Error, Warning, Info, Verbose };
 public enum OCREngines
 {
     SimpleOCR,

@@ -1,3 +1,4 @@
+using Simple.FileFunctions;
 using Atalasoft.Imaging;
 using Atalasoft.Imaging.Drawing;
 using Atalasoft.PdfDoc;
@@ -319,10 +320,9 @@ namespace Simple.OCR.FineReader
                             Flag = _zones.ToLower();
                             if (args.Length > 4)
                             {
-                                // This value is lower-cased before the file test. On a
-                                // case-sensitive path, or with inline zones, the text changes,
-                                // although digits and separators are unaffected.
-                                _zones = args[4].ToLower();
+                                // The value is tested as given, so a job file is found on a
+                                // case-sensitive path.
+                                _zones = args[4];
                                 if (File.Exists(_zones))
                                 {
                                     xmlFile = _zones;

@@ -1,3 +1,4 @@
+using Simple.FileFunctions;
 using System.Drawing;
 using System.Diagnostics;
 

@@ -260,6 +260,7 @@ namespace ScanProcess
             try
             {
                 ErrorMessage = string.Empty;
+                scanDriver.Initialize(null, null, new EventHandler(FinishScan), new EventHandler(FinishScan), null, new EventHandler(FinishScan), null);
                 this.BeginInvoke(() =>
                 { scanDriver.ScanInsert(filename, page); });
                 return scanDriver.ScanFilePath;
@@ -280,6 +281,7 @@ namespace ScanProcess
             try
             {
                 ErrorMessage = string.Empty;
+                scanDriver.Initialize(null, null, new EventHandler(FinishScan), new EventHandler(FinishScan), null, new EventHandler(FinishScan), null);
                 this.BeginInvoke(() =>
                 { scanDriver.ReScan(filename, page); });
                 return scanDriver.ScanFilePath;

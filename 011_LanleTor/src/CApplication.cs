@@ -83,7 +83,8 @@ namespace LanleTor
         {
             get
             {
-                return System.Environment.UserInteractive;
+                // Mono always reports false; there a process with an X display can show boxes.
+                return System.Environment.UserInteractive || (Type.GetType("Mono.Runtime") != null && !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")));
             }
         }
 

@@ -487,7 +487,7 @@ namespace LanleTor
 			}
 
 			public bool Exists { get { return Directory.Exists(m_sFullPath); } }
-            public string Name { get { return Path.GetDirectoryName(m_sFullPath); } }
+            public string Name { get { return Path.GetFileName(m_sFullPath); } }
 
             public string FilesMask
             {

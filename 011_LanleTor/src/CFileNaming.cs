@@ -14,6 +14,8 @@ namespace LanleTor
         /// </summary>
         private List<CNameElement> m_Elements;
 
+        private static System.Random ms_Random = new System.Random();
+
         /// <summary>
         /// File naming constructor.
         /// </summary>
@@ -138,6 +140,12 @@ namespace LanleTor
             for (int i = 0; i < m_Elements.Count; i++)
             {
                 CNameElement newElement = m_Elements[i];
+                // Date, time and random number get their value now (the date and time format is the
+                // sample); the file's own elements (original name, extension, ...) are set by the caller.
+                if (newElement == CElementConst.DATE || newElement == CElementConst.TIME)
+                    newElement.Value = System.DateTime.Now.ToString(newElement.Sample);
+                else if (newElement == CElementConst.RANDOM)
+                    newElement.Value = ms_Random.Next().ToString();
                 sTargetFileName = Regex.Replace(sTargetFileName, newElement.Name, newElement.Value);
             }
 

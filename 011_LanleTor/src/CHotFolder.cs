@@ -3,7 +3,7 @@ namespace LanleTor
     using System;
     using System.Diagnostics;
 
-    using CIO;
+    using static LanleTor.CIO;
 
     /// <summary>
     /// Represents hot folder concept.

@@ -10,7 +10,7 @@ using System.Runtime.CompilerServices;
 using LanleTor.Properties;
 using System.Collections.Generic;
 
-using CIO = LanleTor.IO;
+using CIO = LanleTor.CIO;
 
 namespace LanleTor
 {

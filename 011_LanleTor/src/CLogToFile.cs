@@ -6,7 +6,7 @@ namespace LanleTor
     using System.Threading;
     using System.Windows.Forms;
 
-    using CIO;
+    using static LanleTor.CIO;
 
     #region Obsolite
     /// <summary>

@@ -14,14 +14,12 @@ namespace LanleTor
 
 
 		//	
-		//	Interop
+		//	High-resolution counter (Stopwatch reads the same counter as kernel32 and also runs on Mono)
 		//	
-		[System.Runtime.InteropServices.DllImport("Kernel32.dll")]
-		private static extern bool QueryPerformanceCounter(
-			ref long performanceCount);
-		[System.Runtime.InteropServices.DllImport("Kernel32.dll")]
-		private static extern bool QueryPerformanceFrequency(
-			ref long frequency);
+		private static bool QueryPerformanceCounter(
+			ref long performanceCount) { performanceCount = System.Diagnostics.Stopwatch.GetTimestamp(); return true; }
+		private static bool QueryPerformanceFrequency(
+			ref long frequency) { frequency = System.Diagnostics.Stopwatch.Frequency; return true; }
 		//	
 		//	Public
 		//	

@@ -174,7 +174,7 @@ namespace LanleTor
 
 			//	
 			//	If there is no such resource, the message resource ID is used
-			//	as a message text.
+			//	as a message text, filled with the arguments.
 			try
 			{
 				// GetString throws when no resource set matches the base name. That case and a
@@ -184,12 +184,12 @@ namespace LanleTor
 			catch
 			{
 				m_bResourceFound = false;
-				return sMsgID;
+				return sArgs != null ? string.Format(sMsgID, sArgs) : sMsgID;
 			}
 			if (sMessage == null)
 			{
 				m_bResourceFound = false;
-				return sMsgID;
+				return sArgs != null ? string.Format(sMsgID, sArgs) : sMsgID;
 			}
 			m_bResourceFound = true;
 			//	

@@ -1,4 +1,4 @@
-namespace LanleTor {
+namespace LanleTor.Strings {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>

@@ -37,7 +37,7 @@ namespace IxviZo
         /// <summary>
         /// jobs awaiting for clients
         /// </summary>
-        private static Dictionary<Guid, string> jobs = new Dictionary<Guid, string>();
+        private static List<KeyValuePair<Guid, string>> jobs = new List<KeyValuePair<Guid, string>>();
         /// <summary>
         /// client sessions
         /// </summary>
@@ -62,7 +62,7 @@ namespace IxviZo
         {
             lock (jobs)
             {
-                jobs.Add(sessionID, filePath);
+                jobs.Add(new KeyValuePair<Guid, string>(sessionID, filePath));
             }
             if (services.Count > 0)
                 lock (services)
@@ -111,8 +111,8 @@ namespace IxviZo
         {
             List<string> ret = new List<string>();
             lock (jobs)
-                foreach (string job in jobs.Values)
-                    ret.Add(job);
+                foreach (KeyValuePair<Guid, string> job in jobs)
+                    ret.Add(job.Value);
             return ret;
         }
         /// <summary>
@@ -122,11 +122,11 @@ namespace IxviZo
         public List<string> GetSessionJobs(Guid SessionID)
         {
             List<string> ret = new List<string>();
-            if (jobs.ContainsKey(SessionID))
+            if (jobs.Any(job => job.Key == SessionID))
                 lock (jobs)
-                    foreach (Guid job in jobs.Keys)
-                        if (job == SessionID)
-                            ret.Add(jobs[job]);
+                    foreach (KeyValuePair<Guid, string> job in jobs)
+                        if (job.Key == SessionID)
+                            ret.Add(job.Value);
             return ret;
         }
         /// <summary>
@@ -143,8 +143,8 @@ namespace IxviZo
                             if (!services[SessionID].SessionClosing)
                                 lock (jobs)
                                 {
-                                    job = jobs.Values.First().ToString();
-                                    jobs.Remove(jobs.Keys.First());
+                                    job = jobs.First().Value.ToString();
+                                    jobs.RemoveAt(0);
                                 }
             return job;
         }
@@ -158,8 +158,8 @@ namespace IxviZo
             if (jobs.Count > 0)
                 lock (jobs)
                 {
-                    job = jobs.Values.First().ToString();
-                    jobs.Remove(jobs.Keys.First());
+                    job = jobs.First().Value.ToString();
+                    jobs.RemoveAt(0);
                 }
 
             return job;

@@ -183,7 +183,7 @@ namespace SimpleCoversheet.Controls
         {
             get
             {
-                if (m_DatabaseType != null)
+                if (m_DatabaseType == null && Connection != null)
                     m_DatabaseType = Connection.DatabaseType;
                 return m_DatabaseType;
             }
@@ -791,7 +791,7 @@ namespace SimpleCoversheet.Controls
             Controls.Utils.SerializeHelper.SerializeStringArray(writer, m_saTableColumns, "DataSourceColumns");
 
             writer.WriteElementString("ConnectionName", this.ConnectionName);
-            writer.WriteElementString("DatabaseType", this.Connection.DatabaseType);
+            writer.WriteElementString("DatabaseType", this.DatabaseType);
         }
 
         #endregion

@@ -1456,7 +1456,7 @@ namespace SimpleCoversheet.Controls
 
                         if ((dataSource != null) && (this.BindingContext != null) && Convert.IsDBNull(dataSource) != true)
                         {
-                            cm = this.BindingManager;
+                            cm = (CurrencyManager)this.BindingContext[dataSource, displayMember.BindingPath];
                         }
                         if (this.BindingManager != cm)
                         {

@@ -505,7 +505,7 @@ namespace SimpleCoversheet.Controls
                 }
                 DataRow[] rows = null;
 
-                DataTable tables = conn.GetSchema("Tables");
+                DataTable tables = GetTablesSchema(conn);
                 if (conn.DataSource.ToUpper() == "EXCEL")
                 {//why we cannot use the "TABLE_TYPE" form in where condition for excel  
                     rows = tables.Select("", "TABLE_NAME", DataViewRowState.CurrentRows);
@@ -573,7 +573,9 @@ namespace SimpleCoversheet.Controls
             {
                 try
                 {
-                    //thy connecting via "OleDb" 
+                    //thy connecting via "OleDb" (not implemented on Mono, whose OLE DB finalizer ends the process)
+                    if (Type.GetType("Mono.Runtime") != null)
+                        throw new PlatformNotSupportedException();
                     conn = new OleDbConnection(m_csbConnectionStringBuilder.ConnectionString);
                     conn.Open();
                     m_isOleDb = true;
@@ -589,6 +591,30 @@ namespace SimpleCoversheet.Controls
                     //We don't want to leave our connection hanging around, we want to close it here.
                     conn.Close();
                 }
+            }
+        }
+        /// <summary>
+        /// The "Tables" schema of the connection. Mono's ODBC provider has no GetSchema, so there
+        /// the tables and views of the connection's database are read from INFORMATION_SCHEMA.
+        /// </summary>
+        private static DataTable GetTablesSchema(DbConnection conn)
+        {
+            try
+            {
+                return conn.GetSchema("Tables");
+            }
+            catch (Exception)
+            {
+                DbCommand cmd = conn.CreateCommand();
+                cmd.CommandText = "SELECT TABLE_NAME, CASE TABLE_TYPE WHEN 'VIEW' THEN 'VIEW' ELSE 'TABLE' END AS TABLE_TYPE " +
+                    "FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_SCHEMA = ?";
+                DbParameter schema = cmd.CreateParameter();
+                schema.Value = conn.Database;
+                cmd.Parameters.Add(schema);
+                DataTable tables = new DataTable("Tables");
+                using (DbDataReader reader = cmd.ExecuteReader())
+                    tables.Load(reader);
+                return tables;
             }
         }
         #endregion AuxMethods

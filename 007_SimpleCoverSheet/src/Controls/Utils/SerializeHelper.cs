@@ -126,7 +126,7 @@ namespace SimpleCoversheet.Controls.Utils
 		/// <param name="reader">The current XmlReader</param>
 		/// <param name="obj">The object to deserialize</param>
 		/// <param name="strongOrderPorperties">The properties to be applied first, in this order</param>
-		public static void DeserializeProperties(XmlReader reader, object obj, string[] strongOrderPorperties)
+		public static void DeserializeProperties(XmlReader reader, object obj, params string[] strongOrderPorperties)
 		{
 			// An empty end element name never matches a local name, so reading stops at the first
 			// end element.
@@ -152,7 +152,7 @@ namespace SimpleCoversheet.Controls.Utils
 			reader.ReadStartElement();
 
 			// Read all the properties until we receive an end element
-			while (reader.NodeType != XmlNodeType.EndElement && reader.LocalName != endElement)
+			while (reader.MoveToContent() != XmlNodeType.EndElement && reader.LocalName != endElement)
 			{
 				// Get the property informatoin from the element name
 				string propertyName = reader.LocalName;
