@@ -12,7 +12,7 @@ export TESSDATA_PREFIX="${TESSDATA_PREFIX:-}"
 [ -n "$TESSDATA_PREFIX" ] || unset TESSDATA_PREFIX
 OUT="$ROOT/bin"                       # where each project's build output lies: bin/<Project>/
 
-APT_PACKAGES="mono-complete xvfb xauth matchbox-window-manager x11-utils imagemagick mariadb-server mariadb-client odbc-mariadb unixodbc tesseract-ocr tesseract-ocr-eng poppler-utils"
+APT_PACKAGES="mono-complete xvfb xauth matchbox-window-manager x11-utils imagemagick mariadb-server mariadb-client odbc-mariadb unixodbc tesseract-ocr tesseract-ocr-eng poppler-utils python3-pyftpdlib"
 
 install() {
   local missing=""
@@ -130,6 +130,37 @@ start() {
     OCRFineReader)   # 004: "Languages" writes the engine's language list; other args (pipe in out -flags) meet the licence check
       (cd "$OUT/OCRFineReader" && mono OCRFineReader.exe "$@")
       if [ $# -eq 0 ] || [[ "$1" == *Languages* ]]; then cat "${TMPDIR:-/tmp}/Brightwater Labs/FRLanguages.txt"; fi ;;
+    SimpleSendService)   # 014 under mono-service on the sample project (runs every minute) for SECONDS (default: until Ctrl-C);
+      local s="$RUN/simplesend" v       # drop files into .run/simplesend/input/scans (*.pdf) and input/reports
+      export MONO_REGISTRY_PATH="$s/registry"
+      mkdir -p "$s/input/scans" "$s/input/reports" "$s/output" "$s/log" "$s/ftp"
+      for v in "software/jalnonix/misc|SendServiceProject|$ROOT/014_SimpleSendService/sample/project.xml" \
+               "software/jalnonix/defaultfolders|Input|$s/input|Output|$s/output|Log|$s/log" \
+               "software/simplesend/debug|LogFile|$s/log/debug.log"; do
+        IFS='|' read -r -a kv <<<"$v"; mkdir -p "$MONO_REGISTRY_PATH/LocalMachine/${kv[0]}"
+        { echo "<values>"; for ((i = 1; i < ${#kv[@]}; i += 2)); do echo "<value name=\"${kv[i]}\" type=\"string\">${kv[i+1]}</value>"; done
+          echo "</values>"; } >"$MONO_REGISTRY_PATH/LocalMachine/${kv[0]}/values.xml"
+      done
+      (exec 3<>/dev/tcp/127.0.0.1/2121) 2>/dev/null || setsid /usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p 2121 -w \
+        -u frontend -P frontend -d "$s/ftp" </dev/null >"$s/ftp.log" 2>&1 &
+      (exec 3<>/dev/tcp/127.0.0.1/2525) 2>/dev/null || setsid /usr/bin/python3 -W ignore -u -m smtpd -n -c DebuggingServer \
+        127.0.0.1:2525 </dev/null >>"$s/mail.log" 2>&1 &
+      sleep 1
+      ${1:+timeout -s TERM "$1"} mono-service --no-daemon -l:"$s/service.lock" -d:"$OUT/SimpleSendService" SimpleSendService.exe || true
+      echo "logs: $s/log, sent: $s/output, FTP: $s/ftp, mail: $s/mail.log" ;;
+    FileEditorClient)   # 006 as its host uses it: activate [hide] | JOB get NAME | JOB set NAME VALUE [SAVEAS] | JOB log LOGFILE | new | view FILE [SECONDS]
+      export MONO_REGISTRY_PATH="$RUN/fileeditorclient/registry"
+      with_display
+      mono "$OUT/FileEditorClientExample/FileEditorClientExample.exe" "${@:-activate}" ;;
+    JalnoNixService)   # 002 under mono-service (foreground; lock file in the registry folder), installed first as 010 would
+      mkdir -p "$MONO_REGISTRY_PATH"
+      grep -qs ImagePath "$MONO_REGISTRY_PATH/LocalMachine/system/currentcontrolset/services/jalnonixservice/values.xml" \
+        || mono "$OUT/InstallUtil/installutil.exe" "$OUT/JalnoNixService/JalnoNixService.exe"
+      exec mono /usr/lib/mono/4.5/mono-service.exe --no-daemon -l:"$MONO_REGISTRY_PATH/JalnoNixService.lock" \
+        -d:"$OUT/JalnoNixService" "$OUT/JalnoNixService/JalnoNixService.exe" ;;
+    JalnoNixServiceConfig)   # 010's main window under Xvfb (or $DISPLAY), on the same registry folder as JalnoNixService
+      with_display
+      (cd "$OUT/JalnoNixServiceConfig" && mono JalnoNixServiceConfig.exe "$@") ;;
     *)
       echo "unknown NAME '$name': see README.md for the names" >&2; exit 2 ;;
   esac

@@ -117,9 +117,11 @@ namespace JalnoNixService
         {
             var ids = new List<int> { rootId };
             var parents = new List<KeyValuePair<int, int>>();
-            IntPtr snap = CreateToolhelp32Snapshot(TH32CS_SNAPPROCESS, 0);
-            // If the snapshot fails, only the root is returned, so only the root is measured or
-            // ended.
+            IntPtr snap;
+            // If the snapshot fails, or kernel32 is not there (Mono on Linux), only the root is
+            // returned, so only the root is measured or ended.
+            try { snap = CreateToolhelp32Snapshot(TH32CS_SNAPPROCESS, 0); }
+            catch (Exception) { return ids; }
             if (snap == INVALID_HANDLE_VALUE) return ids;
             try
             {

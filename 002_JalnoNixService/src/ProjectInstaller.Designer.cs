@@ -1,3 +1,4 @@
+extern alias ServiceControl;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using System.ComponentModel;
@@ -5,6 +6,9 @@ using System.Configuration.Install;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.ServiceProcess;
+// Mono's installers throw: the service manager's stand-in registers the service.
+using ServiceProcessInstaller = ServiceControl::System.ServiceProcess.ServiceProcessInstaller;
+using ServiceInstaller = ServiceControl::System.ServiceProcess.ServiceInstaller;
 
 namespace JalnoNixService
 {

@@ -32,6 +32,7 @@ namespace JalnoNixService
         private string _strFrequencyUnits;
         private int _intFrequencyValue;
         private long _lngInterval;
+        private double _dblCountdownLeft;
         private int _intJobDelay;
         private bool _boolJobPaused;
         private DateTime _dateStartDate;
@@ -230,6 +231,14 @@ namespace JalnoNixService
         {
             this.JobStartCountdownTimer.Stop();
             this.JobStartCountdownTimer.Enabled = false;
+            // A countdown longer than a timer can wait goes on in steps.
+            if (_dblCountdownLeft > 0)
+            {
+                this.JobStartCountdownTimer.Interval = Math.Min(_dblCountdownLeft, int.MaxValue);
+                _dblCountdownLeft -= this.JobStartCountdownTimer.Interval;
+                this.JobStartCountdownTimer.Start();
+                return;
+            }
             if (this.GetJobRunState() == 1)
             {
                 if ((this._intJobDelay > 0) && this._boolFrequencyDaily && FileTypes.IsInType(_strJobPath, (new string[] { "sic,xml,tmp" })))
@@ -297,11 +306,11 @@ namespace JalnoNixService
                         TimeSpan diffTime = DateTime.Now.TimeOfDay;
                         diffResult = diffTime.Subtract(_dateLastCheckin.TimeOfDay);
                         
-                        // The comparison uses the Minutes component of the time-of-day difference
+                        // The comparison uses the total minutes of the time-of-day difference
                         // since the last check-in.
-                        if (diffResult.Minutes <= _lngMintuesToRecycle)
+                        if (diffResult.TotalMinutes <= _lngMintuesToRecycle)
                         {
-                            if (diffResult.Minutes > 1)               //Check to see if job is running and fire if it's not
+                            if (diffResult.TotalMinutes > 1)               //Check to see if job is running and fire if it's not
                             {
                                 if (OwnProcessRunning())
                                 {                                // If application is running and it's okay 
@@ -829,177 +838,195 @@ namespace JalnoNixService
             }
             else
             {
-                this._lngInterval = constDay;
-                TimeSpan diffResult;
-                TimeSpan diffTime = this._dateStartTime.TimeOfDay;
-                // A negative diffResult means today's start time has already passed. For example,
-                // a start of 08:00 at 10:00 gives -2 hours.
-                diffResult = diffTime.Subtract(DateTime.Now.TimeOfDay);
-                // A start date in the past counts as today.
-                TimeSpan diffStartDate = this._dateStartDate.Date - DateTime.Now.Date;
-                if (diffStartDate.TotalDays < 0.0) {
-                    diffStartDate = new TimeSpan(0);
-                }
-
-                switch (_strFrequency ?? "")
-                {
-                    case "Hourly":
-                        {
-                            this._lngInterval = constHour;
-                            if (diffResult.TotalMilliseconds <= 0.0)
-                            {
-                                DateTime nextJobRunStartDateTime = DateTime.Now;
-                                // The next run falls at the start time's minute and second within
-                                // the current hour, or the next hour if that has passed. For
-                                // example, a start of 09:20 at 14:45 gives 15:20.
-                                nextJobRunStartDateTime = new DateTime(nextJobRunStartDateTime.Year, nextJobRunStartDateTime.Month, nextJobRunStartDateTime.Day, nextJobRunStartDateTime.Hour, this._dateStartTime.Minute, this._dateStartTime.Second);
-                                
-                                if (nextJobRunStartDateTime <= DateTime.Now) {
-                                    nextJobRunStartDateTime = nextJobRunStartDateTime.AddHours(1);
-                                }
-                                diffResult = nextJobRunStartDateTime.Subtract(DateTime.Now);
-                            }
-                            
-                            this.JobStartCountdownTimer.Interval = diffResult.TotalMilliseconds;
-
-                            if (diffStartDate.TotalDays > 0.0) {
-                                diffTime = this._dateStartTime.TimeOfDay;
-                                diffResult = diffTime.Subtract(DateTime.Now.TimeOfDay);
-                                // A future start date adds whole days to today's time-of-day
-                                // difference.
-                                this.JobStartCountdownTimer.Interval = (diffStartDate.TotalDays * 86400000.0) + diffResult.TotalMilliseconds;
-                            }
-                            SiModule.AddToAppLog("Job delay: " + diffResult.TotalMilliseconds, JobName, EventLogEntryType.Information, false);
-                            break;
-                        }
-                    // Daily. Run Every Day
-                    case "Daily":
-                        {
-                            // If today's time has passed, the countdown rolls to tomorrow. For
-                            // example, -2 hours becomes 86,400,000 - 7,200,000 = 79,200,000 ms,
-                            // that is 22 hours.
-                            if (diffResult.TotalMilliseconds >= 0.0 | diffStartDate.TotalDays != 0.0)
-                            { //If the start time has not yet been met then...
-                                this.JobStartCountdownTimer.Interval = diffResult.TotalMilliseconds + diffStartDate.TotalDays * 8.64E+07;
-                            }
-                            else
-                            {
-                                this.JobStartCountdownTimer.Interval = 8.64E+07 + diffResult.TotalMilliseconds;
-                            }
-                            break;
-                        }
-                    case "Mon - Fri":
-                        {
-                            switch (DateTime.Now.DayOfWeek.ToString() ?? "")
-                            {
-                                // If today is friday and we've past the job interval then wait until monday
-                                case "Friday":
-                                    {
-                                        if (diffResult.TotalMilliseconds < 0.0)
-                                        {
-                                            // On Friday after the start time, the run moves to
-                                            // Monday: two weekend days plus the rest of the day.
-                                            this.JobStartCountdownTimer.Interval = 2 * 8.64E+07 + (8.64E+07 + diffResult.TotalMilliseconds);
-                                        }
-                                        else
-                                        {
-                                            this.JobStartCountdownTimer.Interval = diffResult.TotalMilliseconds;
-                                        }
-                                        break;
-                                    }
-                                // If today is Saturday then wait until Monday
-                                case "Saturday":
-                                    {
-                                        if (diffResult.TotalMilliseconds < 0.0)
-                                        {
-                                            this.JobStartCountdownTimer.Interval = 8.64E+07 + (8.64E+07 + diffResult.TotalMilliseconds);
-                                        }
-                                        else
-                                        {
-                                            this.JobStartCountdownTimer.Interval = 2 * 8.64E+07 + diffResult.TotalMilliseconds;
-                                        }
-                                        break;
-                                    }
-                                // If today is Sunday then wait until Monday
-                                case "Sunday":
-                                    {
-                                        if (diffResult.TotalMilliseconds < 0.0)
-                                        {
-                                            this.JobStartCountdownTimer.Interval = 8.64E+07 + diffResult.TotalMilliseconds;
-                                        }
-                                        else
-                                        {
-                                            this.JobStartCountdownTimer.Interval = 8.64E+07 + diffResult.TotalMilliseconds;
-                                        }
-                                        break;
-                                    }
-                                default:
-                                    {
-                                        if (diffResult.TotalMilliseconds < 0.0)
-                                        {
-                                            this.JobStartCountdownTimer.Interval = 8.64E+07 + diffResult.TotalMilliseconds;
-                                        }
-                                        else
-                                        {
-                                            this.JobStartCountdownTimer.Interval = diffResult.TotalMilliseconds;
-                                        }
-                                        break;
-                                    }
-                            }
-                            break;
-                        }
-                    // weekly
-                    case "Weekly":
-                        {
-                            this._lngInterval = constWeek;
-
-                            // Days until the start date's weekday, from 0 to 6. For example, from
-                            // Friday (5) to Tuesday (2) is -3 + 7 = 4 days.
-                            var tempDay = (int)_dateStartDate.DayOfWeek - (int)DateTime.Now.DayOfWeek;
-                            if (tempDay < 0) { tempDay = tempDay + 7; }
-
-                            if (diffResult.TotalMilliseconds < 0.0)
-                            {
-                                // Once the time has passed, the start moves by tempDay - 1 days
-                                // plus the rest of the day.
-                                this.JobStartCountdownTimer.Interval = (tempDay-1) * constDay + (8.64E+07 + diffResult.TotalMilliseconds);
-                            }
-                            else
-                            {
-                                this.JobStartCountdownTimer.Interval = tempDay * constDay + diffResult.TotalMilliseconds;
-                            }
-
-                            break;
-                        }
-                    // monthly
-                    case "Monthly":
-                        {
-                            var tempDay = this._dateStartDate.Day - DateTime.Now.Day;
-                            
-                            // Wraps past the end of the month. For example, with start day 5 on
-                            // the 28th of a 30-day month: 30 - 28 + 5 = 7 days.
-                            if (tempDay < 0) { tempDay = System.DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month) - DateTime.Now.Day + this._dateStartDate.Day; }
-
-                            // If we've past the job interval time, wait for the next day
-                            if (diffResult.TotalMilliseconds < 0.0)
-                            {
-                                this.JobStartCountdownTimer.Interval = (tempDay - 1) * constDay + (8.64E+07 + diffResult.TotalMilliseconds);
-                            }
-                            else
-                            {
-                                this.JobStartCountdownTimer.Interval = tempDay * constDay + diffResult.TotalMilliseconds;
-                            }
-
-                            break;
-                        }
-                }
+                double countdown = Countdown(DateTime.Now);
+                // A timer waits at most int.MaxValue ms (24.8 days): a later start is reached in
+                // steps (see JobStartCountdownTimer_Elapsed).
+                _dblCountdownLeft = countdown - Math.Min(countdown, int.MaxValue);
+                JobStartCountdownTimer.Interval = Math.Min(countdown, int.MaxValue);
 
                 // AutoReset false makes the countdown fire only once.
                 JobStartCountdownTimer.AutoReset = false;
                 JobStartCountdownTimer.Enabled = true;
                 JobStartCountdownTimer.Start();
-                ServiceLog.Info("Scheduled to run at " + DateTime.Now.AddMilliseconds(JobStartCountdownTimer.Interval).ToString("yyyy-MM-dd HH:mm:ss"));
+                ServiceLog.Info("Scheduled to run at " + DateTime.Now.AddMilliseconds(countdown).ToString("yyyy-MM-dd HH:mm:ss"));
             }
+        }
+
+        /// <summary>
+        /// Milliseconds from now to a scheduled job's first start, by its frequency; sets the
+        /// repeat interval that follows it.
+        /// </summary>
+        internal double Countdown(DateTime now)
+        {
+            double countdown = 0;
+            this._lngInterval = constDay;
+            TimeSpan diffResult;
+            TimeSpan diffTime = this._dateStartTime.TimeOfDay;
+            // A negative diffResult means today's start time has already passed. For example,
+            // a start of 08:00 at 10:00 gives -2 hours.
+            diffResult = diffTime.Subtract(now.TimeOfDay);
+            // A start date in the past counts as today.
+            TimeSpan diffStartDate = this._dateStartDate.Date - now.Date;
+            if (diffStartDate.TotalDays < 0.0) {
+                diffStartDate = new TimeSpan(0);
+            }
+
+            switch (_strFrequency ?? "")
+            {
+                case "Hourly":
+                    {
+                        this._lngInterval = constHour;
+                        if (diffResult.TotalMilliseconds <= 0.0)
+                        {
+                            DateTime nextJobRunStartDateTime = now;
+                            // The next run falls at the start time's minute and second within
+                            // the current hour, or the next hour if that has passed. For
+                            // example, a start of 09:20 at 14:45 gives 15:20.
+                            nextJobRunStartDateTime = new DateTime(nextJobRunStartDateTime.Year, nextJobRunStartDateTime.Month, nextJobRunStartDateTime.Day, nextJobRunStartDateTime.Hour, this._dateStartTime.Minute, this._dateStartTime.Second);
+                            
+                            if (nextJobRunStartDateTime <= now) {
+                                nextJobRunStartDateTime = nextJobRunStartDateTime.AddHours(1);
+                            }
+                            diffResult = nextJobRunStartDateTime.Subtract(now);
+                        }
+                        
+                        countdown = diffResult.TotalMilliseconds;
+
+                        if (diffStartDate.TotalDays > 0.0) {
+                            diffTime = this._dateStartTime.TimeOfDay;
+                            diffResult = diffTime.Subtract(now.TimeOfDay);
+                            // A future start date adds whole days to today's time-of-day
+                            // difference.
+                            countdown = (diffStartDate.TotalDays * 86400000.0) + diffResult.TotalMilliseconds;
+                        }
+                        SiModule.AddToAppLog("Job delay: " + diffResult.TotalMilliseconds, _strJobName, EventLogEntryType.Information, false);
+                        break;
+                    }
+                // Daily. Run Every Day
+                case "Daily":
+                    {
+                        // If today's time has passed, the countdown rolls to tomorrow. For
+                        // example, -2 hours becomes 86,400,000 - 7,200,000 = 79,200,000 ms,
+                        // that is 22 hours.
+                        if (diffResult.TotalMilliseconds >= 0.0 | diffStartDate.TotalDays != 0.0)
+                        { //If the start time has not yet been met then...
+                            countdown = diffResult.TotalMilliseconds + diffStartDate.TotalDays * 8.64E+07;
+                        }
+                        else
+                        {
+                            countdown = 8.64E+07 + diffResult.TotalMilliseconds;
+                        }
+                        break;
+                    }
+                case "Mon - Fri":
+                    {
+                        switch (now.DayOfWeek.ToString() ?? "")
+                        {
+                            // If today is friday and we've past the job interval then wait until monday
+                            case "Friday":
+                                {
+                                    if (diffResult.TotalMilliseconds < 0.0)
+                                    {
+                                        // On Friday after the start time, the run moves to
+                                        // Monday: two weekend days plus the rest of the day.
+                                        countdown = 2 * 8.64E+07 + (8.64E+07 + diffResult.TotalMilliseconds);
+                                    }
+                                    else
+                                    {
+                                        countdown = diffResult.TotalMilliseconds;
+                                    }
+                                    break;
+                                }
+                            // If today is Saturday then wait until Monday
+                            case "Saturday":
+                                {
+                                    if (diffResult.TotalMilliseconds < 0.0)
+                                    {
+                                        countdown = 8.64E+07 + (8.64E+07 + diffResult.TotalMilliseconds);
+                                    }
+                                    else
+                                    {
+                                        countdown = 2 * 8.64E+07 + diffResult.TotalMilliseconds;
+                                    }
+                                    break;
+                                }
+                            // If today is Sunday then wait until Monday
+                            case "Sunday":
+                                {
+                                    if (diffResult.TotalMilliseconds < 0.0)
+                                    {
+                                        countdown = 8.64E+07 + diffResult.TotalMilliseconds;
+                                    }
+                                    else
+                                    {
+                                        countdown = 8.64E+07 + diffResult.TotalMilliseconds;
+                                    }
+                                    break;
+                                }
+                            default:
+                                {
+                                    if (diffResult.TotalMilliseconds < 0.0)
+                                    {
+                                        countdown = 8.64E+07 + diffResult.TotalMilliseconds;
+                                    }
+                                    else
+                                    {
+                                        countdown = diffResult.TotalMilliseconds;
+                                    }
+                                    break;
+                                }
+                        }
+                        break;
+                    }
+                // weekly
+                case "Weekly":
+                    {
+                        this._lngInterval = constWeek;
+
+                        // Days until the start date's weekday, from 0 to 6. For example, from
+                        // Friday (5) to Tuesday (2) is -3 + 7 = 4 days.
+                        var tempDay = (int)_dateStartDate.DayOfWeek - (int)now.DayOfWeek;
+                        // Today is the day but its time has passed: next week.
+                if (tempDay < 0 || (tempDay == 0 && diffResult.TotalMilliseconds < 0.0)) { tempDay = tempDay + 7; }
+
+                        if (diffResult.TotalMilliseconds < 0.0)
+                        {
+                            // Once the time has passed, the start moves by tempDay - 1 days
+                            // plus the rest of the day.
+                            countdown = (tempDay-1) * constDay + (8.64E+07 + diffResult.TotalMilliseconds);
+                        }
+                        else
+                        {
+                            countdown = tempDay * constDay + diffResult.TotalMilliseconds;
+                        }
+
+                        break;
+                    }
+                // monthly
+                case "Monthly":
+                    {
+                        var tempDay = this._dateStartDate.Day - now.Day;
+                        
+                        // Wraps past the end of the month. For example, with start day 5 on
+                        // the 28th of a 30-day month: 30 - 28 + 5 = 7 days.
+                        // Today is the day but its time has passed: next month.
+                if (tempDay < 0 || (tempDay == 0 && diffResult.TotalMilliseconds < 0.0)) { tempDay = System.DateTime.DaysInMonth(now.Year, now.Month) - now.Day + this._dateStartDate.Day; }
+
+                        // If we've past the job interval time, wait for the next day
+                        if (diffResult.TotalMilliseconds < 0.0)
+                        {
+                            countdown = (tempDay - 1) * constDay + (8.64E+07 + diffResult.TotalMilliseconds);
+                        }
+                        else
+                        {
+                            countdown = tempDay * constDay + diffResult.TotalMilliseconds;
+                        }
+
+                        break;
+                    }
+            }
+
+            return countdown;
         }
 
         /// <summary>

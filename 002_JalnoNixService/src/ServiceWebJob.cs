@@ -194,7 +194,7 @@ namespace JalnoNixService
             StreamWriter stm = null;
             try
             {
-                stm = new StreamWriter(Path.Combine(SiModule.GetAppDataPath(), "Fabrikam Labs\\JalnoNix\\" + strPath), true);
+                stm = new StreamWriter(Path.Combine(SiModule.GetAppDataPath(), "Fabrikam Labs", "JalnoNix", strPath), true);
                 stm.WriteLine(DateTime.Now.ToString() + " -- " + Message);
             }
             catch (Exception)

@@ -1,3 +1,4 @@
+extern alias ServiceControl;
 using System;
 using System.Collections;
 using System.Collections.ObjectModel;
@@ -10,6 +11,8 @@ using System.ServiceProcess;
 using Microsoft.Win32;
 using Simple.FileFunctions;
 using Simple.WebJob;
+// Mono's ServiceController can't reach a service: the service manager's stand-in does.
+using ServiceController = ServiceControl::System.ServiceProcess.ServiceController;
 
 namespace JalnoNixService
 {
@@ -17,7 +20,7 @@ namespace JalnoNixService
     {
         public static string strOEM = GetOEM();
         // With OEM they have possibility to install the service in a differente folder
-        public static string strPathInstall = My.MyProject.Application.Info.DirectoryPath + @"\";
+        public static string strPathInstall = My.MyProject.Application.Info.DirectoryPath + Path.DirectorySeparatorChar;
         public static string strServiceAccount = My.MyProject.Computer.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\services\JalnoNixService", "ServiceAccount", "").ToString();
         public static string strServiceStartMode = My.MyProject.Computer.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\services\JalnoNixService", "ServiceStartMode", "").ToString();
         public static string strCulture = My.MyProject.Computer.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\services\JalnoNixService", "Culture", "").ToString();
@@ -32,9 +35,9 @@ namespace JalnoNixService
         public static bool GetWebServiceStatus(string ServiceURL)
         {
             bool rtn = false;
-            HttpWebRequest req = (HttpWebRequest)WebRequest.Create(ServiceURL);
             try
             {
+                HttpWebRequest req = (HttpWebRequest)WebRequest.Create(ServiceURL);
                 HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
                 rtn = true;
             }
@@ -130,9 +133,24 @@ namespace JalnoNixService
 
         // ------------------------------------------------------------------
 
+        // Under Mono the launched program's process is named after the runtime, not "JalnoNix":
+        // it is looked up by its id.
+        private static Process[] ProcessById(int PID)
+        {
+            try
+            {
+                var p = Process.GetProcessById(PID);
+                return p.HasExited ? new Process[0] : new[] { p };
+            }
+            catch (Exception)
+            {
+                return new Process[0];
+            }
+        }
+
         public static bool ProcessIsRunning(int PID)
         {
-            var cProcess = Process.GetProcessesByName("JalnoNix");
+            var cProcess = ProcessById(PID);
             if (cProcess.Length > 0 & PID != 0)
             {
                 for (int i = 0, loopTo = cProcess.Length - 1; i <= loopTo; i++)
@@ -158,7 +176,7 @@ namespace JalnoNixService
         {
             if (PID == 0)
                 return false;
-            var cProcess = Process.GetProcessesByName("JalnoNix");
+            var cProcess = ProcessById(PID);
             foreach (var p in cProcess)
             {
                 if (p.Id != PID) continue;
@@ -221,7 +239,7 @@ namespace JalnoNixService
 
         // ---------------------------------------------------------------------
 
-        public static bool AddToAppLog(string strLogText, string strJobPath, EventLogEntryType EntryType, bool SendLogMail)
+        public static bool AddToAppLog(string strLogText, string strJobPath, EventLogEntryType EntryType, bool SendLogMail = false)
         {
             // write to log file
             switch (EntryType)

@@ -73,6 +73,16 @@ namespace BarcodeConfigurator
             }
         }
 
+        /// <summary>
+        /// With AutoSize the control only grows: Mono's flow layout sizes an AutoSize control to
+        /// its preferred size, which must then not fall below the size it was given.
+        /// </summary>
+        public override Size GetPreferredSize(Size proposedSize)
+        {
+            Size preferred = base.GetPreferredSize(proposedSize);
+            return new Size(Math.Max(preferred.Width, Width), Math.Max(preferred.Height, Height));
+        }
+
         public event EventHandler ValueChanged;
 
 

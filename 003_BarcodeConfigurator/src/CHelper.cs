@@ -10,12 +10,27 @@ namespace BarcodeConfigurator
 {
     public static class CHelper
     {
+        private static Control s_ctlLockedWindow;
+
         /// <summary>
-        /// Suspends drawing of the given window. Passing IntPtr.Zero releases the lock, and only
-        /// one window can be locked at a time.
+        /// Suspends the layout of the given window (user32's LockWindowUpdate, which is not there
+        /// under Mono). Passing IntPtr.Zero releases the lock, and only one window can be locked
+        /// at a time.
         /// </summary>
-        [DllImport("user32")]
-        public static extern void LockWindowUpdate(IntPtr hWnd);
+        public static void LockWindowUpdate(IntPtr hWnd)
+        {
+            if (s_ctlLockedWindow != null)
+            {
+                s_ctlLockedWindow.ResumeLayout(true);
+                s_ctlLockedWindow = null;
+            }
+            if (hWnd != IntPtr.Zero)
+            {
+                s_ctlLockedWindow = Control.FromHandle(hWnd);
+                if (s_ctlLockedWindow != null)
+                    s_ctlLockedWindow.SuspendLayout();
+            }
+        }
 
         /// <summary>
         /// Binds listControl to one item per value of enum T, shown with the text from

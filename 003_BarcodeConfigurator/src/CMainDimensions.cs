@@ -132,8 +132,8 @@ namespace BarcodeConfigurator
 
             //we use the name semantic to store/retrieve a property value according to its property name
             numeric.Name = propertyName;
-            // CNumericUpDownControl forwards this handler to its inner NumericUpDown, so
-            // ControlValueChanged receives that inner control as sender.
+            // CNumericUpDownControl raises this for its inner NumericUpDown with itself as
+            // sender, so ControlValueChanged finds the control by its name.
             numeric.ValueChanged += new EventHandler(ControlValueChanged);
 
             fpnlMainPanel.Controls.Add(numeric);

@@ -18,19 +18,9 @@ namespace BarcodeConfigurator
         /// <summary>
         /// Event that is trigered when the value of this control changes
         /// </summary>
-        public event EventHandler ValueChanged
-        {
-            // The handler is attached to the inner NumericUpDown, so it receives that control as
-            // sender, not this one.
-            add
-            {
-                nudValue.ValueChanged += value;
-            }
-            remove
-            {
-                nudValue.ValueChanged -= value;
-            }
-        }
+        /// <remarks>Raised with this control as sender when the inner NumericUpDown's value
+        /// changes.</remarks>
+        public event EventHandler ValueChanged;
 
         /// <summary>
         /// Maximum limit of the numeric box -- cast to T
@@ -125,6 +115,7 @@ namespace BarcodeConfigurator
         public CNumericUpDownControl()
         {
             InitializeComponent();
+            nudValue.ValueChanged += (sender, e) => { if (ValueChanged != null) ValueChanged(this, e); };
         }
 
         /// <summary>
@@ -146,6 +137,16 @@ namespace BarcodeConfigurator
             this.Caption = caption;
             this.DecimalPlaces = decimalPlaces;
             this.Increment = increment;
+        }
+
+        /// <summary>
+        /// With AutoSize the control only grows: Mono's flow layout sizes an AutoSize control to
+        /// its preferred size, which must then not fall below the size it was given.
+        /// </summary>
+        public override Size GetPreferredSize(Size proposedSize)
+        {
+            Size preferred = base.GetPreferredSize(proposedSize);
+            return new Size(Math.Max(preferred.Width, Width), Math.Max(preferred.Height, Height));
         }
 
         /// <summary>

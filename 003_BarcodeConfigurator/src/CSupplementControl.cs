@@ -137,7 +137,7 @@ namespace BarcodeConfigurator
             // 
             // ccboSupplementCombo
             // 
-            ccboSupplementCombo = new CBaseComboControl<Supplement>(CBarcodeConfigurationLocalizer.ControlCaptionType, Supplement.NoSupplement, new System.Drawing.Size(88, 44));
+            ccboSupplementCombo = new CBaseComboControl<Supplement>(CBarcodeConfigurationLocalizer.ControlCaptionType, Supplement.None, new System.Drawing.Size(88, 44));
             // All four inputs report through ValueChanged. The combo and the code box are hooked
             // here, the two value boxes in InitializeComponent.
             ccboSupplementCombo.SelectedValueChanged += new EventHandler(this.ValueChanged);

@@ -396,7 +396,6 @@ namespace BarcodeConfigurator
 			// btnOK
 			// 
 			resources.ApplyResources(this.btnOK, "btnOK");
-			this.btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.btnOK.Name = "btnOK";
 			this.btnOK.UseVisualStyleBackColor = true;
 			this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
@@ -1130,9 +1129,9 @@ namespace BarcodeConfigurator
 		/// <param name="e">The closing form arguments.</param>
 		private void frmConfigurationForm_FormClosing(object sender, FormClosingEventArgs e)
 		{
-			// btnOK_Click sets Abort when the user declines a warning. Because btnOK's
-			// DialogResult is OK, the form would otherwise close, so the close is cancelled here
-			// and nothing is copied.
+			// btnOK_Click sets Abort when the user declines a warning, and OK after the warnings.
+			// Any result closes a modal form, so the Abort close is cancelled here and nothing is
+			// copied.
 			if (DialogResult == DialogResult.Abort)
 			{
 				e.Cancel = true;
@@ -1189,7 +1188,7 @@ namespace BarcodeConfigurator
 							// form, and the event is raised only for values that differ from what
 							// the source had.
 							propertyDescriptor.SetValue(m_bpSourceBarcode, curItem.Value);
-							if (!previousValue.Equals(curItem.Value) && PropertyChanged != null)
+							if (!Equals(previousValue, curItem.Value) && PropertyChanged != null)
 								PropertyChanged(m_bpSourceBarcode, new System.ComponentModel.PropertyChangedEventArgs(curItem.Key));
 						}
 					}
@@ -1322,6 +1321,8 @@ namespace BarcodeConfigurator
 					}
 				}
 			}
+			// Set here rather than on the button, so FormClosing copies only after the warnings.
+			DialogResult = DialogResult.OK;
 		}
 	}
 

@@ -591,7 +591,7 @@ namespace Simple.FileEditor.Client
 
         public void New()
         {
-            New();
+            fc.New();
         }
 
         /// <summary>

@@ -286,7 +286,7 @@ namespace Simple.FileEditor.Client
         {
             // Type is stored as text and compared with the enum member's name.
             return field != null
-                && field.Type == FieldType.IndexFieldType_TABLE.ToString()
+                && field.Type == FieldType.Table.ToString()
                 && !string.IsNullOrWhiteSpace(field.TableName)
                 && HasAnyColumnMapping(field);
         }

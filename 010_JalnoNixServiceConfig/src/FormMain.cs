@@ -1027,8 +1027,6 @@ namespace JalnoNixServiceConfig
 
             ApplyViewLogIcon();
 
-            CheckServerLicense();
-
             // Start Application
 
             ListViewJobFiles.InsertionMark.Color = System.Drawing.Color.Silver;
@@ -1055,6 +1053,9 @@ namespace JalnoNixServiceConfig
             {
                 ModuleMain.strOEM = "JalnoNix";
             }
+
+            // The licence message names the product, so it comes once strOEM is known.
+            CheckServerLicense();
 
             // The images must be added in the same order as ddlServiceAccount's items, "System"
             // then "User". The owner-draw handler picks an image by item index.
@@ -1327,7 +1328,7 @@ namespace JalnoNixServiceConfig
 
                     // Shell is called with Wait false, so installutil is still running when the
                     // Jobs key is created and the "installed" message appears.
-                    Interaction.Shell(Path.Combine(RuntimeEnvironment.GetRuntimeDirectory(), "installutil.exe") + " /LogFile= \"" + strService, AppWinStyle.Hide, false);
+                    Interaction.Shell(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "installutil.exe") + " /LogFile= \"" + strService, AppWinStyle.Hide, false);
 
                     My.MyProject.Computer.Registry.LocalMachine.CreateSubKey("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\Jobs");
 
@@ -1587,7 +1588,7 @@ namespace JalnoNixServiceConfig
                 {
                     // Shell does not wait for the uninstall. The two-second sleep gives it time
                     // before the confirmation message.
-                    Interaction.Shell(Path.Combine(RuntimeEnvironment.GetRuntimeDirectory(), "installutil.exe") + " /u /LogFile= \"" + strService, AppWinStyle.NormalFocus, false);
+                    Interaction.Shell(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "installutil.exe") + " /u /LogFile= \"" + strService, AppWinStyle.NormalFocus, false);
                     Thread.Sleep(2000);
                 }
                 else
@@ -2234,7 +2235,7 @@ namespace JalnoNixServiceConfig
         private ModuleMain.ServiceStatus GetServiceStatus()
         {
             // A missing ImagePath value is treated as not installed. Otherwise the service counts
-            // as running whenever any process named JalnoNixService exists.
+            // as running when the service manager reports it running.
             if (My.MyProject.Computer.Registry.GetValue(
                     "HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Services\\JalnoNixService", "ImagePath",
                     null) == null)
@@ -2242,7 +2243,9 @@ namespace JalnoNixServiceConfig
                 return ModuleMain.ServiceStatus.NotInstalled; // Not installed
             }
 
-            if (Process.GetProcessesByName("JalnoNixService").Length != 0)
+            // Under mono-service the process is named after the runtime: the service manager
+            // (its stand-in) knows whether the service runs.
+            if (new ServiceController("JalnoNixService").Status == ServiceControllerStatus.Running)
             {
                 return ModuleMain.ServiceStatus.Running;
             }
@@ -2523,7 +2526,7 @@ namespace JalnoNixServiceConfig
                 }
                 else
                 {
-                    statusArray = GetJobStatus(item.SubItems[1].Text.Trim()).Split(Strings.ChrW(124));
+                    statusArray = GetJobStatus(item.SubItems[1].Text.Trim()).Split(Microsoft.VisualBasic.Strings.ChrW(124));
 
                     if (statusArray.GetUpperBound(0) >= 2)
                     {

@@ -170,6 +170,20 @@ namespace JalnoNixServiceConfig
 
         #region Functions
 
+        /// <summary>
+        /// The open main window. My.Forms is per thread, so a background worker reaching
+        /// MyProject.Forms.FormMain would make a new hidden one instead.
+        /// </summary>
+        private static FormMain OpenFormMain
+        {
+            get
+            {
+                foreach (Form form in Application.OpenForms)
+                    if (form is FormMain main) return main;
+                return MyProject.Forms.FormMain;
+            }
+        }
+
         // -------------------------------------------------------------------
         // Watched folders
         // -------------------------------------------------------------------
@@ -287,7 +301,7 @@ namespace JalnoNixServiceConfig
                 TimeSpan Timeout = TimeSpan.FromMilliseconds(20000);
                 SvcController.Start();
                 SvcController.WaitForStatus(ServiceControllerStatus.Running, Timeout);
-                MyProject.Forms.FormMain.ServiceStopRequested = false;
+                OpenFormMain.ServiceStopRequested = false;
             }
             catch (Exception Exc)
             {
@@ -328,7 +342,7 @@ namespace JalnoNixServiceConfig
                 SvcController.Stop();
                 // Set only after Stop returns without throwing. This method does not wait for the
                 // service to reach Stopped.
-                MyProject.Forms.FormMain.ServiceStopRequested = true;
+                OpenFormMain.ServiceStopRequested = true;
             }
             catch (Exception Exc)
             {
@@ -359,7 +373,7 @@ namespace JalnoNixServiceConfig
                     {
                         // The uninstaller is launched hidden and not waited for. The next message
                         // follows its launch, not its completion.
-                        Interaction.Shell("" + Path.Combine(RuntimeEnvironment.GetRuntimeDirectory(), "installutil.exe") + " /u /LogFile= \"" + appPath, AppWinStyle.Hide, false, -1);
+                        Interaction.Shell("" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "installutil.exe") + " /u /LogFile= \"" + appPath, AppWinStyle.Hide, false, -1);
                     }
                     else
                     {
@@ -483,7 +497,7 @@ namespace JalnoNixServiceConfig
                 TimeSpan Timeout = TimeSpan.FromMilliseconds(20000);
                 SvcController.Start();
                 SvcController.WaitForStatus(ServiceControllerStatus.Running, Timeout);
-                MyProject.Forms.FormMain.ServiceStopRequested = false;
+                OpenFormMain.ServiceStopRequested = false;
             }
             catch (Exception Exc)
             {
@@ -520,7 +534,7 @@ namespace JalnoNixServiceConfig
             try
             {
                 SvcController.Stop();
-                MyProject.Forms.FormMain.ServiceStopRequested = true;
+                OpenFormMain.ServiceStopRequested = true;
             }
             catch (Exception)
             {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using SimpleSend.Utils.Network;
 using SimpleSend.Utils;
 using SimpleShared.Utils;
+using RegSettings = BarcodeConfigurator.RegSettings;
 using SimpleSend.BLL;
 
 namespace SimpleSendService
@@ -160,14 +161,13 @@ namespace SimpleSendService
                     for (int j = 0; j < fileNames.Count; j++)
                     {
                         string sFolder = System.IO.Path.GetDirectoryName(fileNames[j]);
-                        // The key is built with a "\\" join here but with Path.Combine for the
-                        // prefix, so both forms must give the same string for the prefix folder to
-                        // be recognised as already holding a stop file.
-                        if (!dicStop.ContainsKey(sFolder + "\\" + RegSettings.Instance.StopFileName))
+                        // The key is built with Path.Combine as for the prefix, so the prefix folder
+                        // is recognised as already holding a stop file.
+                        if (!dicStop.ContainsKey(System.IO.Path.Combine(sFolder, RegSettings.Instance.StopFileName)))
                         {
                             //! Wait until the stop file has been removed by JalnoNix
                             //! Timeout after 5 minutes (5 seconds * 60).
-                            for (int k = 0; System.IO.File.Exists(sFolder + "\\" + RegSettings.Instance.StopFileName) && k < 60; k++)
+                            for (int k = 0; System.IO.File.Exists(System.IO.Path.Combine(sFolder, RegSettings.Instance.StopFileName)) && k < 60; k++)
                             {
                                 //! sleep 5 seconds and check again
                                 System.Threading.Thread.Sleep(5000);
@@ -178,12 +178,12 @@ namespace SimpleSendService
                                 // One stop file per distinct folder of the file set's files; later
                                 // files in the same folder find the key and neither wait nor
                                 // write.
-                                System.IO.TextWriter tw = new System.IO.StreamWriter(sFolder + "\\" + RegSettings.Instance.StopFileName);
+                                System.IO.TextWriter tw = new System.IO.StreamWriter(System.IO.Path.Combine(sFolder, RegSettings.Instance.StopFileName));
 
                                 //! When JalnoNix launches an app it does not like the stop file to be zero long
                                 tw.Write(" ");
                                 tw.Close();
-                                dicStop.Add(sFolder + "\\" + RegSettings.Instance.StopFileName, tw);
+                                dicStop.Add(System.IO.Path.Combine(sFolder, RegSettings.Instance.StopFileName), tw);
                             }
                         }
 
@@ -477,7 +477,7 @@ namespace SimpleSendService
 
         private void FileDownloaded(Object sender, UploadedFileEventArgs e)
         {
-            SimpleSendLog.AddLogSync(string.Format("    {0} {1}.\n", e.FileName, Localizer.GetString("TransferStatusForm_NotUploaded")));
+            SimpleSendLog.AddLogSync(string.Format("    {0} {1}.\n", e.FileName, Localizer.GetString("TransferStatusForm_Downloaded")));
         }
 
         private void RemoteFileRemoved(Object sender, UploadedFileEventArgs e)

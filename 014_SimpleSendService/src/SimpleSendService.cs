@@ -5,6 +5,7 @@ using System.Timers;
 using System.IO;
 using SimpleSend.BLL;
 using SimpleShared.Utils;
+using RegSettings = BarcodeConfigurator.RegSettings;
 using System.Reflection;
 using System.Threading;
 using Simple.FileFunctions;

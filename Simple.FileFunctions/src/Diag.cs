@@ -10,7 +10,7 @@ namespace Simple.FileFunctions
     /// is at or below Level; it goes to the attached file (one line each, with date, time and level)
     /// and to the Trace listeners. Writing never throws.
     /// </summary>
-    public static class Diag
+    public static partial class Diag
     {
         private static readonly object _sync = new object();
         private static string _logFile;

@@ -15,7 +15,7 @@ namespace Simple.FileFunctions
     /// Static helpers for locking checks, moving, deleting and recycling files, path and extension
     /// handling, temp and unique names, hashing and shell dialogs.
     /// </summary>
-    public static class Files
+    public static partial class Files
     {
 
         // External methods from various dlls: 

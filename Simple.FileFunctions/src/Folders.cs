@@ -9,7 +9,7 @@ namespace Simple.FileFunctions
     /// Folder helpers: temp and app-data folders, file listing by several masks and the
     /// %TOKEN% folder names job and settings files carry.
     /// </summary>
-    public static class Folders
+    public static partial class Folders
     {
         /// <summary>
         /// A folder under the user's temp path, created when missing.
@@ -106,7 +106,7 @@ namespace Simple.FileFunctions
         /// Environment.SpecialFolder (e.g. %CommonApplicationData%) with that folder, and any other
         /// %NAME% set in the environment with its value. Unknown tokens stay.
         /// </summary>
-        public static string ReplaceDefaultSpecialFolders(string text, string configFile = "")
+        public static string ReplaceDefaultSpecialFolders(this string text, string configFile = "")
         {
             if (string.IsNullOrEmpty(text) || !text.Contains("%")) return text;
             return System.Text.RegularExpressions.Regex.Replace(text, "%([A-Za-z_][A-Za-z0-9_]*)%", m =>

@@ -19,7 +19,7 @@ using System.Xml.Serialization;
 /// approximate comparison, connection strings and text/table/XML conversion. Most methods swallow
 /// exceptions and return the input, an empty string or a default instead of throwing.
 /// </summary>
-public static class Strings
+public static partial class Strings
 {
     public static string UppercaseLetters = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
     public static string LowercaseLetters = "abcdefghijklmnopqrstuvwxyz";
@@ -231,7 +231,7 @@ public static class Strings
     /// order when Reverse is true. With Reverse and no separator, the last match is returned. An
     /// invalid pattern returns "".
     /// </summary>
-    public static string MatchRegEx(string Expression, string TextToSearch, bool Reverse = false, string ResultsSeparator = "")
+    public static string MatchRegEx(this string Expression, string TextToSearch, bool Reverse = false, string ResultsSeparator = "")
     {
         try
         {
@@ -288,7 +288,7 @@ public static class Strings
     /// Counts non-overlapping occurrences by length difference, so this is only a character count
     /// when chartocount has one character. For "ab" in "abab" it gives 4, not 2.
     /// </summary>
-    public static int CountChar(string text, string chartocount)
+    public static int CountChar(this string text, string chartocount)
     {
         string countstring = text.Replace(chartocount, "");
         return text.Length - countstring.Length;
@@ -400,7 +400,7 @@ public static class Strings
     /// returned. When before equals after and the text found is longer than maxLen, the next pair
     /// is tried. ignoreCase lowers src, so the result is lower case.
     /// </summary>
-    public static string StringBetween(string src, string before = "%", string after = "%", bool keepEnds = false, int maxLen = 0, bool ignoreCase = false, int start = 0)
+    public static string StringBetween(this string src, string before = "%", string after = "%", bool keepEnds = false, int maxLen = 0, bool ignoreCase = false, int start = 0)
     {
         try
         {
@@ -479,7 +479,7 @@ public static class Strings
     }
 
 
-    public static string GetTextPage(string text, int pageNumber, string pageBreak)
+    public static string GetTextPage(this string text, int pageNumber, string pageBreak)
     {
         // The page break may be written with %n% codes. Out-of-range page numbers return the whole
         // text.
@@ -542,7 +542,7 @@ public static class Strings
     /// difference above half of s's length, returns 100 without computing the distance. Example:
     /// "abcd" and "abed" give 1/4 = 25.
     /// </summary>
-    public static double LevenshteinPercent(string s, string t)
+    public static double LevenshteinPercent(this string s, string t)
     {
         // Check For empty strings
         if (string.IsNullOrEmpty(s) || string.IsNullOrEmpty(t))
@@ -1505,7 +1505,7 @@ public static class Strings
     }
 
 
-    public static string[] StringArray(string s)
+    public static string[] StringArray(this string s)
     {
         return new string[] { s };
     }
@@ -1559,7 +1559,7 @@ public static class Strings
     /// Parses as a double and truncates, so "12.9" gives 12. This uses the current culture's
     /// decimal separator. Values that do not parse give defaultValue.
     /// </summary>
-    public static int CInt(string value, int defaultValue = 0)
+    public static int CInt(this string value, int defaultValue = 0)
     {
         if (string.IsNullOrWhiteSpace(value))
             return defaultValue;
@@ -1667,7 +1667,7 @@ public static class Strings
     /// </summary>
     /// <param name="str"></param>
     /// <param name="find"></param>
-    public static string Replace(string str, string find, string replacement, bool IgnoreCase = true)
+    public static string Replace(this string str, string find, string replacement, bool IgnoreCase = true)
     {
         try
         {
@@ -1704,7 +1704,7 @@ public static class Strings
     /// signs that is not a number throws, and the catch returns the text as converted up to that
     /// point.
     /// </summary>
-    public static string ReplaceAscii(string str)
+    public static string ReplaceAscii(this string str)
     {
         string newStr = str;
         try

@@ -7,13 +7,13 @@ namespace Simple.Settings
     /// (BATCH, SCAN, INDEX, ADVANCED, ...) and one per value, named as the setting in capitals.
     /// </summary>
     [XmlRoot("SIMPLE_CONFIG")]
-    public class ConfigFile
+    public partial class ConfigFile
     {
         [XmlElement("JALNONIX_JOB")]
         public JalnoNixJob Job { get; set; } = new JalnoNixJob();
     }
 
-    public class JalnoNixJob
+    public partial class JalnoNixJob
     {
         [XmlElement("BATCH")]
         public BatchSettings Batch { get; set; } = new BatchSettings();
@@ -28,14 +28,14 @@ namespace Simple.Settings
         public AdvancedSettings Advanced { get; set; } = new AdvancedSettings();
     }
 
-    public class BatchSettings
+    public partial class BatchSettings
     {
         /// <summary>The flag file that lies beside the scanned files while a scan runs.</summary>
         [XmlElement("STOP_FILE")]
         public string StopFile { get; set; } = "STOPFILE.txt";
     }
 
-    public class ScanSettings
+    public partial class ScanSettings
     {
         [XmlElement("ENABLE_ISIS")]
         public bool EnableIsis { get; set; }
@@ -45,13 +45,13 @@ namespace Simple.Settings
         public bool ShowPrompt { get; set; } = true;
     }
 
-    public class IndexSettings
+    public partial class IndexSettings
     {
         [XmlElement("FILENAME_SEPARATOR")]
         public string FilenameSeparator { get; set; } = " - ";
     }
 
-    public class AdvancedSettings
+    public partial class AdvancedSettings
     {
         [XmlElement("FILE_NUMBER_LENGTH")]
         public int FileNumberLength { get; set; } = 4;

@@ -6,7 +6,7 @@ namespace Simple.Settings
     /// <summary>
     /// The settings of one job, read from its job file (/SIMPLE_CONFIG/JALNONIX_JOB/...).
     /// </summary>
-    public class UserSettings
+    public partial class UserSettings
     {
         public UserSettings()
         {
@@ -25,6 +25,7 @@ namespace Simple.Settings
             {
                 ConfigFile = (ConfigFile)serializer.Deserialize(reader);
             }
+            ConfigFilePath = fileName;
         }
     }
 }

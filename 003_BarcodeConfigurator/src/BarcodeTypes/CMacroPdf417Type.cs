@@ -46,29 +46,29 @@ namespace BarcodeConfigurator.BarcodeTypes
 
             // Each key is the name of the BarcodeProfessional property it carries, as the nameof
             // key on the truncation check box shows.
-            TextBox textBoxBarWidth = m_mdMainDimensions.AddValueboxControl("BarWidth", CBarcodeConfigurationLocalizer.ControlCaptionBarWidth, new Size(88, 44), dummyBarcode.BarWidth);
+            m_mdMainDimensions.AddValueboxControl("BarWidth", CBarcodeConfigurationLocalizer.ControlCaptionBarWidth, new Size(88, 44), dummyBarcode.BarWidth);
 
-            NumericUpDown nudBarRatio = m_mdMainDimensions.AddNumericUpDownControl<int>("BarRatio", CBarcodeConfigurationLocalizer.ControlCaptionBarRatio, new Size(70, 44), dummyBarcode.BarRatio, 0, 1, 1, 100);
+            m_mdMainDimensions.AddNumericUpDownControl<int>("BarRatio", CBarcodeConfigurationLocalizer.ControlCaptionBarRatio, new Size(70, 44), dummyBarcode.BarRatio, 0, 1, 1, 100);
 
-            NumericUpDown nudPdf417Columns = m_mdMainDimensions.AddNumericUpDownControl<int>("Pdf417Columns", CBarcodeConfigurationLocalizer.ControlCaptionPdf417Columns, new Size(80, 44), dummyBarcode.Pdf417Columns, 0, 1, 0, 30);
+            m_mdMainDimensions.AddNumericUpDownControl<int>("Pdf417Columns", CBarcodeConfigurationLocalizer.ControlCaptionPdf417Columns, new Size(80, 44), dummyBarcode.Pdf417Columns, 0, 1, 0, 30);
 
-            NumericUpDown nudPdf417Rows = m_mdMainDimensions.AddNumericUpDownControl<int>("Pdf417Rows", CBarcodeConfigurationLocalizer.ControlCaptionPdf417Rows, new Size(80, 44), dummyBarcode.Pdf417Rows, 0, 1, 0, 90);
+            m_mdMainDimensions.AddNumericUpDownControl<int>("Pdf417Rows", CBarcodeConfigurationLocalizer.ControlCaptionPdf417Rows, new Size(80, 44), dummyBarcode.Pdf417Rows, 0, 1, 0, 90);
 
-            System.Windows.Forms.ComboBox cbxPdf417EcLevel = m_mdMainDimensions.AddComboboxControl<Pdf417ErrorCorrection>("Pdf417ErrorCorrectionLevel", CBarcodeConfigurationLocalizer.ControlCaptionPdf417ErrorCorrectionLevel, new Size(88, 44), dummyBarcode.Pdf417ErrorCorrectionLevel);
+            m_mdMainDimensions.AddComboboxControl<Pdf417ErrorCorrection>("Pdf417ErrorCorrectionLevel", CBarcodeConfigurationLocalizer.ControlCaptionPdf417ErrorCorrectionLevel, new Size(88, 44), dummyBarcode.Pdf417ErrorCorrectionLevel);
 
-            System.Windows.Forms.ComboBox cbxPdf417EncodeType = m_mdMainDimensions.AddComboboxControl<Pdf417CompactionType>("Pdf417CompactionType", CBarcodeConfigurationLocalizer.ControlCaptionPdf417CompactionType, new Size(88, 44), dummyBarcode.Pdf417CompactionType);
+            m_mdMainDimensions.AddComboboxControl<Pdf417CompactionType>("Pdf417CompactionType", CBarcodeConfigurationLocalizer.ControlCaptionPdf417CompactionType, new Size(88, 44), dummyBarcode.Pdf417CompactionType);
 
-            NumericUpDown nudPdf417AspectRatio = m_mdMainDimensions.AddNumericUpDownControl<float>("Pdf417AspectRatio", CBarcodeConfigurationLocalizer.ControlCaptionPdf417AspectRatio, new Size(80, 44), dummyBarcode.Pdf417AspectRatio, 2, 0.1f, 0.0f, 1.0f);
+            m_mdMainDimensions.AddNumericUpDownControl<float>("Pdf417AspectRatio", CBarcodeConfigurationLocalizer.ControlCaptionPdf417AspectRatio, new Size(80, 44), dummyBarcode.Pdf417AspectRatio, 2, 0.1f, 0.0f, 1.0f);
             //
             // Macro Fields
             //
-            TextBox textBoxPdf417FileId = m_mdMainDimensions.AddTextboxControl("Pdf417FileId", CBarcodeConfigurationLocalizer.ControlCaptionPdf417FileId, new Size(88, 44), dummyBarcode.Pdf417FileId, ValidateFileIDText);
+            m_mdMainDimensions.AddTextboxControl("Pdf417FileId", CBarcodeConfigurationLocalizer.ControlCaptionPdf417FileId, new Size(88, 44), dummyBarcode.Pdf417FileId, ValidateFileIDText);
             // The segment count runs from 0 to 99999, and the file ID above goes through
             // ValidateFileIDText.
-            NumericUpDown nudPdf417SegmentCount = m_mdMainDimensions.AddNumericUpDownControl<int>("Pdf417SegmentCount", CBarcodeConfigurationLocalizer.ControlCaptionSegmentCount, new Size(80, 44), dummyBarcode.Pdf417SegmentCount, 0, 1, 0, 99999);
+            m_mdMainDimensions.AddNumericUpDownControl<int>("Pdf417SegmentCount", CBarcodeConfigurationLocalizer.ControlCaptionSegmentCount, new Size(80, 44), dummyBarcode.Pdf417SegmentCount, 0, 1, 0, 99999);
             // Its upper bound of 99998 is one below the largest count, so a zero-based index can
             // stay below the count.
-            NumericUpDown nudPdf417SegmentIndex = m_mdMainDimensions.AddNumericUpDownControl<int>("Pdf417SegmentIndex", CBarcodeConfigurationLocalizer.ControlCaptionSegmentIndex, new Size(80, 44), dummyBarcode.Pdf417SegmentIndex, 0, 1, 0, 99998);
+            m_mdMainDimensions.AddNumericUpDownControl<int>("Pdf417SegmentIndex", CBarcodeConfigurationLocalizer.ControlCaptionSegmentIndex, new Size(80, 44), dummyBarcode.Pdf417SegmentIndex, 0, 1, 0, 99998);
             // 
             // Anchoring
             //

@@ -43,23 +43,23 @@ namespace BarcodeConfigurator.BarcodeTypes
 
             // Each key is the name of the BarcodeProfessional property it carries, as the nameof
             // key on the truncation check box shows. Keep the keys and the property names in step.
-            TextBox textBoxBarWidth = m_mdMainDimensions.AddValueboxControl("BarWidth", CBarcodeConfigurationLocalizer.ControlCaptionBarWidth, new Size(88, 44), dummyBarcode.BarWidth);
+            m_mdMainDimensions.AddValueboxControl("BarWidth", CBarcodeConfigurationLocalizer.ControlCaptionBarWidth, new Size(88, 44), dummyBarcode.BarWidth);
 
             // Bar ratio starts at 1 and tops out at 100, while the columns and rows below may be
             // 0.
-            NumericUpDown nudBarRatio = m_mdMainDimensions.AddNumericUpDownControl<int>("BarRatio", CBarcodeConfigurationLocalizer.ControlCaptionBarRatio, new Size(70, 44), dummyBarcode.BarRatio, 0, 1, 1, 100);
+            m_mdMainDimensions.AddNumericUpDownControl<int>("BarRatio", CBarcodeConfigurationLocalizer.ControlCaptionBarRatio, new Size(70, 44), dummyBarcode.BarRatio, 0, 1, 1, 100);
 
-            NumericUpDown nudPdf417Columns = m_mdMainDimensions.AddNumericUpDownControl<int>("Pdf417Columns", CBarcodeConfigurationLocalizer.ControlCaptionPdf417Columns, new Size(80, 44), dummyBarcode.Pdf417Columns, 0, 1, 0, 30);
+            m_mdMainDimensions.AddNumericUpDownControl<int>("Pdf417Columns", CBarcodeConfigurationLocalizer.ControlCaptionPdf417Columns, new Size(80, 44), dummyBarcode.Pdf417Columns, 0, 1, 0, 30);
 
-            NumericUpDown nudPdf417Rows = m_mdMainDimensions.AddNumericUpDownControl<int>("Pdf417Rows", CBarcodeConfigurationLocalizer.ControlCaptionPdf417Rows, new Size(80, 44), dummyBarcode.Pdf417Rows, 0, 1, 0, 90);
+            m_mdMainDimensions.AddNumericUpDownControl<int>("Pdf417Rows", CBarcodeConfigurationLocalizer.ControlCaptionPdf417Rows, new Size(80, 44), dummyBarcode.Pdf417Rows, 0, 1, 0, 90);
 
-            System.Windows.Forms.ComboBox cbxPdf417EcLevel = m_mdMainDimensions.AddComboboxControl<Pdf417ErrorCorrection>("Pdf417ErrorCorrectionLevel", CBarcodeConfigurationLocalizer.ControlCaptionPdf417ErrorCorrectionLevel, new Size(88, 44), dummyBarcode.Pdf417ErrorCorrectionLevel);
+            m_mdMainDimensions.AddComboboxControl<Pdf417ErrorCorrection>("Pdf417ErrorCorrectionLevel", CBarcodeConfigurationLocalizer.ControlCaptionPdf417ErrorCorrectionLevel, new Size(88, 44), dummyBarcode.Pdf417ErrorCorrectionLevel);
 
-            System.Windows.Forms.ComboBox cbxPdf417EncodeType = m_mdMainDimensions.AddComboboxControl<Pdf417CompactionType>("Pdf417CompactionType", CBarcodeConfigurationLocalizer.ControlCaptionPdf417CompactionType, new Size(88, 44), dummyBarcode.Pdf417CompactionType);
+            m_mdMainDimensions.AddComboboxControl<Pdf417CompactionType>("Pdf417CompactionType", CBarcodeConfigurationLocalizer.ControlCaptionPdf417CompactionType, new Size(88, 44), dummyBarcode.Pdf417CompactionType);
 
             // This is the only float control here: it runs from 0.0 to 1.0 in 0.1 steps and shows
             // two decimals.
-            NumericUpDown nudPdf417AspectRatio = m_mdMainDimensions.AddNumericUpDownControl<float>("Pdf417AspectRatio", CBarcodeConfigurationLocalizer.ControlCaptionPdf417AspectRatio, new Size(80, 44), dummyBarcode.Pdf417AspectRatio, 2, 0.1f, 0.0f, 1.0f);
+            m_mdMainDimensions.AddNumericUpDownControl<float>("Pdf417AspectRatio", CBarcodeConfigurationLocalizer.ControlCaptionPdf417AspectRatio, new Size(80, 44), dummyBarcode.Pdf417AspectRatio, 2, 0.1f, 0.0f, 1.0f);
             //
             // Anchoring
             //

@@ -4,7 +4,7 @@ using System.Drawing;
 namespace Atalasoft.Annotate.UI
 {
     /// <summary>An annotation on an image, placed by its bounds in image coordinates.</summary>
-    public class AnnotationUI
+    public partial class AnnotationUI
     {
         public virtual RectangleF Bounds { get; set; }
     }

@@ -10,7 +10,7 @@ using System.Runtime.InteropServices;
 
 namespace Atalasoft.Imaging.Codec
 {
-    public class ImageInfo
+    public partial class ImageInfo
     {
         public int FrameCount { get; set; }
         public Size Size { get; set; }
@@ -41,7 +41,7 @@ namespace Atalasoft.Imaging.Codec
         }
     }
 
-    public static class RegisteredDecoders
+    public static partial class RegisteredDecoders
     {
         public static readonly List<ImageDecoder> Decoders = new List<ImageDecoder>
         {
@@ -106,7 +106,7 @@ namespace Atalasoft.Imaging.Codec
         }
     }
 
-    public class TiffDecoder : GdiDecoder
+    public partial class TiffDecoder : GdiDecoder
     {
         public override bool IsValidFormat(Stream s)
         {

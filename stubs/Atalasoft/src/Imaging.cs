@@ -94,7 +94,7 @@ namespace Atalasoft.Imaging
     public delegate void ProgressEventHandler(object sender, EventArgs e);
 
     /// <summary>An image: Height rows of RowStride bytes each (1 bit, 8 bit index or gray, 24 bit BGR or 32 bit BGRA a pixel).</summary>
-    public class AtalaImage : ICloneable, IDisposable
+    public partial class AtalaImage : ICloneable, IDisposable
     {
         internal byte[][] Rows;
         private Palette _palette;

@@ -33,7 +33,7 @@ namespace Atalasoft.PdfDoc
         public Stream Stream { get { return _stream; } }
     }
 
-    public class PdfDocument
+    public partial class PdfDocument
     {
         private PdfSharp.Pdf.PdfDocument _doc;
         private readonly MemoryStream _source;

@@ -5,6 +5,7 @@
 // HKCU\Software\ScanControls\<driver>.
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -25,7 +26,6 @@ namespace Simple.ScanControls
         private static readonly string[] PageTypes = { ".png", ".jpg", ".jpeg", ".bmp", ".gif", ".tif", ".tiff" };
 
         private readonly UserSettings _settings;
-        private SynchronizationContext _context;
         private Thread _scanThread;
         private volatile bool _closing;
         private int _generation;
@@ -152,7 +152,7 @@ namespace Simple.ScanControls
                     var list = new ListBox { Name = "Sources", Location = new Point(10, 10), Size = new Size(240, 140) };
                     list.Items.AddRange(sources.Select(Path.GetFileName).ToArray());
                     list.SelectedItem = Path.GetFileName(CurrentSource());
-                    var ok = Buttons(dialog, 160);
+                    Buttons(dialog, 160);
                     dialog.Controls.Add(list);
                     if (dialog.ShowDialog() != DialogResult.OK || list.SelectedItem == null) { return; }
                     Store("Source", list.SelectedItem.ToString());
@@ -219,7 +219,6 @@ namespace Simple.ScanControls
 
         private void Begin(string file)
         {
-            _context = SynchronizationContext.Current;
             ScanFinished = false;
             ScanFilePath = file;
         }
@@ -236,13 +235,18 @@ namespace Simple.ScanControls
             End(_scanError);
         }
 
-        /// <summary>Events reach the caller on its own thread; none arrive after ScanCloseThread.</summary>
+        /// <summary>
+        /// A handler on a window reaches it through the window's message loop; none arrive after
+        /// ScanCloseThread.
+        /// </summary>
         private void Raise(EventHandler handler)
         {
             if (handler == null) { return; }
-            if (_context == null) { handler(this, EventArgs.Empty); return; }
             var generation = _generation;
-            _context.Post(_ => { if (generation == _generation) { handler(this, EventArgs.Empty); } }, null);
+            Action raise = () => { if (generation == _generation) { handler(this, EventArgs.Empty); } };
+            if (!(handler.Target is ISynchronizeInvoke window)) { raise(); return; }
+            try { window.BeginInvoke(raise, null); }
+            catch (InvalidOperationException) { }
         }
 
         private void Log(string message)
@@ -368,7 +372,7 @@ namespace Simple.ScanControls
             }
         }
 
-        private static Button Buttons(Form dialog, int top)
+        private static void Buttons(Form dialog, int top)
         {
             var ok = new Button { Name = "OK", Text = "OK", DialogResult = DialogResult.OK, Location = new Point(90, top) };
             var cancel = new Button { Name = "Cancel", Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(175, top) };
@@ -376,7 +380,6 @@ namespace Simple.ScanControls
             dialog.Controls.Add(cancel);
             dialog.AcceptButton = ok;
             dialog.CancelButton = cancel;
-            return ok;
         }
 
         private string Stored(string name)

@@ -107,11 +107,6 @@ namespace Simple.ControlLibrary
         public AuditResult GetResult() { return _result; }
     }
 
-    public static class EML
-    {
-        public enum EmailAuthenticationType { Password = 0, OAuth = 1 }
-    }
-
     public static class JSON
     {
         public static string GetValue(string json, string template) { throw new NotImplementedException("JSON field lookup: a later issue."); }

@@ -10,23 +10,13 @@ using Atalasoft.Imaging.Codec;
 
 namespace Simple.ImageEdit
 {
-    /// <summary>Decodes PDF pages, opening protected files with Password.</summary>
-    public class AdvancedPdfDecoder : ImageDecoder
+    /// <summary>
+    /// Decodes PDF pages through the imaging toolkit's PDF decoder. Opening protected files with
+    /// Password belongs to a later issue.
+    /// </summary>
+    public class AdvancedPdfDecoder : Atalasoft.Imaging.Codec.Pdf.PdfDecoder
     {
         public string Password { get; set; } = string.Empty;
-
-        public override bool IsValidFormat(Stream stream)
-        {
-            var head = new byte[5];
-            stream.Position = 0;
-            int read = stream.Read(head, 0, 5);
-            stream.Position = 0;
-            return read == 5 && System.Text.Encoding.ASCII.GetString(head) == "%PDF-";
-        }
-
-        public override AtalaImage Read(Stream stream, int frameIndex, ProgressEventHandler progress) { throw new NotImplementedException("PDF pages: a later issue."); }
-
-        public override ImageInfo GetImageInfo(Stream stream) { throw new NotImplementedException("PDF pages: a later issue."); }
     }
 
     /// <summary>Sets up the imaging toolkit's licence. The stand-in toolkit needs none: nothing is set.</summary>
