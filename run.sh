@@ -151,16 +151,28 @@ start() {
     FileEditorClient)   # 006 as its host uses it: activate [hide] | JOB get NAME | JOB set NAME VALUE [SAVEAS] | JOB log LOGFILE | new | view FILE [SECONDS]
       export MONO_REGISTRY_PATH="$RUN/fileeditorclient/registry"
       with_display
+      # FileClient starts ScanProcess.exe beside it and ABBYY/OCRFineReader.exe: 008's and 004's builds, laid out there
+      ln -sfn ../OCRFineReader "$OUT/FileEditorClientExample/ABBYY"
+      for f in "$OUT"/ScanProcess/*; do [ -e "$OUT/FileEditorClientExample/${f##*/}" ] || ln -s "../ScanProcess/${f##*/}" "$OUT/FileEditorClientExample/"; done
       mono "$OUT/FileEditorClientExample/FileEditorClientExample.exe" "${@:-activate}" ;;
     JalnoNixService)   # 002 under mono-service (foreground; lock file in the registry folder), installed first as 010 would
       mkdir -p "$MONO_REGISTRY_PATH"
       grep -qs ImagePath "$MONO_REGISTRY_PATH/LocalMachine/system/currentcontrolset/services/jalnonixservice/values.xml" \
         || mono "$OUT/InstallUtil/installutil.exe" "$OUT/JalnoNixService/JalnoNixService.exe"
-      exec mono /usr/lib/mono/4.5/mono-service.exe --no-daemon -l:"$MONO_REGISTRY_PATH/JalnoNixService.lock" \
+      exec mono /usr/lib/mono/4.5/mono-service.exe -l:"$MONO_REGISTRY_PATH/JalnoNixService.lock" \
         -d:"$OUT/JalnoNixService" "$OUT/JalnoNixService/JalnoNixService.exe" ;;
     JalnoNixServiceConfig)   # 010's main window under Xvfb (or $DISPLAY), on the same registry folder as JalnoNixService
       with_display
       (cd "$OUT/JalnoNixServiceConfig" && mono JalnoNixServiceConfig.exe "$@") ;;
+    BarcodeConfigurator)   # 003's dialog on a barcode, then prints its settings: [symbology] [code]
+      with_display
+      (cd "$OUT/BarcodeConfiguratorExample" && mono BarcodeConfiguratorExample.exe "$@") ;;
+    FileEditorExports)   # 006's exports on database fileclient (example/export/exports.sql): JOB xslt|report|datopt|tablerows|fulltext|upload|download|... (see example/Exports.cs)
+      mariadb --protocol=tcp -h127.0.0.1 -P3306 -ufrontend -pfrontend -e "CREATE DATABASE IF NOT EXISTS fileclient"
+      mariadb --protocol=tcp -h127.0.0.1 -P3306 -ufrontend -pfrontend fileclient <006_SimpleFileEditorClient/example/export/exports.sql
+      export MONO_REGISTRY_PATH="$RUN/fileeditorclient/registry"
+      with_display
+      mono "$OUT/FileEditorClientExample/FileEditorClientExample.exe" "${@:-006_SimpleFileEditorClient/example/export/export-db-job.xml}" ;;
     *)
       echo "unknown NAME '$name': see README.md for the names" >&2; exit 2 ;;
   esac

@@ -318,6 +318,10 @@ namespace Simple.OCR.FineReader
                         if (_zones.StartsWith("-"))
                         {
                             Flag = _zones.ToLower();
+                            // The parent names its cloud text engines "-cloudocr" and "-llm", words
+                            // rather than letters: this worker's flag for them is "aws".
+                            if (Flag == "-cloudocr" || Flag == "-llm")
+                                Flag = "-aws";
                             if (args.Length > 4)
                             {
                                 // The value is tested as given, so a job file is found on a

@@ -14,6 +14,9 @@ namespace FileEditorClientExample
     ///   JOB get NAME [FIELD]              GetSetting
     ///   JOB set NAME VALUE [SAVEAS]       SetSetting, GetSetting, then SaveSettings (to SAVEAS or JOB)
     ///   JOB log LOGFILE [LEVEL]           LogFile and LogLevel, a DebugOut and an e-mail (not licensed) logged
+    ///   JOB scan|ocr|barcodes|match ...   capture operations (Capture.cs)
+    ///   JOB pages|split|merge|... FILE ... file, page, folder and image operations (FileOps.cs)
+    ///   JOB xslt|report|datopt|upload|... export, database, web, e-mail, workflow and hand-off operations (Exports.cs)
     ///   new                               FileClient.New()
     ///   view FILE [SECONDS]               AnnoViewer on FILE, shown for SECONDS (default 5)
     /// </summary>
@@ -61,6 +64,14 @@ namespace FileEditorClientExample
                     Console.WriteLine("LogFile: " + client.LogFile);
                     if (File.Exists(client.LogFile)) { Console.Write(File.ReadAllText(client.LogFile)); }
                     return 0;
+                case "scan": case "ocr": case "barcodes": case "match":
+                    return Capture.Run(client, args); // capture operations: see Capture.cs
+                case "pages": case "split": case "merge": case "insert": case "replace": case "delete": case "savepage": case "convert": case "export":
+                case "formget": case "formset": case "print": case "list": case "copy": case "datasplit": case "rotate": case "crop": case "imprint": case "burn":
+                    return FileOps.Run(client, args); // file and page operations: see FileOps.cs
+                case "xslt": case "report": case "datopt": case "tablerows": case "fulltext": case "upload": case "download": case "sharepoint": case "email":
+                case "fetchmail": case "pdfa": case "exif": case "customexport": case "autofill": case "workflow": case "handoff":
+                    return Exports.Run(client, args); // export, database, web, e-mail, workflow and hand-off operations: see Exports.cs
                 default:
                     Console.WriteLine("unknown operation: " + string.Join(" ", args));
                     return 2;

@@ -206,7 +206,7 @@ namespace Simple.FileEditor.Client
         /// </summary>
         private TemporaryImageCollection _tempImages = new TemporaryImageCollection();
 
-        private FileClient fc;
+        private Simple.ImageEdit.FileClient fc;
         private ImageList _annotationImages;
         private PdfMarkupAnnotation _lastPdfAnnotation;
 
@@ -294,7 +294,8 @@ namespace Simple.FileEditor.Client
         protected override void OnCreateControl()
         {
             base.OnCreateControl();
-            fc = new FileClient();
+            fc = new Simple.ImageEdit.FileClient();
+            _decPDF = new PdfDecoder();
             ataAnno.AutoDispose = false;
             ataAnno.MouseWheelScrolling = true;
             ataAnno.AntialiasDisplay = AntialiasDisplayMode.Full;
@@ -489,6 +490,7 @@ namespace Simple.FileEditor.Client
             SaveCurrentLayer();
             _PageNumber = value - 1;
             ataAnno.Open(_Image, _PageNumber, false);
+            if (ataThumbPage.Items.Count > _PageNumber) LoadFileAnnotations(ataThumbPage.Items[_PageNumber]);
             // The selection is changed only when it does not already match, and the view scrolls
             // only when the thumbnail is off screen.
             if (ataThumbPage.Items.Count > _PageNumber && !ataThumbPage.Items[_PageNumber].Selected)
@@ -1006,9 +1008,11 @@ namespace Simple.FileEditor.Client
         /// </summary>
         public void BurnAnnotations()
         {
-            // Burn merges the annotations into the image in the viewer, and the result is then
-            // saved through the normal save path.
+            // Burn merges the annotations into the image in the viewer. Save then stores the
+            // emptied annotation layer; a TIFF page's burnt image is written into the file when
+            // another thumbnail is selected.
             ataAnno.Burn();
+            imageChanged = _FileIsTiff;
             this.Save();
         }
 
@@ -1827,7 +1831,7 @@ namespace Simple.FileEditor.Client
         {
             ZoneX = e.X;
             ZoneY = e.Y;
-            if (ZoneX > this._StartX)
+            if (ZoneX < this._StartX)
             {
                 ZoneW = this._StartX - ZoneX;
                 ZoneH = this._StartY - ZoneY;
@@ -2040,8 +2044,7 @@ namespace Simple.FileEditor.Client
                         TiffDirectory td = tf.Images[dragDropIndex[0]];
                         tf.Images.RemoveAt(dragDropIndex[0]);
                         tf.Images.Insert(e.InsertIndex > tf.Images.Count ? tf.Images.Count : e.InsertIndex, td);
-                        // FileMode.Open requires the temporary file to exist already.
-                        using (FileStream tempFS = new FileStream(tempFilename, FileMode.Open, FileAccess.ReadWrite))
+                        using (FileStream tempFS = new FileStream(tempFilename, FileMode.Create, FileAccess.ReadWrite))
                         {
                             tf.Save(tempFS);
                         }
@@ -2085,7 +2088,7 @@ namespace Simple.FileEditor.Client
                 {
                     tf.Read(fs);
                     tf.Images[this._PageNumber] = new TiffDirectory(this.ataAnno.Image, new TiffEncoder());
-                    using (FileStream tempFS = new FileStream(tempFilename, FileMode.Open, FileAccess.ReadWrite))
+                    using (FileStream tempFS = new FileStream(tempFilename, FileMode.Create, FileAccess.ReadWrite))
                     {
                         tf.Save(tempFS);
                     }
@@ -2572,7 +2575,7 @@ namespace Simple.FileEditor.Client
             this.toolStripDropDownButton1.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.toolStripDropDownButton1.Name = "toolStripDropDownButton1";
             this.toolStripDropDownButton1.Size = new System.Drawing.Size(13, 22);
-            this.toolStripDropDownButton1.Text = "Rubber Stamp";
+            this.toolStripDropDownButton1.Text = "PDF Markup Type";
             // 
             // PDFHighlightToolStripMenuItem
             // 

@@ -88,10 +88,10 @@ namespace Simple.FileEditor.Client
                 if (string.IsNullOrEmpty(volume)) volume = volumeName;
                 string begDoc = ImageKey(pages[0], prefix);
                 string endDoc = ImageKey(pages[pages.Count - 1], prefix);
-                // The path is relative to the batch folder and begins with a backslash, so it can
-                // be appended directly to the folder and also written as it stands in the TEXTFILE
-                // column.
+                // The path is relative to the batch folder and begins with a backslash, as it is
+                // written in the TEXTFILE column; on disk its backslashes are the system's separator.
                 string textFile = "\\Text\\" + begDoc + ".txt";
+                string textPath = folder + textFile.Replace('\\', Path.DirectorySeparatorChar);
                 // The keys and image references are recorded at the source location
                 // before anything moves, because the move alters the folder the paths
                 // came from.
@@ -103,7 +103,7 @@ namespace Simple.FileEditor.Client
                     // This relative reference is the same string that is written into the .opt, so
                     // the image's location on disk and the load file always agree.
                     string imageRef = "\\Images\\" + page.Name + page.Extension;
-                    string destination = folder + imageRef;
+                    string destination = folder + imageRef.Replace('\\', Path.DirectorySeparatorChar);
                     string textSource = Simple.FileFunctions.FileTypes.SetType(page.SourcePath, "txt");
                     pageKeys.Add(ImageKey(page, prefix));
                     pageRefs.Add(imageRef);
@@ -118,7 +118,7 @@ namespace Simple.FileEditor.Client
                     if (File.Exists(textSource)) {
                         // A page's own text file is joined onto the document text and
                         // deleted; only the combined file sits in the Text folder.
-                        Simple.FileFunctions.TextFiles.AppendTextFiles(textSource, folder + textFile, Encoding, true);
+                        Simple.FileFunctions.TextFiles.AppendTextFiles(textSource, textPath, Encoding, true);
                         // The page text is deleted only after it has been appended, so a failed
                         // append leaves the page text in place.
                         Simple.FileFunctions.Files.Delete(textSource, false, false, 2000);
@@ -127,7 +127,7 @@ namespace Simple.FileEditor.Client
                 }
                 // The combined text may already exist from an earlier call for the same BEGDOC,
                 // even if no page text was found this time.
-                if (!wroteText) wroteText = File.Exists(folder + textFile);
+                if (!wroteText) wroteText = File.Exists(textPath);
 
                 // Both files are opened for appending, so each call adds one .dat row and one .opt
                 // row per page after whatever earlier batches wrote.

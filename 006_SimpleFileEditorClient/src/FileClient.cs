@@ -1673,7 +1673,7 @@ namespace Simple.FileEditor.Client
                     }
                     else if (job.Settings.XsltFile.IndexOf("ContentverseSingle.xslt", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
-                        job.Settings.XsltFile = "%CONFIGFILEFOLDER%\\Contentverse.xslt";
+                        job.Settings.XsltFile = Path.Combine("%CONFIGFILEFOLDER%", "Contentverse.xslt");
                     }
                 }
                 if (!string.IsNullOrEmpty(UniqueCheckFields)) { job.SetVariable("UniqueCheckFields", UniqueCheckFields); }
@@ -3413,6 +3413,7 @@ namespace Simple.FileEditor.Client
             if (!_activated) { return string.Empty; }
             var f = JobSettings.ConfigFile.Job.Index.FieldList[fieldNum];
             var isBarCode = f.Type == FieldType.Barcode.ToString();
+            LoadDict(f);
             return f.DictMatcher.SearchDict(result, JobSettings.ConfigFile.Job.Ocr.OcrDictSeparator, f.DictError, JobSettings.ConfigFile.Job.Ocr.OcrFieldLength, isBarCode, isBarCode);
         }
 
@@ -4021,10 +4022,8 @@ namespace Simple.FileEditor.Client
 
             if (!string.IsNullOrEmpty(setting.PageCountField))
             {
-                var imagePath = JobSettings.ConfigFile.Job.Batch.Output.ReplaceDefaultSpecialFolders(JobSettings.ConfigFilePath);
-                // A separator is added unless the name already starts with one.
-                if (!fileName.StartsWith("\\")) { imagePath += @"\"; }
-                imagePath += fileName;
+                // The name is taken relative to the batch output folder, even when it starts with a separator.
+                var imagePath = Path.Combine(JobSettings.ConfigFile.Job.Batch.Output.ReplaceDefaultSpecialFolders(JobSettings.ConfigFilePath), fileName.TrimStart('\\', '/'));
                 updates.Add(setting.PageCountField, (object)fc.GetPageCount(imagePath));
             }
 

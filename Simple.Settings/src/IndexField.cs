@@ -50,21 +50,4 @@ namespace Simple.Settings
 
         [XmlIgnore] public DictMatcher DictMatcher { get; } = new DictMatcher();
     }
-
-    /// <summary>A field's dictionary: the values its OCR text is matched against.</summary>
-    public class DictMatcher
-    {
-        public string[] OCRDict { get; set; }
-        public bool DictLoaded { get { return OCRDict != null; } }
-
-        public void LoadDict(string dictFile, string dataSource, string matchSource, string dataTable, string matchTable, string userName, string password, string configFile)
-        {
-            throw new NotImplementedException("OCR dictionaries: a later issue.");
-        }
-
-        public string SearchDict(string text, string separator, int maxErrors, int fieldLength, bool exact, bool barcode)
-        {
-            throw new NotImplementedException("OCR dictionaries: a later issue.");
-        }
-    }
 }

@@ -252,48 +252,15 @@ namespace Atalasoft.Imaging.Codec
         private void Write(Stream stream, IList<AtalaImage> pages)
         {
             if (pages.Count == 0) throw new InvalidOperationException("No image to save.");
-            ImageCodecInfo codec = Array.Find(ImageCodecInfo.GetImageEncoders(), c => c.FormatID == ImageFormat.Tiff.Guid);
-            Bitmap first = null;
-            var bitmaps = new List<Bitmap>();
-            try
+            var compressions = new List<TiffCodecCompression>();
+            foreach (AtalaImage page in pages)
             {
-                for (int i = 0; i < pages.Count; i++)
-                {
-                    var e = new EncoderCompressionEventArgs(pages[i], new TiffCodecCompression(pages[i].PixelFormat == PixelFormat.Pixel1bppIndexed ? TiffCompression.ItuG4Fax : TiffCompression.Lzw));
-                    if (SetEncoderCompression != null) SetEncoderCompression(this, e);
-                    TiffCompression compression = e.Compression is TiffCodecCompression ? ((TiffCodecCompression)e.Compression).Compression : TiffCompression.Lzw;
-                    Bitmap bitmap = Gdi.ToBitmap(pages[i]);
-                    bitmaps.Add(bitmap);
-                    using (var parameters = new EncoderParameters(2))
-                    {
-                        parameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.SaveFlag, (long)(i == 0 ? EncoderValue.MultiFrame : EncoderValue.FrameDimensionPage));
-                        parameters.Param[1] = new EncoderParameter(System.Drawing.Imaging.Encoder.Compression, (long)GdiCompression(compression, pages[i]));
-                        if (i == 0) { first = bitmap; first.Save(stream, codec, parameters); }
-                        else first.SaveAdd(bitmap, parameters);
-                    }
-                }
-                using (var flush = new EncoderParameters(1))
-                {
-                    flush.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.SaveFlag, (long)EncoderValue.Flush);
-                    first.SaveAdd(flush);
-                }
+                var e = new EncoderCompressionEventArgs(page, new TiffCodecCompression(page.PixelFormat == PixelFormat.Pixel1bppIndexed ? TiffCompression.ItuG4Fax : TiffCompression.Lzw));
+                if (SetEncoderCompression != null) SetEncoderCompression(this, e);
+                compressions.Add(e.Compression as TiffCodecCompression ?? new TiffCodecCompression(TiffCompression.Lzw));
             }
-            finally
-            {
-                foreach (Bitmap b in bitmaps) b.Dispose();
-            }
-        }
-
-        private static EncoderValue GdiCompression(TiffCompression compression, AtalaImage image)
-        {
-            bool bilevel = image.PixelFormat == PixelFormat.Pixel1bppIndexed;
-            switch (compression)
-            {
-                case TiffCompression.ItuG4Fax: return bilevel ? EncoderValue.CompressionCCITT4 : EncoderValue.CompressionLZW;
-                case TiffCompression.CcittRle: return bilevel ? EncoderValue.CompressionRle : EncoderValue.CompressionLZW;
-                case TiffCompression.NoCompression: return EncoderValue.CompressionNone;
-                default: return EncoderValue.CompressionLZW;
-            }
+            // libgdiplus cannot add frames to a TIFF: the pages are written through LibTiff.
+            TiffPages.Write(stream, pages, compressions);
         }
     }
 

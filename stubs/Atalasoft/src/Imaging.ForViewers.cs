@@ -1,6 +1,6 @@
 // Stands in for the members of Atalasoft DotImage's images and codecs that 006's viewers call
-// (namespaces Atalasoft.Imaging, .Codec, .PdfDoc): an empty image, the size of an image, one frame of
-// a stream, the information of one frame, the TIFF tags of a frame (read with System.Drawing), and a
+// (namespaces Atalasoft.Imaging, .Codec): an empty image, the size of an image, one frame of
+// a stream, the information of one frame, the TIFF tags of a frame (read with LibTiff.NET), and a
 // list of the frames of a file.
 using System;
 using System.Collections.Generic;
@@ -70,25 +70,8 @@ namespace Atalasoft.Imaging.Codec
         /// <summary>The tag of the frame, or null when the frame has none.</summary>
         public static TiffTag GetTiffTag(int tagId, Stream stream, int frame)
         {
-            stream.Position = 0;
-            using (var image = Image.FromStream(stream, false, false))
-            {
-                if (frame > 0) image.SelectActiveFrame(System.Drawing.Imaging.FrameDimension.Page, frame);
-                if (Array.IndexOf(image.PropertyIdList, tagId) < 0) return null;
-                var item = image.GetPropertyItem(tagId);
-                return new TiffTag((TiffTagID)tagId, item.Value, (TiffTagDataType)item.Type);
-            }
-        }
-    }
-}
-
-namespace Atalasoft.PdfDoc
-{
-    public partial class PdfDocument
-    {
-        public PdfDocument()
-        {
-            throw new NotImplementedException("Composing PDFs from pages of others: a later issue.");
+            var data = TiffTags.Read(stream, frame, tagId);
+            return data == null ? null : new TiffTag((TiffTagID)tagId, data, TiffTagDataType.Byte);
         }
     }
 }

@@ -1,6 +1,9 @@
 // Stands in for Atalasoft DotImage's WinForms viewer controls (namespace Atalasoft.Imaging.WinControls)
-// as 006's AnnoViewer calls them: an image viewer that draws one frame with a zoom, a selection
-// rubberband, a thumbnail list of the frames of a file, and printing. Drawn with System.Drawing.
+// as 006's AnnoViewer calls them: an image viewer that draws one frame with a zoom (scrolled when larger
+// than the view), a selection rubberband drawn with the mouse, a thumbnail list of the frames of a file
+// whose pages are reordered by dragging, printing, and the annotation viewer (Atalasoft.Annotate.UI):
+// annotations drawn over the image, made, selected, moved, resized and edited with the mouse, loaded
+// from a PDF's own annotations, and burnt into the image. Drawn with System.Drawing.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -41,10 +44,14 @@ namespace Atalasoft.Imaging.WinControls
     /// <summary>The selection rectangle drawn with the mouse on a viewer.</summary>
     public class Rubberband
     {
+        internal Point Start;
+        internal bool Dragging;
+
         public event RubberbandEventHandler Changed;
         public bool ClickLock { get; set; }
         public bool Visible { get; set; }
-        public Rectangle Bounds { get; private set; }
+        /// <summary>The rectangle drawn, in image pixels.</summary>
+        public Rectangle Bounds { get; internal set; }
 
         public void SetDisplayBounds(RectangleF bounds)
         {
@@ -54,7 +61,7 @@ namespace Atalasoft.Imaging.WinControls
     }
 
     /// <summary>A viewer of one frame of an image file, scaled by Zoom or AutoZoom.</summary>
-    public class ImageViewer : Control
+    public class ImageViewer : ScrollableControl
     {
         private AtalaImage _image;
         private Bitmap _bitmap;
@@ -63,13 +70,20 @@ namespace Atalasoft.Imaging.WinControls
         public ImageViewer()
         {
             DoubleBuffered = true;
+            AutoScroll = true;
             BackColor = SystemColors.AppWorkspace;
+            SetStyle(ControlStyles.Selectable, true);
         }
 
         public bool AutoDispose { get; set; } = true;
         public bool MouseWheelScrolling { get; set; }
         public AntialiasDisplayMode AntialiasDisplay { get; set; }
-        public AutoZoomMode AutoZoom { get; set; } = AutoZoomMode.BestFit;
+        public AutoZoomMode AutoZoom
+        {
+            get { return _autoZoom; }
+            set { _autoZoom = value; Layout(); }
+        }
+        private AutoZoomMode _autoZoom = AutoZoomMode.BestFit;
         public MouseToolType MouseTool { get; set; }
         public Rubberband Selection { get; set; }
         public object DisplayProfile { get; set; }
@@ -84,7 +98,7 @@ namespace Atalasoft.Imaging.WinControls
             get
             {
                 if (AutoZoom == AutoZoomMode.None || _image == null || Width <= 0 || Height <= 0) return _zoom;
-                double zx = (double)Width / _image.Width, zy = (double)Height / _image.Height;
+                double zx = (double)ClientSize.Width / _image.Width, zy = (double)ClientSize.Height / _image.Height;
                 switch (AutoZoom)
                 {
                     case AutoZoomMode.FitToWidth: return zx;
@@ -93,7 +107,7 @@ namespace Atalasoft.Imaging.WinControls
                     default: return Math.Min(zx, zy);
                 }
             }
-            set { _zoom = value; Invalidate(); }
+            set { _zoom = value; Layout(); }
         }
 
         public Dpi Resolution { get { return _image == null ? new Dpi(96, 96, ResolutionUnit.DotsPerInch) : _image.Resolution; } }
@@ -109,7 +123,7 @@ namespace Atalasoft.Imaging.WinControls
                 _bitmap = value == null ? null : value.ToBitmap();
                 Images.Clear();
                 if (value != null) Images.Add(value);
-                Invalidate();
+                Layout();
             }
         }
 
@@ -119,13 +133,71 @@ namespace Atalasoft.Imaging.WinControls
 
         public virtual void Open(Stream stream, int frame, bool newFile) { Image = new AtalaImage(stream, frame, null); }
 
+        /// <summary>The scroll area follows the zoomed image.</summary>
+        private void Layout()
+        {
+            var size = _image == null || AutoZoom != AutoZoomMode.None ? Size.Empty : new Size((int)(_image.Width * Zoom), (int)(_image.Height * Zoom));
+            if (AutoScrollMinSize != size) AutoScrollMinSize = size;
+            Invalidate();
+        }
+
+        /// <summary>A point of the control in image pixels.</summary>
+        internal PointF ToImage(Point p)
+        {
+            double z = Zoom;
+            return new PointF((float)((p.X - AutoScrollPosition.X) / z), (float)((p.Y - AutoScrollPosition.Y) / z));
+        }
+
+        /// <summary>Draws over the image, in image pixels.</summary>
+        protected virtual void PaintOver(Graphics g) { }
+
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
             if (_bitmap == null) return;
             double z = Zoom;
-            e.Graphics.InterpolationMode = AntialiasDisplay == AntialiasDisplayMode.None ? InterpolationMode.NearestNeighbor : InterpolationMode.HighQualityBicubic;
-            e.Graphics.DrawImage(_bitmap, new Rectangle(0, 0, (int)(_bitmap.Width * z), (int)(_bitmap.Height * z)));
+            var g = e.Graphics;
+            g.InterpolationMode = AntialiasDisplay == AntialiasDisplayMode.None ? InterpolationMode.NearestNeighbor : InterpolationMode.HighQualityBicubic;
+            g.TranslateTransform(AutoScrollPosition.X, AutoScrollPosition.Y);
+            g.DrawImage(_bitmap, new Rectangle(0, 0, (int)(_bitmap.Width * z), (int)(_bitmap.Height * z)));
+            g.ScaleTransform((float)z, (float)z);
+            PaintOver(g);
+            if (Selection != null && Selection.Visible && !Selection.Bounds.IsEmpty)
+                using (var pen = new Pen(Color.Black, (float)(1 / z)) { DashStyle = DashStyle.Dash })
+                    g.DrawRectangle(pen, Selection.Bounds);
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            Focus();
+            if (MouseTool == MouseToolType.Selection && Selection != null && e.Button == MouseButtons.Left)
+            {
+                Selection.Dragging = true;
+                Selection.Start = Point.Round(ToImage(e.Location));
+            }
+            base.OnMouseDown(e);
+        }
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            if (Selection != null && Selection.Dragging)
+            {
+                var p = Point.Round(ToImage(e.Location));
+                Selection.Bounds = Rectangle.FromLTRB(Math.Min(p.X, Selection.Start.X), Math.Min(p.Y, Selection.Start.Y), Math.Max(p.X, Selection.Start.X), Math.Max(p.Y, Selection.Start.Y));
+                Invalidate();
+            }
+            base.OnMouseMove(e);
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            if (Selection != null && Selection.Dragging)
+            {
+                Selection.Dragging = false;
+                Invalidate();
+                if (!Selection.Bounds.IsEmpty) Selection.SetDisplayBounds(Selection.Bounds);
+            }
+            base.OnMouseUp(e);
         }
 
         protected override void OnResize(EventArgs e)
@@ -140,7 +212,7 @@ namespace Atalasoft.Imaging.WinControls
     {
         public Thumbnail(string filePath, int frameIndex) { FilePath = filePath; FrameIndex = frameIndex; }
         public string FilePath { get; }
-        public int FrameIndex { get; }
+        public int FrameIndex { get; internal set; }
         public AtalaImage Image { get; set; }
         public bool Selected { get; set; }
     }
@@ -197,14 +269,23 @@ namespace Atalasoft.Imaging.WinControls
         public void Clear() { foreach (var t in _view.Items) t.Selected = false; }
     }
 
-    /// <summary>A column of thumbnails of the frames of files; a click selects one.</summary>
-    public class ThumbnailView : Control
+    /// <summary>
+    /// A column of thumbnails of the frames of files; a click selects one. Dragging a thumbnail raises
+    /// ItemDrag and, where it is dropped, ThumbnailDrop with the place it takes (the list is reordered
+    /// first when AutoDragDrop is set).
+    /// </summary>
+    public class ThumbnailView : ScrollableControl
     {
+        private int _pressed = -1;
+        private Point _pressedAt;
+        private bool _dragging;
+
         public ThumbnailView()
         {
             Items = new ThumbnailCollection(this);
             SelectedItems = new SelectedThumbnailCollection(this);
             DoubleBuffered = true;
+            AutoScroll = true;
         }
 
         public event EventHandler SelectedIndexChanged;
@@ -215,7 +296,12 @@ namespace Atalasoft.Imaging.WinControls
         public ThumbnailCollection Items { get; }
         public SelectedThumbnailCollection SelectedItems { get; }
         public ThumbnailSelectionMode SelectionMode { get; set; }
-        public Size ThumbnailSize { get; set; } = new Size(100, 100);
+        public Size ThumbnailSize
+        {
+            get { return _thumbnailSize; }
+            set { _thumbnailSize = value; Invalidate(); }
+        }
+        private Size _thumbnailSize = new Size(100, 100);
         public bool AutoDragDrop { get; set; }
         public Color DragSelectionColor { get; set; }
         public Color HighlightBackgroundColor { get; set; }
@@ -243,30 +329,93 @@ namespace Atalasoft.Imaging.WinControls
 
         public bool IsVisible(Thumbnail item)
         {
-            int top = Items.IndexOf(item) * Pitch;
-            return top >= 0 && top + Pitch <= Height;
+            int top = Items.IndexOf(item) * Pitch + AutoScrollPosition.Y;
+            return top >= 0 && top + Pitch <= ClientSize.Height;
         }
 
-        public void ScrollTo(Thumbnail item) { Invalidate(); }
+        public void ScrollTo(Thumbnail item)
+        {
+            AutoScrollPosition = new Point(0, Math.Max(0, Items.IndexOf(item) * Pitch));
+            Invalidate();
+        }
 
         internal void Created(Thumbnail thumbnail)
         {
             try { thumbnail.Image = new AtalaImage(thumbnail.FilePath, thumbnail.FrameIndex, null); } catch (Exception) { }
             ThumbnailCreated?.Invoke(this, new ThumbnailEventArgs(thumbnail));
+            AutoScrollMinSize = new Size(0, Items.Count * Pitch);
             Invalidate();
         }
 
-        protected override void OnMouseClick(MouseEventArgs e)
+        /// <summary>The thumbnail under a point of the control, or -1.</summary>
+        private int IndexAt(Point p)
         {
-            int index = e.Y / Pitch;
-            if (index >= 0 && index < Items.Count)
+            int index = (p.Y - AutoScrollPosition.Y) / Pitch;
+            return index >= 0 && index < Items.Count ? index : -1;
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            Focus();
+            _pressed = e.Button == MouseButtons.Left ? IndexAt(e.Location) : -1;
+            _pressedAt = e.Location;
+            _dragging = false;
+            if (_pressed >= 0 && !Items[_pressed].Selected)
+            {
+                foreach (var t in Items) t.Selected = false;
+                Items[_pressed].Selected = true;
+                Invalidate();
+            }
+            base.OnMouseDown(e);
+        }
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            if (_pressed >= 0 && !_dragging && Math.Abs(e.Y - _pressedAt.Y) > SystemInformation.DragSize.Height)
+            {
+                _dragging = true;
+                ItemDrag?.Invoke(this, new ItemDragEventArgs(MouseButtons.Left, Items[_pressed]));
+            }
+            base.OnMouseMove(e);
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            if (_dragging)
+            {
+                _dragging = false;
+                // The gap nearest the drop point, in the list as it stands; the thumbnail then takes
+                // that place in the list without it.
+                int gap = Math.Max(0, Math.Min(Items.Count, (e.Y - AutoScrollPosition.Y + Pitch / 2) / Pitch));
+                int insert = gap > _pressed ? gap - 1 : gap;
+                if (AutoDragDrop && insert != _pressed)
+                {
+                    var moved = Items[_pressed];
+                    Items.RemoveAt(_pressed);
+                    Items.Insert(insert, moved);
+                    // The pages of the file move with their thumbnails.
+                    int frame = 0;
+                    foreach (var t in Items) if (t.FilePath == moved.FilePath) t.FrameIndex = frame++;
+                }
+                _pressed = -1;
+                Invalidate();
+                ThumbnailDrop?.Invoke(this, new ThumbnailDropEventArgs(insert));
+                return;
+            }
+            int index = IndexAt(e.Location);
+            if (_pressed >= 0 && index == _pressed)
             {
                 foreach (var t in Items) t.Selected = false;
                 Items[index].Selected = true;
                 FocusedItem = Items[index];
+                Invalidate();
+                base.OnMouseUp(e);
                 SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
+                _pressed = -1;
+                return;
             }
-            base.OnMouseClick(e);
+            _pressed = -1;
+            base.OnMouseUp(e);
         }
 
         protected override void OnPaint(PaintEventArgs e)
@@ -275,7 +424,8 @@ namespace Atalasoft.Imaging.WinControls
             for (int i = 0; i < Items.Count; i++)
             {
                 var t = Items[i];
-                var cell = new Rectangle(4, i * Pitch + 4, ThumbnailSize.Width, ThumbnailSize.Height);
+                var cell = new Rectangle(4, i * Pitch + 4 + AutoScrollPosition.Y, ThumbnailSize.Width, ThumbnailSize.Height);
+                if (!cell.IntersectsWith(e.ClipRectangle)) continue;
                 if (t.Selected) e.Graphics.FillRectangle(SystemBrushes.Highlight, Rectangle.Inflate(cell, 3, 3));
                 if (t.Image == null || t.Image.IsDisposed) continue;
                 using (var bmp = t.Image.ToBitmap())
@@ -283,6 +433,7 @@ namespace Atalasoft.Imaging.WinControls
                     double scale = Math.Min((double)cell.Width / bmp.Width, (double)cell.Height / bmp.Height);
                     e.Graphics.DrawImage(bmp, cell.X, cell.Y, (int)(bmp.Width * scale), (int)(bmp.Height * scale));
                 }
+                e.Graphics.DrawString((i + 1).ToString(), Font, Brushes.Black, cell.Right + 4, cell.Y);
             }
         }
     }
@@ -339,15 +490,31 @@ namespace Atalasoft.Imaging.WinControls
 
 namespace Atalasoft.Annotate.UI
 {
+    using Atalasoft.Imaging;
     using Atalasoft.Imaging.WinControls;
 
-    /// <summary>An image viewer with annotations laid over the image.</summary>
+    /// <summary>
+    /// An image viewer with annotations laid over the image. In Author mode a click selects the
+    /// annotation under the mouse, a drag moves it (or resizes it from its lower right corner), a
+    /// double click edits a text; an annotation created without a place is drawn with the mouse.
+    /// </summary>
     public class AnnotateViewer : ImageViewer
     {
+        private AnnotationUI _drawing;
+        private PointF _drawStart;
+        private bool _drawStarted;
+        private AnnotationUI _dragged;
+        private PointF _dragStart;
+        private RectangleF _dragBounds;
+        private bool _resizing;
+        private bool _moved;
+        private TextBox _editor;
+
         public AnnotateViewer()
         {
-            Annotations = new AnnotationController();
+            Annotations = new AnnotationController(this);
             Annotations.AnnotationCreated += (s, e) => AnnotationCreated?.Invoke(this, e);
+            Annotations.UndoManager.UndoListChanged += (s, e) => Invalidate();
         }
 
         public event AnnotationEventHandler AnnotationCreated;
@@ -376,29 +543,217 @@ namespace Atalasoft.Annotate.UI
             }
         }
 
-        /// <summary>Opens a frame; a new file starts with one empty annotation layer.</summary>
+        /// <summary>Opens a frame with one annotation layer, holding what the importers find on that page.</summary>
         public override void Open(string fileName, int frame, bool newFile)
         {
             base.Open(fileName, frame, newFile);
-            NewLayer();
+            using (var fs = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) NewLayer(fs, frame);
         }
 
         public override void Open(Stream stream, int frame, bool newFile)
         {
             base.Open(stream, frame, newFile);
-            NewLayer();
+            NewLayer(stream, frame);
         }
 
-        private void NewLayer()
+        private void NewLayer(Stream stream, int frame)
         {
+            EndEdit();
+            _drawing = null;
             Annotations.Layers.Clear();
-            Annotations.Layers.Add(new LayerAnnotation());
+            var layer = new LayerAnnotation();
+            Annotations.Layers.Add(layer);
+            foreach (var importer in DataImporters)
+                foreach (var a in importer.Import(stream, frame, Image == null ? 96 : Image.Resolution.X))
+                    layer.Items.Add(a);
+            stream.Position = 0;
         }
 
-        /// <summary>Burns the annotations into the image. Drawing annotations belongs to a later issue.</summary>
+        /// <summary>The next drag on the viewer gives the annotation its place.</summary>
+        internal void BeginDrawing(AnnotationUI annotation)
+        {
+            _drawing = annotation;
+            _drawStarted = false;
+            Cursor = Cursors.Cross;
+        }
+
+        /// <summary>Burns the annotations into the image, which then holds them instead of the layer.</summary>
         public void Burn()
         {
-            throw new NotImplementedException("Burning annotations: a later issue.");
+            EndEdit();
+            if (Image == null || Annotations.CurrentLayer == null) return;
+            var layer = Annotations.CurrentLayer;
+            var removed = new List<AnnotationUI>(layer.Items);
+            if (removed.Count == 0) return;
+            AtalaImage burnt;
+            using (var bmp = new Bitmap(Image.Width, Image.Height, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+            {
+                using (var g = Graphics.FromImage(bmp))
+                using (var page = Image.ToBitmap())
+                {
+                    g.DrawImage(page, 0, 0, Image.Width, Image.Height);
+                    g.SmoothingMode = SmoothingMode.AntiAlias;
+                    foreach (var a in removed) AnnotationPainter.Draw(g, a, Image.Resolution.X);
+                }
+                burnt = Atalasoft.Imaging.Codec.Gdi.FromBitmap(bmp);
+            }
+            burnt.Resolution = Image.Resolution;
+            var before = Image;
+            Image = burnt;
+            foreach (var a in removed) layer.Items.Remove(a);
+            Annotations.UndoManager.Add(() => { Image = before; foreach (var a in removed) layer.Items.Add(a); },
+                                        () => { Image = burnt; foreach (var a in removed) layer.Items.Remove(a); });
+        }
+
+        protected override void PaintOver(Graphics g)
+        {
+            var layer = Annotations.CurrentLayer;
+            if (layer == null) return;
+            g.SmoothingMode = SmoothingMode.AntiAlias;
+            double resolution = Image == null ? 96 : Image.Resolution.X;
+            foreach (var a in layer.Items) AnnotationPainter.Draw(g, a, resolution);
+            float handle = (float)(8 / Zoom);
+            foreach (var a in layer.Items) if (a.Selected) AnnotationPainter.DrawSelection(g, a, handle);
+            if (_drawing != null && _drawStarted) AnnotationPainter.Draw(g, _drawing, resolution);
+        }
+
+        private AnnotationUI HitTest(PointF p)
+        {
+            var layer = Annotations.CurrentLayer;
+            if (layer == null) return null;
+            float slack = (float)(4 / Zoom);
+            for (int i = layer.Items.Count - 1; i >= 0; i--)
+                if (RectangleF.Inflate(AnnotationPainter.Normal(layer.Items[i].Bounds), slack, slack).Contains(p)) return layer.Items[i];
+            return null;
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            EndEdit();
+            var p = ToImage(e.Location);
+            if (e.Button == MouseButtons.Left && _drawing != null)
+            {
+                _drawStart = p;
+                _drawStarted = true;
+                _drawing.Bounds = new RectangleF(p, SizeF.Empty);
+            }
+            else if (e.Button == MouseButtons.Left && InteractMode == AnnotateInteractMode.Author)
+            {
+                var hit = HitTest(p);
+                if ((ModifierKeys & Keys.Control) == 0) foreach (var a in Annotations.SelectedAnnotations) if (a != hit) a.Selected = false;
+                if (hit != null)
+                {
+                    hit.Selected = true;
+                    _dragged = hit;
+                    _dragStart = p;
+                    _dragBounds = hit.Bounds;
+                    var b = AnnotationPainter.Normal(hit.Bounds);
+                    float handle = (float)(8 / Zoom);
+                    _resizing = Math.Abs(p.X - b.Right) <= handle && Math.Abs(p.Y - b.Bottom) <= handle;
+                    _moved = false;
+                    AnnotationClicked?.Invoke(this, new AnnotationEventArgs(hit));
+                }
+                Invalidate();
+            }
+            base.OnMouseDown(e);
+        }
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            var p = ToImage(e.Location);
+            if (_drawing != null && _drawStarted)
+            {
+                _drawing.Bounds = RectangleF.FromLTRB(_drawStart.X, _drawStart.Y, p.X, p.Y);
+                Invalidate();
+            }
+            else if (_dragged != null && e.Button == MouseButtons.Left)
+            {
+                float dx = p.X - _dragStart.X, dy = p.Y - _dragStart.Y;
+                _dragged.Bounds = _resizing
+                    ? new RectangleF(_dragBounds.X, _dragBounds.Y, Math.Max(1, _dragBounds.Width + dx), Math.Max(1, _dragBounds.Height + dy))
+                    : new RectangleF(_dragBounds.X + dx, _dragBounds.Y + dy, _dragBounds.Width, _dragBounds.Height);
+                _moved = true;
+                Invalidate();
+            }
+            base.OnMouseMove(e);
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            if (_drawing != null && _drawStarted)
+            {
+                var a = _drawing;
+                _drawing = null;
+                Cursor = Cursors.Default;
+                // Lines keep the direction they were drawn in; other kinds are put upright. A click
+                // without a drag gives a place of a default size.
+                var b = a is LineAnnotation ? a.Bounds : AnnotationPainter.Normal(a.Bounds);
+                if (Math.Abs(b.Width) < 3 && Math.Abs(b.Height) < 3) b = new RectangleF(_drawStart, new SizeF(Image.Width / 5f, Image.Height / 12f));
+                a.Bounds = b;
+                Annotations.Add(a);
+                Invalidate();
+            }
+            else if (_dragged != null)
+            {
+                var a = _dragged;
+                _dragged = null;
+                if (_moved)
+                {
+                    RectangleF before = _dragBounds, after = a.Bounds;
+                    Annotations.UndoManager.Add(() => { a.Bounds = before; }, () => { a.Bounds = after; });
+                    if (_resizing) AnnotationResized?.Invoke(this, new AnnotationEventArgs(a));
+                    else AnnotationMoved?.Invoke(this, new AnnotationEventArgs(a));
+                }
+            }
+            base.OnMouseUp(e);
+            BeginEditOfNew();
+        }
+
+        protected override void OnMouseDoubleClick(MouseEventArgs e)
+        {
+            var text = HitTest(ToImage(e.Location)) as TextAnnotation;
+            if (text != null) { text.EditMode = true; BeginEditOfNew(); }
+            base.OnMouseDoubleClick(e);
+        }
+
+        /// <summary>A text annotation put in edit mode gets a text box over it; leaving the box keeps the text.</summary>
+        private void BeginEditOfNew()
+        {
+            var layer = Annotations.CurrentLayer;
+            if (layer == null || _editor != null) return;
+            TextAnnotation text = null;
+            foreach (var a in layer.Items) if (a is TextAnnotation && ((TextAnnotation)a).EditMode) text = (TextAnnotation)a;
+            if (text == null || !IsHandleCreated) return;
+            var b = AnnotationPainter.Normal(text.Bounds);
+            double z = Zoom;
+            _editor = new TextBox
+            {
+                Multiline = true,
+                Text = text.Text,
+                Tag = text,
+                Bounds = new Rectangle((int)(b.X * z) + AutoScrollPosition.X, (int)(b.Y * z) + AutoScrollPosition.Y, Math.Max(40, (int)(b.Width * z)), Math.Max(20, (int)(b.Height * z)))
+            };
+            _editor.Leave += (s, e) => EndEdit();
+            Controls.Add(_editor);
+            _editor.Focus();
+        }
+
+        private void EndEdit()
+        {
+            if (_editor == null) return;
+            var editor = _editor;
+            _editor = null;
+            var text = (TextAnnotation)editor.Tag;
+            string before = text.Text, after = editor.Text;
+            text.EditMode = false;
+            Controls.Remove(editor);
+            editor.Dispose();
+            if (before != after)
+            {
+                text.Text = after;
+                Annotations.UndoManager.Add(() => { text.Text = before; }, () => { text.Text = after; });
+            }
+            Invalidate();
         }
     }
 }

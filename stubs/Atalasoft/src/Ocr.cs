@@ -251,28 +251,31 @@ namespace Atalasoft.Ocr
         /// <summary>The image turned clockwise by degrees (90, 180, 270), or mirrored left to right for -1.</summary>
         internal static AtalaImage Turn(AtalaImage image, int degrees)
         {
-            RotateFlipType type = degrees == 90 ? RotateFlipType.Rotate90FlipNone : degrees == 180 ? RotateFlipType.Rotate180FlipNone
-                : degrees == 270 ? RotateFlipType.Rotate270FlipNone : RotateFlipType.RotateNoneFlipX;
-            AtalaImage color = image.PixelFormat == PixelFormat.Pixel24bppBgr ? image : image.GetChangedPixelFormat(PixelFormat.Pixel24bppBgr);
-            AtalaImage turned;
-            using (var ms = new MemoryStream())
+            bool direct = image.PixelFormat == PixelFormat.Pixel8bppGrayscale || image.PixelFormat == PixelFormat.Pixel24bppBgr
+                || image.PixelFormat == PixelFormat.Pixel32bppBgr || image.PixelFormat == PixelFormat.Pixel32bppBgra;
+            AtalaImage source = direct ? image : image.GetChangedPixelFormat(PixelFormat.Pixel24bppBgr);
+            int w = source.Width, h = source.Height, n = source.ColorDepth / 8;
+            bool swap = degrees == 90 || degrees == 270;
+            var turned = new AtalaImage(swap ? h : w, swap ? w : h, source.PixelFormat);
+            turned.Resolution = swap ? new Dpi(image.Resolution.Y, image.Resolution.X, image.Resolution.Units) : image.Resolution;
+            for (int y = 0; y < turned.Height; y++)
             {
-                new Atalasoft.Imaging.Codec.BmpEncoder().Save(ms, color, null);
-                ms.Position = 0;
-                using (var bitmap = new Bitmap(ms))
+                byte[] d = turned.Rows[y];
+                for (int x = 0; x < turned.Width; x++)
                 {
-                    bitmap.RotateFlip(type);
-                    using (var copy = new MemoryStream())
+                    int sx, sy;
+                    switch (degrees)
                     {
-                        bitmap.Save(copy, System.Drawing.Imaging.ImageFormat.Bmp);
-                        turned = new BmpDecoder().Read(copy, 0, null);
+                        case 90: sx = y; sy = h - 1 - x; break;
+                        case 180: sx = w - 1 - x; sy = h - 1 - y; break;
+                        case 270: sx = w - 1 - y; sy = x; break;
+                        default: sx = w - 1 - x; sy = y; break;
                     }
+                    Buffer.BlockCopy(source.Rows[sy], sx * n, d, x * n, n);
                 }
             }
-            if (!ReferenceEquals(color, image)) color.Dispose();
-            bool swap = degrees == 90 || degrees == 270;
-            turned.Resolution = swap ? new Dpi(image.Resolution.Y, image.Resolution.X, image.Resolution.Units) : image.Resolution;
-            if (image.PixelFormat == PixelFormat.Pixel24bppBgr) return turned;
+            if (direct) return turned;
+            source.Dispose();
             AtalaImage back = turned.GetChangedPixelFormat(image.PixelFormat == PixelFormat.Pixel1bppIndexed ? PixelFormat.Pixel1bppIndexed : PixelFormat.Pixel8bppGrayscale);
             turned.Dispose();
             return back;

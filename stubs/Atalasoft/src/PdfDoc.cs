@@ -1,5 +1,6 @@
 // Stands in for Atalasoft's PDF document library (namespace Atalasoft.PdfDoc): opens a PDF, reads and sets each
-// page's rotation and saves it, handing on to PDFsharp. The page content is left as it is.
+// page's rotation, composes documents from the pages of others, reads and sets form fields and saves, handing on
+// to PDFsharp; a page's text is read by PdfPig. The page content is left as it is.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,11 +18,17 @@ namespace Atalasoft.PdfDoc
         private readonly PdfSharp.Pdf.PdfPage _page;
         private readonly Stream _stream;
 
-        internal PdfPage(PdfSharp.Pdf.PdfPage page, Stream stream)
+        internal PdfPage(PdfSharp.Pdf.PdfPage page, Stream stream, PdfDocument owner, int index)
         {
             _page = page;
             _stream = stream;
+            Owner = owner;
+            Index = index;
         }
+
+        /// <summary>The document the page was read from, and its index there.</summary>
+        internal PdfDocument Owner { get; private set; }
+        internal int Index { get; private set; }
 
         public PdfPageRotation Rotation
         {
@@ -31,33 +38,135 @@ namespace Atalasoft.PdfDoc
 
         /// <summary>The stream of the whole document as it was opened, which all its pages share.</summary>
         public Stream Stream { get { return _stream; } }
+
+        /// <summary>The words of the page in content order, read by PdfPig; lines end with a line break.</summary>
+        public string ExtractText()
+        {
+            using (var doc = UglyToad.PdfPig.PdfDocument.Open(((MemoryStream)_stream).ToArray()))
+                return UglyToad.PdfPig.DocumentLayoutAnalysis.TextExtractor.ContentOrderTextExtractor.GetText(doc.GetPage(Index + 1));
+        }
+
+        /// <summary>Whether the page holds text of its own (not only a scanned image).</summary>
+        public bool HasText()
+        {
+            using (var doc = UglyToad.PdfPig.PdfDocument.Open(((MemoryStream)_stream).ToArray()))
+                return doc.GetPage(Index + 1).Letters.Count > 0;
+        }
     }
 
+    /// <summary>
+    /// A PDF's pages in a list: pages may be removed, reordered or taken from other documents; Save writes the
+    /// list as it stands (PDFsharp imports the pages from their documents as they were opened, with their rotation).
+    /// </summary>
     public partial class PdfDocument
     {
         private PdfSharp.Pdf.PdfDocument _doc;
         private readonly MemoryStream _source;
+        private PdfSharp.Pdf.PdfDocument _import;
+
+        static PdfDocument() { SystemFontResolver.Install(); }
+
+        public PdfDocument()
+        {
+            _source = new MemoryStream();
+            _doc = new PdfSharp.Pdf.PdfDocument();
+            Pages = new List<PdfPage>();
+        }
 
         public PdfDocument(string fileName)
         {
             _source = new MemoryStream(File.ReadAllBytes(fileName));
             _doc = PdfReader.Open(new MemoryStream(_source.ToArray()), PdfDocumentOpenMode.Modify);
             Pages = new List<PdfPage>();
-            foreach (PdfSharp.Pdf.PdfPage page in _doc.Pages) Pages.Add(new PdfPage(page, _source));
+            for (int i = 0; i < _doc.PageCount; i++) Pages.Add(new PdfPage(_doc.Pages[i], _source, this, i));
         }
 
         public List<PdfPage> Pages { get; private set; }
 
+        /// <summary>Whether a viewer opens the document with its bookmarks (outline) shown.</summary>
+        public bool DisplayOutline
+        {
+            get { return _doc.PageMode == PdfSharp.Pdf.PdfPageMode.UseOutlines; }
+            set { _doc.PageMode = value ? PdfSharp.Pdf.PdfPageMode.UseOutlines : PdfSharp.Pdf.PdfPageMode.UseNone; }
+        }
+
+        /// <summary>The document's form fields, by name.</summary>
+        public PdfFormFields Form { get { return new PdfFormFields(_doc); } }
+
         public void Save(string fileName)
         {
             if (_doc == null) throw new ObjectDisposedException("PdfDocument");
-            _doc.Save(fileName);
+            bool unchanged = Pages.Count == _doc.PageCount;
+            for (int i = 0; unchanged && i < Pages.Count; i++) unchanged = Pages[i].Owner == this && Pages[i].Index == i;
+            if (unchanged && _doc.PageCount > 0) { _doc.Save(fileName); return; }
+            if (Pages.Count == 0) throw new InvalidOperationException("A PDF needs at least one page.");
+            using (var output = new PdfSharp.Pdf.PdfDocument())
+            {
+                foreach (PdfPage page in Pages)
+                {
+                    PdfSharp.Pdf.PdfPage added = output.AddPage(page.Owner.ImportPage(page.Index));
+                    added.Rotate = (int)page.Rotation;
+                }
+                output.Save(fileName);
+            }
+        }
+
+        private PdfSharp.Pdf.PdfPage ImportPage(int index)
+        {
+            if (_import == null) _import = PdfReader.Open(new MemoryStream(_source.ToArray()), PdfDocumentOpenMode.Import);
+            return _import.Pages[index];
         }
 
         public void Close()
         {
             if (_doc != null) _doc.Dispose();
+            if (_import != null) _import.Dispose();
             _doc = null;
+            _import = null;
+        }
+    }
+
+    /// <summary>The fields of a PDF form (AcroForm), found by their full name.</summary>
+    public class PdfFormFields
+    {
+        private readonly PdfSharp.Pdf.PdfDocument _doc;
+
+        internal PdfFormFields(PdfSharp.Pdf.PdfDocument doc) { _doc = doc; }
+
+        /// <summary>The field's value as text, or null when the form has no such field.</summary>
+        public string GetValue(string name)
+        {
+            PdfSharp.Pdf.AcroForms.PdfAcroField field = Find(name);
+            if (field == null) return null;
+            var text = field as PdfSharp.Pdf.AcroForms.PdfTextField;
+            if (text != null) return text.Text;
+            var check = field as PdfSharp.Pdf.AcroForms.PdfCheckBoxField;
+            if (check != null) return check.Checked ? "Yes" : "Off";
+            PdfSharp.Pdf.PdfItem value = field.Value;
+            if (value == null) return string.Empty;
+            var str = value as PdfSharp.Pdf.PdfString;
+            return str != null ? str.Value : value.ToString().TrimStart('/');
+        }
+
+        /// <summary>Sets the field's value; false when the form has no such field.</summary>
+        public bool SetValue(string name, string value)
+        {
+            PdfSharp.Pdf.AcroForms.PdfAcroField field = Find(name);
+            if (field == null) return false;
+            var text = field as PdfSharp.Pdf.AcroForms.PdfTextField;
+            var check = field as PdfSharp.Pdf.AcroForms.PdfCheckBoxField;
+            if (text != null) text.Text = value;
+            else if (check != null) check.Checked = !(string.IsNullOrEmpty(value) || value == "Off" || value == "0" || value.Equals("false", StringComparison.OrdinalIgnoreCase));
+            else field.Value = new PdfSharp.Pdf.PdfString(value);
+            // Viewers draw the fields again from their values.
+            _doc.AcroForm.Elements["/NeedAppearances"] = new PdfSharp.Pdf.PdfBoolean(true);
+            return true;
+        }
+
+        private PdfSharp.Pdf.AcroForms.PdfAcroField Find(string name)
+        {
+            if (_doc.AcroForm == null) return null;
+            return _doc.AcroForm.Fields[name];
         }
     }
 }

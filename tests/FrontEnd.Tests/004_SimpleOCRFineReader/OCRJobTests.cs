@@ -127,7 +127,7 @@ namespace FrontEnd.Tests.OCRFineReader
         [Fact]
         public void AutoRotateTurnsTheSidewaysPdfPageUpright()
         {
-            string sideways = pages.Text("sideways.png", Letter, 90);
+            string sideways = pages.Text("sideways.png", Letter, true);
             string input = PdfOf("sideways.pdf", sideways);
             string output = pages.PathOf("upright.pdf");
 
@@ -141,10 +141,12 @@ namespace FrontEnd.Tests.OCRFineReader
         [Fact]
         public void DarkHalftonedPageIsReadFromACleanedCopy()
         {
-            string page = pages.Text("dark.png", Letter, 0, true);
+            string page = pages.Text("dark.png", Letter, false, true);
             string output = pages.PathOf("dark.txt");
             string log = pages.PathOf("ocr.log");
             DiagLevel level = Diag.Level;
+            var listeners = new TraceListener[Trace.Listeners.Count];
+            Trace.Listeners.CopyTo(listeners, 0);
             Diag.Level = DiagLevel.Verbose;
             var editor = Editor("-ms");
             try
@@ -154,7 +156,9 @@ namespace FrontEnd.Tests.OCRFineReader
             }
             finally
             {
+                // an empty log file takes every trace listener away: the others are put back
                 editor.LogFile = "";
+                Trace.Listeners.AddRange(listeners);
                 Diag.Level = level;
             }
 

@@ -15,10 +15,11 @@ namespace FrontEnd.Tests.OCRFineReader
 
         public string PathOf(string name) { return Path.Combine(Folder, name); }
 
-        /// <summary>A page (A5 at 200 dpi) with the lines drawn from the top left; turned clockwise by degrees.</summary>
-        public string Text(string name, string[] lines, int degrees = 0, bool darkHalftone = false)
+        /// <summary>A page (A5 at 200 dpi) with the lines drawn from the top left; turned 90 degrees clockwise with sideways.</summary>
+        public string Text(string name, string[] lines, bool sideways = false, bool darkHalftone = false)
         {
-            using (var page = new Bitmap(1160, 1650, PixelFormat.Format24bppRgb))
+            const int width = 1160, height = 1650;
+            using (var page = sideways ? new Bitmap(height, width, PixelFormat.Format24bppRgb) : new Bitmap(width, height, PixelFormat.Format24bppRgb))
             {
                 page.SetResolution(Dpi, Dpi);
                 using (Graphics g = Graphics.FromImage(page))
@@ -26,11 +27,15 @@ namespace FrontEnd.Tests.OCRFineReader
                 {
                     g.Clear(Color.White);
                     if (darkHalftone) Halftone(page);
+                    if (sideways)
+                    {
+                        g.TranslateTransform(height, 0);
+                        g.RotateTransform(90);
+                    }
                     g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
                     for (int i = 0; i < lines.Length; i++)
                         g.DrawString(lines[i], font, Brushes.Black, 80, 100 + i * 80);
                 }
-                if (degrees == 90) page.RotateFlip(RotateFlipType.Rotate90FlipNone);
                 string path = PathOf(name);
                 page.Save(path, ImageFormat.Png);
                 return path;

@@ -1,7 +1,7 @@
 // Stands in for the product's control library (Simple.ControlLibrary), not in the repo: the host
-// dialogs (WPF windows), audit records, e-mail, OAuth tokens and JSON lookup that FileClient calls.
-// The dialogs are plain windows with the members FileClient reads; their content, and sending and
-// fetching e-mail, belong to a later issue.
+// dialogs (WPF windows), audit records and OAuth tokens that FileClient calls. The dialogs are plain
+// windows with the members FileClient reads; their content belongs to a later issue. (E-mail, JSON
+// lookup and the table row writer have files of their own.)
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -106,35 +106,6 @@ namespace Simple.ControlLibrary
         }
         public AuditResult GetResult() { return _result; }
     }
-
-    public static class JSON
-    {
-        public static string GetValue(string json, string template) { throw new NotImplementedException("JSON field lookup: a later issue."); }
-    }
-
-    public class SmtpClient
-    {
-        public string User { get; set; }
-        public string smtpHost { get; set; }
-        public string Pwd { get; set; }
-        public EML.EmailAuthenticationType AuthType { get; set; }
-        public OAuth.EmailTokenProvider TokenProvider { get; set; }
-        public void SendEmail(string from, string to, string cc, string bcc, string subject, string body, bool html, string[] files)
-        {
-            throw new NotImplementedException("Sending e-mail: a later issue.");
-        }
-    }
-
-    public class IMAPClient
-    {
-        public IMAPClient(string server, string user, string password, Action<string, string> htmlToPdf) { }
-        public EML.EmailAuthenticationType AuthType { get; set; }
-        public OAuth.EmailTokenProvider TokenProvider { get; set; }
-        public void DownloadMessages(string destFile, bool unread, bool body, bool attachments, bool delete, bool headers, bool html, int maxFiles, string folder, string since)
-        {
-            throw new NotImplementedException("Downloading e-mail: a later issue.");
-        }
-    }
 }
 
 namespace Simple.ControlLibrary.OAuth
@@ -152,23 +123,5 @@ namespace Simple.ControlLibrary.OAuth
         {
             return new EmailTokenProvider { Provider = provider, TokenBlob = tokenBlob };
         }
-    }
-}
-
-namespace Simple.ControlLibrary.DatabaseControl
-{
-    using System.Collections.Generic;
-
-    public sealed class TableRowWriter : IDisposable
-    {
-        public static TableRowWriter Open(string connectionString, int connectTimeoutSeconds)
-        {
-            throw new NotImplementedException("Writing table rows: a later issue.");
-        }
-        public int InsertRows(string tableName, IList<string> columns, IList<IList<string>> rows)
-        {
-            throw new NotImplementedException("Writing table rows: a later issue.");
-        }
-        public void Dispose() { }
     }
 }

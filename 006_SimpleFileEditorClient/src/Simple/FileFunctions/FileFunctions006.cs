@@ -1,33 +1,61 @@
 // Members of the product's shared helper library (Simple.FileFunctions) that only 006 calls:
-// MAPI mail, database record updates, data files split beside PDFs, zip extraction, connection
-// strings for logs, the hand-off channel to a running host, the event log, cloud OCR engine names,
-// invoice line items. Their jobs belong to later issues and throw until then, except where noted.
+// data files split beside PDFs, zip extraction, connection strings for logs, the event log, cloud
+// OCR engine names. Their jobs belong to later issues and throw until then, except where noted.
+// (MAPI mail, database updates, invoice line items, the job hand-off and web upload have files of their own.)
 using System;
 using System.Collections.Generic;
 
 namespace Simple.FileFunctions
 {
-    public static class MAPIMail
-    {
-        public static void EmailFies(string[] files, string emailAddress, string subject, string body)
-        {
-            throw new NotImplementedException("MAPI e-mail: a later issue.");
-        }
-    }
-
-    public static class Database
-    {
-        public static int UpdateMatchingRecords(string dataSource, string dataTable, Dictionary<string, object> matches, Dictionary<string, object> updates)
-        {
-            throw new NotImplementedException("Full-text update of index records: a later issue.");
-        }
-    }
-
+    /// <summary>
+    /// A data file beside a PDF (same name, .xml or .json) holds records; Split hands out each element the root
+    /// path (an XPath; a JSON file is read as the XML of JsonReaderWriterFactory, root element "root") selects,
+    /// written again as a file of the same kind.
+    /// </summary>
     public static class DataSplit
     {
-        public static string FindDataFile(string pdfFile) { throw new NotImplementedException("Data files beside PDFs: a later issue."); }
-        public static bool IsDataFile(string fileName) { throw new NotImplementedException("Data files beside PDFs: a later issue."); }
-        public static List<string> Split(string dataFile, string rootPath) { throw new NotImplementedException("Data files beside PDFs: a later issue."); }
+        private static readonly string[] DataTypes = { "xml", "json" };
+
+        public static string FindDataFile(string pdfFile)
+        {
+            foreach (var type in DataTypes)
+            {
+                var dataFile = pdfFile.SetType(type);
+                if (System.IO.File.Exists(dataFile)) { return dataFile; }
+            }
+            return string.Empty;
+        }
+
+        public static bool IsDataFile(string fileName) { return FileTypes.IsInType(fileName, DataTypes); }
+
+        public static List<string> Split(string dataFile, string rootPath)
+        {
+            var json = FileTypes.IsInType(dataFile, "json");
+            var doc = new System.Xml.XmlDocument();
+            if (json)
+            {
+                var bytes = System.IO.File.ReadAllBytes(dataFile);
+                using (var reader = System.Runtime.Serialization.Json.JsonReaderWriterFactory.CreateJsonReader(bytes, System.Xml.XmlDictionaryReaderQuotas.Max)) { doc.Load(reader); }
+            }
+            else { doc.Load(dataFile); }
+            var records = new List<string>();
+            foreach (System.Xml.XmlNode node in doc.SelectNodes(rootPath))
+            {
+                if (!json) { records.Add(node.OuterXml); continue; }
+                // The record is written back as JSON: its element becomes the root of its own document.
+                var record = new System.Xml.XmlDocument();
+                var root = record.CreateElement("root");
+                foreach (System.Xml.XmlAttribute attribute in node.Attributes) { root.SetAttribute(attribute.Name, attribute.Value); }
+                root.InnerXml = node.InnerXml;
+                record.AppendChild(root);
+                using (var output = new System.IO.MemoryStream())
+                {
+                    using (var writer = System.Runtime.Serialization.Json.JsonReaderWriterFactory.CreateJsonWriter(output, new System.Text.UTF8Encoding(false))) { record.WriteTo(writer); }
+                    records.Add(new System.Text.UTF8Encoding(false).GetString(output.ToArray()));
+                }
+            }
+            return records;
+        }
     }
 
     public static class ZipExtract
@@ -54,54 +82,5 @@ namespace Simple.FileFunctions
         public const string TextMarker = "text";
         public static bool IsCloudValue(string value) { throw new NotImplementedException("Cloud OCR: a later issue."); }
         public static bool TryParse(string value, out string provider, out string model) { throw new NotImplementedException("Cloud OCR: a later issue."); }
-    }
-
-    public static class InvoiceCapture
-    {
-        public static bool LooksLikeLineItems(string[] row) { throw new NotImplementedException("QuickBooks line items: a later issue."); }
-        public static List<string> ColumnNamesFor(string[] row) { throw new NotImplementedException("QuickBooks line items: a later issue."); }
-    }
-
-    /// <summary>The channel through which a procedure is handed to a host that is already running.</summary>
-    public class JobHandoffServer
-    {
-        public static JobHandoffServer Current { get; private set; }
-        public bool Claimed { get; private set; }
-        public bool HasPendingRequest { get; private set; }
-
-        public static JobHandoffServer Start() { throw new NotImplementedException("Job hand-off: a later issue."); }
-        public string TakeRequest(bool hostFree) { throw new NotImplementedException("Job hand-off: a later issue."); }
-        public bool Report(int result) { throw new NotImplementedException("Job hand-off: a later issue."); }
-    }
-}
-
-namespace Simple.FileFunctions.Transfer
-{
-    public class WebUploadFields
-    {
-        public string FilePath { get; set; }
-        public string Url { get; set; }
-        public string[] Names { get; set; }
-        public string[] Values { get; set; }
-
-        public static WebUploadFields Build(string filePath, string url, string[] names, string[] values)
-        {
-            return new WebUploadFields { FilePath = filePath, Url = url, Names = names, Values = values };
-        }
-    }
-
-    public class WebUploadResult
-    {
-        public bool Success { get; set; }
-        public string ErrorMessage { get; set; } = string.Empty;
-        public string Response { get; set; } = string.Empty;
-        public int StatusCode { get; set; }
-        public string GetResponseValue(string name) { throw new NotImplementedException("Web upload: a later issue."); }
-    }
-
-    public static class WebUploader
-    {
-        public static WebUploadResult Upload(WebUploadFields fields) { throw new NotImplementedException("Web upload: a later issue."); }
-        public static string Download(string url, string destinationPath) { throw new NotImplementedException("Web download: a later issue."); }
     }
 }

@@ -1,31 +1,183 @@
-// Stands in for the product's OCR library (Simple.OCREdit), not in the repo: template matching
-// (OCRMatch), the pixel and page helpers (SimpleOCR) and the OCR editor. Their jobs (OCR
-// templates, dictionaries, tables and dates; blank pages; auto-rotation) belong to a later issue.
+// The product's OCR library (Simple.OCREdit), not in the repo: template matching (OCRMatch), written
+// from what FileClient and ImageViewer call; the pixel and page helpers (SimpleOCR) and the OCR
+// editor, whose jobs (blank pages, auto-rotation) belong to a later issue.
 using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Atalasoft.Imaging;
 using Simple.FileFunctions;
 
 namespace Simple.OCREdit
 {
+    /// <summary>
+    /// Matches OCR text against a field's template. A template holds alternatives split by the
+    /// field's separator ("|" when none is given), tried in order; the first that is found wins.
+    /// In an alternative "#" is a digit, "@" a letter, "?" a letter or digit, "*" any run of
+    /// characters, a space any run of white space, %TOKEN% a default template (%DATE%, %NUMBER%,
+    /// %AMOUNT%, %EMAIL%, %WORD%) and every other character itself, in any case. The fixed
+    /// characters before the first and after the last variable part are dropped from the result on
+    /// request. "%KV%name" (or "%AWS%name") answers the value of "name~value" in the key-value pairs
+    /// OCR writes beside a page's text.
+    /// </summary>
     public static class OCRMatch
     {
+        private const string Month = @"(?:jan(?:uary)?|feb(?:ruary)?|mar(?:ch)?|apr(?:il)?|may|june?|july?|aug(?:ust)?|sep(?:t(?:ember)?)?|oct(?:ober)?|nov(?:ember)?|dec(?:ember)?)";
+
+        /// <summary>The default templates and their regular expressions.</summary>
+        private static readonly Dictionary<string, string> DefaultTemplates = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "%DATE%", @"(?<![\w])(?:\d{4}[-/.]\d{1,2}[-/.]\d{1,2}|\d{1,2}[-/.]\d{1,2}[-/.](?:\d{4}|\d{2})|\d{1,2}[- ]?" + Month + @"\.?[- ,]*(?:\d{4}|\d{2})|" + Month + @"\.? \d{1,2}(?:st|nd|rd|th)?,? \d{4})(?![\w])" },
+            { "%NUMBER%", @"\d+" },
+            { "%AMOUNT%", @"[-$\u20ac\u00a3]? ?\d{1,3}(?:[,.]?\d{3})*[.,]\d{2}(?!\d)" },
+            { "%EMAIL%", @"[\w.+-]+@[\w-]+(?:\.[\w-]+)+" },
+            { "%WORD%", @"\w+" },
+        };
+
+        private static readonly Regex TokenPattern = new Regex("%[A-Z0-9_]+%", RegexOptions.IgnoreCase);
+
+        /// <summary>The alternative of the template that gave the last match.</summary>
         public static string LastMatchedTemplate { get; set; }
 
         public static string SearchTemplate(string text, string template, bool stripCharsBeforeVars = false, bool stripCharsAfterVars = false, bool useRegex = false, string separator = "", bool exactMatch = false)
         {
-            throw new NotImplementedException("OCR template matching: a later issue.");
+            LastMatchedTemplate = string.Empty;
+            if (string.IsNullOrEmpty(text) || string.IsNullOrEmpty(template)) { return string.Empty; }
+            foreach (var alternative in Alternatives(template, separator))
+            {
+                var found = IsKeyValueTemplate(alternative) ? KeyValue(text, alternative) : Search(text, alternative, stripCharsBeforeVars, stripCharsAfterVars, useRegex, exactMatch);
+                if (!string.IsNullOrEmpty(found))
+                {
+                    LastMatchedTemplate = alternative;
+                    return found;
+                }
+            }
+            return string.Empty;
         }
 
-        public static string NormalDate(string value) { throw new NotImplementedException("Date templates: a later issue."); }
+        /// <summary>
+        /// Turns OCR spellings of a date into one DateTime can read: single spaces, no ordinal
+        /// suffixes ("1st"), no spaces around the separators and "/" between dotted day, month and
+        /// year ("12 . 03 . 2024" gives "12/03/2024").
+        /// </summary>
+        public static string NormalDate(string value)
+        {
+            if (string.IsNullOrEmpty(value)) { return string.Empty; }
+            var v = Regex.Replace(value.Trim(), @"\s+", " ");
+            v = Regex.Replace(v, @"(\d)(?:st|nd|rd|th)\b", "$1", RegexOptions.IgnoreCase);
+            v = Regex.Replace(v, @"(?<=\d) ?([./-]) ?(?=\d)", "$1");
+            return Regex.Replace(v, @"^(\d{1,2})\.(\d{1,2})\.(\d{2}|\d{4})$", "$1/$2/$3");
+        }
 
-        public static string ReplaceDefaultTemplates(string template) { throw new NotImplementedException("OCR templates: a later issue."); }
+        /// <summary>The template with every default %TOKEN% replaced by its regular expression.</summary>
+        public static string ReplaceDefaultTemplates(string template)
+        {
+            if (string.IsNullOrEmpty(template)) { return string.Empty; }
+            return TokenPattern.Replace(template, m => DefaultTemplates.TryGetValue(m.Value, out var rx) ? rx : m.Value);
+        }
 
-        public static bool IsKeyValueTemplate(string template) { throw new NotImplementedException("OCR templates: a later issue."); }
+        /// <summary>A key-value template reads a value by its name from the page's key-value pairs.</summary>
+        public static bool IsKeyValueTemplate(string template)
+        {
+            if (string.IsNullOrEmpty(template)) { return false; }
+            return template.StartsWith("%KV%", StringComparison.OrdinalIgnoreCase) || template.StartsWith("%AWS%", StringComparison.OrdinalIgnoreCase);
+        }
 
-        public static string GetTextRegion(string text, int x, int y, int w, int h) { throw new NotImplementedException("OCR text regions: a later issue."); }
+        /// <summary>
+        /// The text in a region of the page text read as a grid of characters: lines y to y+h-1,
+        /// columns x to x+w-1, each line trimmed, the lines joined by new lines.
+        /// </summary>
+        public static string GetTextRegion(string text, int x, int y, int w, int h)
+        {
+            if (string.IsNullOrEmpty(text) || w <= 0 || h <= 0) { return string.Empty; }
+            var lines = text.Replace("\r\n", "\n").Split('\n');
+            var region = new List<string>();
+            for (var row = Math.Max(0, y); row < Math.Min(lines.Length, y + h); row++)
+            {
+                var line = lines[row];
+                if (x >= line.Length) { region.Add(string.Empty); continue; }
+                region.Add(line.Substring(Math.Max(0, x), Math.Min(line.Length, x + w) - Math.Max(0, x)).Trim());
+            }
+            return string.Join(Environment.NewLine, region).Trim();
+        }
 
-        public static string TemplateToRegex(string template, string separator) { throw new NotImplementedException("OCR templates: a later issue."); }
+        /// <summary>The template's alternatives as one regular expression.</summary>
+        public static string TemplateToRegex(string template, string separator)
+        {
+            var parts = Alternatives(template, separator).Select(a => "(?:" + AlternativeToRegex(a, out _) + ")");
+            return string.Join("|", parts);
+        }
+
+        private static IEnumerable<string> Alternatives(string template, string separator)
+        {
+            if (string.IsNullOrEmpty(separator)) { separator = "|"; }
+            return template.Split(new[] { separator }, StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        private static string Search(string text, string alternative, bool stripBefore, bool stripAfter, bool useRegex, bool exactMatch)
+        {
+            var hasVars = false;
+            var pattern = useRegex ? ReplaceDefaultTemplates(alternative) : AlternativeToRegex(alternative, out hasVars);
+            if (exactMatch) { pattern = @"\A(?:" + pattern + @")\z"; text = text.Trim(); }
+            Match m;
+            try { m = Regex.Match(text.Replace('\u2212', '-'), pattern, RegexOptions.IgnoreCase | RegexOptions.Multiline); }
+            catch (ArgumentException) { return string.Empty; }
+            if (!m.Success || m.Length == 0) { return string.Empty; }
+            var value = m.Value;
+            // An alternative without variable parts is all fixed text: nothing is stripped from it.
+            if (hasVars)
+            {
+                if (stripBefore) { value = m.Groups["pre"].Success ? value.Substring(m.Groups["pre"].Length) : value; }
+                if (stripAfter && m.Groups["post"].Success) { value = value.Substring(0, value.Length - m.Groups["post"].Length); }
+            }
+            return value.Trim();
+        }
+
+        /// <summary>
+        /// One alternative as a regular expression, its fixed characters before the first and after
+        /// the last variable part captured as "pre" and "post".
+        /// </summary>
+        private static string AlternativeToRegex(string alternative, out bool hasVars)
+        {
+            var pieces = new List<KeyValuePair<string, bool>>(); // regex, is variable
+            for (var i = 0; i < alternative.Length; i++)
+            {
+                var c = alternative[i];
+                var token = c == '%' ? TokenPattern.Match(alternative, i) : Match.Empty;
+                if (token.Success && token.Index == i && DefaultTemplates.TryGetValue(token.Value, out var rx))
+                {
+                    pieces.Add(new KeyValuePair<string, bool>("(?:" + rx + ")", true));
+                    i += token.Length - 1;
+                    continue;
+                }
+                switch (c)
+                {
+                    case '#': pieces.Add(new KeyValuePair<string, bool>(@"\d", true)); break;
+                    case '@': pieces.Add(new KeyValuePair<string, bool>("[a-z]", true)); break;
+                    case '?': pieces.Add(new KeyValuePair<string, bool>("[a-z0-9]", true)); break;
+                    case '*': pieces.Add(new KeyValuePair<string, bool>(".*?", true)); break;
+                    case ' ': pieces.Add(new KeyValuePair<string, bool>(@"\s+", false)); break;
+                    default: pieces.Add(new KeyValuePair<string, bool>(Regex.Escape(c.ToString()), false)); break;
+                }
+            }
+            var first = pieces.FindIndex(p => p.Value);
+            var last = pieces.FindLastIndex(p => p.Value);
+            hasVars = first >= 0;
+            if (!hasVars) { return string.Concat(pieces.Select(p => p.Key)); }
+            // A trailing "*" would match nothing: it takes the rest of the line.
+            var body = string.Concat(pieces.Skip(first).Take(last - first + 1).Select(p => p.Key));
+            if (body.EndsWith(".*?")) { body = body.Substring(0, body.Length - 3) + ".*"; }
+            return "(?<pre>" + string.Concat(pieces.Take(first).Select(p => p.Key)) + ")" + body + "(?<post>" + string.Concat(pieces.Skip(last + 1).Select(p => p.Key)) + ")";
+        }
+
+        private static string KeyValue(string text, string alternative)
+        {
+            var name = alternative.Substring(alternative.IndexOf('%', 1) + 1).Trim();
+            if (name.Length == 0) { return string.Empty; }
+            var m = Regex.Match(text, @"^[ \t]*" + Regex.Escape(name).Replace(@"\ ", @"\s+") + @"[ \t]*~(.*)$", RegexOptions.IgnoreCase | RegexOptions.Multiline);
+            return m.Success ? m.Groups[1].Value.Trim() : string.Empty;
+        }
     }
 
     public class SimpleOCR : FileBase

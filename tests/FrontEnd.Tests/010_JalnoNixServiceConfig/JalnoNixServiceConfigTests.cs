@@ -1,0 +1,283 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using Simple.FileFunctions;
+using FrontEnd.Tests.JalnoNixServiceTests;
+using Xunit;
+
+namespace FrontEnd.Tests.JalnoNixServiceConfigTests
+{
+    /// <summary>
+    /// 010's jobs through its main window as the program opens it, against the registry and the
+    /// service (002) as they meet. The licence stand-in refuses, so what a button does after the
+    /// licence check is called directly.
+    /// </summary>
+    public class JalnoNixServiceConfigTests : IDisposable
+    {
+        private readonly ConfigSetup setup = new ConfigSetup();
+        private const string Service = @"HKEY_LOCAL_MACHINE\" + ServiceSetup.ServiceKey;
+
+        public void Dispose() => setup.Dispose();
+
+        private static void Install()
+        {
+            Registry.SetValue(Service, "ImagePath", "\"" + ServiceSetup.Service.Location + "\"");
+            Registry.LocalMachine.CreateSubKey(ServiceSetup.ServiceKey + @"\Jobs").Dispose();
+        }
+
+        [Fact]
+        public void Licence_IsRefusedByNameAndStartStaysOff()
+        {
+            Install();
+            var form = setup.Form;
+
+            Assert.Contains(setup.Dialogs.Messages, m => m.Contains("This machine has no Server license, so JalnoNix cannot"));
+            Assert.False(ServiceSetup.Field<Button>(form, "cmdServiceStart").Enabled);
+            Assert.Equal("A Server license is required to run jobs unattended.", ServiceSetup.Field<ToolStripStatusLabel>(form, "StatusStripService").Text);
+        }
+
+        [Fact]
+        public void InstallAndUninstall_RegisterTheServiceAsItsManagerWould()
+        {
+            setup.Dialogs.Answer = f =>
+            {
+                if (!(f is global::JalnoNixServiceConfig.ServiceStartupMode mode)) return false;
+                ServiceSetup.Field<RadioButton>(mode, "rbManual").Checked = true;
+                ServiceSetup.Field<Button>(mode, "cmdOk").PerformClick();
+                return true;
+            };
+            ServiceSetup.Field<ComboBox>(setup.Form, "ddlServiceAccount").SelectedIndex = 0;
+
+            setup.Click("cmdServiceInstall_Click");
+
+            Assert.True(Dialogs.Until(() => Registry.GetValue(Service, "ImagePath", null) != null), "not installed");
+            Assert.Equal("\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JalnoNixService.exe") + "\"", Registry.GetValue(Service, "ImagePath", null));
+            Assert.Equal(3, Registry.GetValue(Service, "Start", null));
+            Assert.Equal("Manual", Registry.GetValue(Service, "ServiceStartMode", null));
+            Assert.Contains("Service installed", setup.Dialogs.Messages);
+
+            Call("ServiceUninstall");
+
+            Assert.True(Dialogs.Until(() => Registry.GetValue(Service, "ImagePath", null) == null), "not uninstalled");
+        }
+
+        [Fact]
+        public void StartAndStop_RunTheServiceWithLiveStatus()
+        {
+            Install();
+            string job = setup.JobFile("later");
+            setup.AddJob(job, "Daily", DateTime.Now.AddHours(1));
+            var form = setup.Form;
+            form.ServiceStopRequested = true;
+            try
+            {
+                // what the Start button's worker does
+                ModuleProperty("bgwServiceStart", new BackgroundWorker());
+                ((BackgroundWorker)ModuleProperty("bgwServiceStart")).RunWorkerAsync();
+                Assert.True(Dialogs.Until(() => { setup.Invoke("ServiceStatusUpdate"); return ServiceSetup.Field<ToolStripStatusLabel>(form, "StatusStripService").Text == "Service Status: Running"; }, 30));
+                Assert.True(Dialogs.Until(() => !form.ServiceStopRequested), "the worker did not reach the open window");
+                Assert.True(ServiceSetup.Field<Button>(form, "cmdServiceStop").Enabled);
+
+                setup.Click("cmdServiceStop_Click");
+
+                Assert.True(Dialogs.Until(() => { setup.Invoke("ServiceStatusUpdate"); return ServiceSetup.Field<ToolStripStatusLabel>(form, "StatusStripService").Text == "Service Status: Not Running"; }, 30));
+            }
+            finally
+            {
+                ServiceSetup.EndService();
+            }
+        }
+
+        [Fact]
+        public void AddJobFileAndFolder_TheServiceLoadsThemAndABadOneIsRefused()
+        {
+            Install();
+            string job = setup.JobFile("added");
+            string bad = setup.JobFile("asks", preIndex: true);
+            string folder = Path.Combine(setup.Folder, "watched");
+            Directory.CreateDirectory(folder);
+            string inFolder = setup.JobFile("infolder", folder);
+
+            setup.Dialogs.Answer = FileDialogAnswer.Pick(bad);
+            setup.Invoke("AddJobs", false);
+            Assert.Contains(setup.Dialogs.Messages, m => m.Contains("This job file is not able to run unattended. The job asks for index values"));
+
+            setup.Dialogs.Answer = FileDialogAnswer.Pick(job);
+            setup.Invoke("AddJobs", false);
+            setup.Dialogs.Answer = FileDialogAnswer.Pick(inFolder);
+            setup.Invoke("AddJobs", true);
+
+            Assert.Equal(new[] { job, folder }, ServiceSetup.Field<ListView>(setup.Form, "ListViewJobFiles").Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
+            var jobs = (System.Collections.ArrayList)ServiceSetup.Module("GetJobs", "JalnoNixService");
+            Assert.Equal(new object[] { job, folder }, jobs.ToArray());
+            Assert.Equal(folder, setup.Load("watched").JobPath);
+        }
+
+        [Fact]
+        public void EditJob_ScheduleArgumentsAndLogLevelReachTheService()
+        {
+            string job = setup.JobFile("edited");
+            setup.AddJob(job, "", DateTime.Now);
+            var form = setup.Form;
+            setup.Select(job);
+            ServiceSetup.Field<RadioButton>(form, "rbSchedule").Checked = true;
+            ServiceSetup.Field<ComboBox>(form, "ddlFrequency").Text = "Weekly";
+            var start = new DateTime(2024, 5, 1, 8, 30, 0);
+            ServiceSetup.Field<DateTimePicker>(form, "dtpStartDate").Value = start;
+            ServiceSetup.Field<DateTimePicker>(form, "dtpStartTime").Value = start;
+            ServiceSetup.Field<TextBox>(form, "txtCmdArguments").Text = "/y:2";
+            ServiceSetup.Field<ComboBox>(form, "ddlLogLevel").SelectedItem = LogLevelChoice.For(DiagLevel.Verbose);
+            setup.Dialogs.Choice = DialogResult.No;
+
+            setup.Click("cmdSaveChanges_Click");
+
+            var loaded = setup.Load("edited");
+            Assert.False(loaded.FrequencyDaily);
+            Assert.Equal("Weekly", loaded.Frequency);
+            Assert.Equal(start, loaded.StartTime);
+            Assert.Equal("/y:2", loaded.CmdArguments);
+            var level = ServiceSetup.Call(ServiceSetup.Service.GetType("JalnoNixService.ServiceLog"), null, "LevelFor", "edited");
+            Assert.Equal(DiagLevel.Verbose, level);
+            Assert.Equal(2, Registry.GetValue(Service + @"\edited", "RunState", null));
+        }
+
+        [Fact]
+        public void PauseAndRestart_SetTheRunStateTheServiceReads()
+        {
+            Install();
+            string job = setup.JobFile("paused");
+            setup.AddJob(job, "Daily", DateTime.Now.AddHours(1));
+            var loaded = setup.Load("paused");
+            setup.Select(job);
+
+            setup.Click("cmdStopJob_Click");
+            setup.Invoke("ServiceStatusUpdate");
+
+            Assert.Equal("Paused", setup.Row(job).SubItems[0].Text);
+            Assert.Equal(0, ServiceSetup.Call(loaded.GetType(), loaded, "GetJobRunState"));
+
+            setup.Select(job);
+            setup.Click("cmdRestartJob_Click");
+
+            Assert.Equal(1, ServiceSetup.Call(loaded.GetType(), loaded, "GetJobRunState"));
+        }
+
+        [Fact]
+        public void Reorder_IsSavedOnCloseInTheOrderTheServiceLoads()
+        {
+            string first = setup.JobFile("first"), second = setup.JobFile("second");
+            setup.AddJob(first, "Daily", DateTime.Now.AddHours(1));
+            setup.AddJob(second, "Daily", DateTime.Now.AddHours(1));
+            var list = ServiceSetup.Field<ListView>(setup.Form, "ListViewJobFiles");
+            setup.Select(second);
+            list.InsertionMark.Index = 0;
+            list.InsertionMark.AppearsAfterItem = false;
+
+            setup.Invoke("ListViewJobFiles_DragDrop", list, new DragEventArgs(new DataObject(list.SelectedItems), 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move));
+            setup.Form.Close();
+
+            var jobs = (System.Collections.ArrayList)ServiceSetup.Module("GetJobs", "JalnoNixService");
+            Assert.Equal(new object[] { second, first }, jobs.ToArray());
+        }
+
+        [Fact]
+        public void WebServiceUrl_IsStoredWhereTheServiceReadsIt()
+        {
+            using (var http = new HttpListener())
+            {
+                int port = FreePort();
+                string url = "http://127.0.0.1:" + port + "/WebJob.asmx";
+                http.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                http.Start();
+                http.BeginGetContext(r => { var c = http.EndGetContext(r); c.Response.StatusCode = 200; c.Response.Close(); }, null);
+                setup.Dialogs.Answer = f =>
+                {
+                    if (!(f is global::JalnoNixServiceConfig.WebServiceUrl dialog)) return false;
+                    ServiceSetup.Field<TextBox>(dialog, "serviceUrl").Text = url;
+                    ServiceSetup.Field<NumericUpDown>(dialog, "servicePollingInterval").Value = 30;
+                    ServiceSetup.Field<Button>(dialog, "cmdOk").PerformClick();
+                    return true;
+                };
+
+                setup.Click("cmdWebService_Click");
+
+                Assert.Contains("Web service installed", setup.Dialogs.Messages);
+                Assert.Equal(url, ServiceSetup.Module("GetWebServiceURL"));
+                Assert.Equal(30, Registry.GetValue(Service, "PollingInterval", null));
+            }
+        }
+
+        [Fact]
+        public void Email_TestMailIsSentAndTheSettingsAreWhatTheServiceReads()
+        {
+            using (var smtp = new SmtpListener())
+            {
+                var email = new global::JalnoNixServiceConfig.FormEmail();
+                email.Show();
+                ServiceSetup.Field<TextBox>(email, "TextServer").Text = "127.0.0.1";
+                ServiceSetup.Field<TextBox>(email, "TextPort").Text = smtp.Port.ToString();
+                ServiceSetup.Field<TextBox>(email, "TextFrom").Text = "config@example.test";
+                ServiceSetup.Field<TextBox>(email, "TextTo").Text = "admin@example.test";
+                ServiceSetup.Field<TextBox>(email, "TextSubject").Text = "JalnoNix Service";
+                try
+                {
+                    ServiceSetup.Call(email.GetType(), email, "cmdTest_Click", null, EventArgs.Empty);
+                }
+                finally
+                {
+                    email.Close();
+                }
+
+                Assert.Contains("Subject: JalnoNix Service", smtp.WaitForMessage());
+                Assert.True((bool)ServiceSetup.Module("IsEmailEnabled"));
+                using (var mail = (IDisposable)Activator.CreateInstance(ServiceSetup.Service.GetType("JalnoNixService.ServiceEmail"), true))
+                {
+                    Assert.Equal(smtp.Port.ToString(), mail.GetType().GetProperty("Port").GetValue(mail));
+                }
+            }
+        }
+
+        [Fact]
+        public void JobLogViewer_ShowsTheLinesTheServiceWrites()
+        {
+            string job = setup.JobFile("logged");
+            setup.AddJob(job, "Daily", DateTime.Now.AddHours(1));
+            setup.Select(job);
+            setup.Click("cmdViewLog_Click");
+            var viewer = Application.OpenForms.OfType<Form>().First(f => f.Text == "Log - logged");
+            try
+            {
+                setup.Load("logged");
+
+                var box = Dialogs.All(viewer).OfType<TextBox>().First();
+                Assert.True(Dialogs.Until(() => box.Text.Contains("Service: Job logged loaded: " + job)), box.Text);
+            }
+            finally
+            {
+                viewer.Close();
+            }
+        }
+
+        private static object Call(string name, params object[] args) => ServiceSetup.Call(ConfigSetup.ModuleMain, null, name, args);
+
+        private static object ModuleProperty(string name, object value = null)
+        {
+            var property = ConfigSetup.ModuleMain.GetProperty(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            if (value != null) property.SetValue(null, value);
+            return property.GetValue(null);
+        }
+
+        private static int FreePort()
+        {
+            var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+    }
+}
