@@ -80,10 +80,14 @@ run_tests() {
   local runner
   runner=$(ls "$HOME"/.nuget/packages/xunit.runner.console/2.9.3/tools/net452/xunit.console.exe)
   export MONO_REGISTRY_PATH="$RUN/test-registry"
-  rm -rf "$MONO_REGISTRY_PATH"
+  rm -rf "$MONO_REGISTRY_PATH" "$RUN/test-home"
+  # Mono keeps HKEY_CURRENT_USER under $HOME/.mono/registry: the tests get a home of their own
+  mkdir -p "$RUN/test-home"
+  export HOME="$RUN/test-home"
   with_display
   local log="$RUN/tests.log" rc=0
-  (cd "$OUT/FrontEnd.Tests" && mono "$runner" FrontEnd.Tests.dll -parallel none -noshadow) 2>&1 | tee "$log" || rc=$?
+  # a test that hangs (a modal box nobody closes) must not hold the run past CI's time
+  (cd "$OUT/FrontEnd.Tests" && timeout -k 10 2700 mono "$runner" FrontEnd.Tests.dll -parallel none -noshadow -verbose) 2>&1 | tee "$log" || rc=$?
   [ "${PIPESTATUS[0]}" = 0 ] || rc=1
   local total failed skipped
   total=$(grep -oE 'Total: [0-9]+' "$log" | tail -1 | grep -oE '[0-9]+' || echo 0)

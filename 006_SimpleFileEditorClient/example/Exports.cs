@@ -73,11 +73,11 @@ namespace FileEditorClientExample
                     return 0;
                 case "email":
                     var files = new[] { Path.GetFullPath(rest[0]) };
-                    client.LogFile = Path.Combine(Path.GetTempPath(), "fileclient-email.log");
+                    client.LogLevel = 4; client.LogFile = Path.Combine(Path.GetTempPath(), "fileclient-email.log");
                     client.EmailFiles(ref files, rest[1], "Batch", "See attached", true);
                     return Show("EmailFiles (log)", client.LogFile, client);
                 case "fetchmail":
-                    client.LogFile = Path.Combine(Path.GetTempPath(), "fileclient-email.log");
+                    client.LogLevel = 4; client.LogFile = Path.Combine(Path.GetTempPath(), "fileclient-email.log");
                     client.DownloadEmails(Path.GetFullPath(rest[0]));
                     return Show("DownloadEmails (log)", client.LogFile, client);
                 case "pdfa":

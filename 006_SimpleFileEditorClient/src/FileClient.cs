@@ -843,7 +843,7 @@ namespace Simple.FileEditor.Client
             foreach (var skipFile in FileTypes.SkipFiles)
             {
                 var fileToSkip = Path.Combine(FolderPath, skipFile);
-                if (fileList.Contains(fileToSkip, StringComparer.OrdinalIgnoreCase)) { fileList.Remove(fileToSkip); }
+                fileList.RemoveAll(cFile => string.Equals(cFile, fileToSkip, StringComparison.OrdinalIgnoreCase));
 
             }
             //Remove OCR files when we're looking for specific files

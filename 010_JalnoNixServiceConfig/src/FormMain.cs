@@ -1328,7 +1328,7 @@ namespace JalnoNixServiceConfig
 
                     // Shell is called with Wait false, so installutil is still running when the
                     // Jobs key is created and the "installed" message appears.
-                    Interaction.Shell(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "installutil.exe") + " /LogFile= \"" + strService, AppWinStyle.Hide, false);
+                    Interaction.Shell(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "installutil.exe") + " /LogFile= \"" + strService + "\"", AppWinStyle.Hide, false);
 
                     My.MyProject.Computer.Registry.LocalMachine.CreateSubKey("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\Jobs");
 
@@ -1588,7 +1588,7 @@ namespace JalnoNixServiceConfig
                 {
                     // Shell does not wait for the uninstall. The two-second sleep gives it time
                     // before the confirmation message.
-                    Interaction.Shell(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "installutil.exe") + " /u /LogFile= \"" + strService, AppWinStyle.NormalFocus, false);
+                    Interaction.Shell(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "installutil.exe") + " /u /LogFile= \"" + strService + "\"", AppWinStyle.NormalFocus, false);
                     Thread.Sleep(2000);
                 }
                 else

@@ -373,7 +373,7 @@ namespace JalnoNixServiceConfig
                     {
                         // The uninstaller is launched hidden and not waited for. The next message
                         // follows its launch, not its completion.
-                        Interaction.Shell("" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "installutil.exe") + " /u /LogFile= \"" + appPath, AppWinStyle.Hide, false, -1);
+                        Interaction.Shell("" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "installutil.exe") + " /u /LogFile= \"" + appPath + "\"", AppWinStyle.Hide, false, -1);
                     }
                     else
                     {

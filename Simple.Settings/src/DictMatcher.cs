@@ -2,6 +2,7 @@
 // values its OCR or barcode text is matched against, and the value that matches it best.
 using System;
 using System.Collections.Generic;
+using System.Data.Odbc;
 using System.IO;
 using System.Linq;
 using Simple.FileFunctions;
@@ -15,22 +16,47 @@ namespace Simple.Settings
         public bool DictLoaded { get { return OCRDict != null; } }
 
         /// <summary>
-        /// Loads the dictionary file, one value a line, blank lines left out. A relative name is
-        /// found beside the job file. The database settings name where the product's lookup
-        /// tables lie; a dictionary is read from its file.
+        /// Loads the dictionary file, one value a line, blank lines left out; a relative name is
+        /// found beside the job file. A name without an extension that is no file names a column of
+        /// the job's lookup table (the match source and table, or else the data source and table):
+        /// its values are read through ODBC.
         /// </summary>
         public void LoadDict(string dictFile, string dataSource, string matchSource, string dataTable, string matchTable, string userName, string password, string configFile)
         {
-            if (string.IsNullOrWhiteSpace(dictFile)) { OCRDict = new string[0]; return; }
+            OCRDict = new string[0];
+            if (string.IsNullOrWhiteSpace(dictFile)) { return; }
             var path = dictFile;
             if (!Path.IsPathRooted(path) && !string.IsNullOrEmpty(configFile)) { path = Path.Combine(Path.GetDirectoryName(configFile), path); }
-            if (!File.Exists(path))
+            if (File.Exists(path))
             {
-                Diag.Warn("Dictionary file not found: " + path);
-                OCRDict = new string[0];
+                OCRDict = File.ReadAllLines(path).Select(l => l.Trim()).Where(l => l.Length > 0).ToArray();
                 return;
             }
-            OCRDict = File.ReadAllLines(path).Select(l => l.Trim()).Where(l => l.Length > 0).ToArray();
+            // A lookup library or web address as match source is no table to read.
+            var lookup = !string.IsNullOrWhiteSpace(matchSource) && !matchSource.ToLower().EndsWith(".dll") && !matchSource.ToLower().StartsWith("http");
+            var source = lookup ? matchSource : dataSource;
+            var table = lookup ? matchTable : dataTable;
+            if (Path.HasExtension(dictFile) || string.IsNullOrWhiteSpace(source) || string.IsNullOrWhiteSpace(table))
+            {
+                Diag.Warn("Dictionary file not found: " + path);
+                return;
+            }
+            var values = new List<string>();
+            using (var connection = new OdbcConnection(Strings.GetConnectionString(source, userName, password, configFile)))
+            {
+                connection.Open();
+                var quote = new OdbcCommandBuilder();
+                using (var command = connection.CreateCommand())
+                {
+                    var column = quote.QuoteIdentifier(dictFile, connection);
+                    command.CommandText = "SELECT DISTINCT " + column + " FROM " + quote.QuoteIdentifier(table, connection) + " WHERE " + column + " IS NOT NULL";
+                    using (var reader = command.ExecuteReader())
+                    {
+                        while (reader.Read()) { values.Add(Convert.ToString(reader.GetValue(0)).Trim()); }
+                    }
+                }
+            }
+            OCRDict = values.Where(v => v.Length > 0).ToArray();
         }
 
         /// <summary>

@@ -146,6 +146,8 @@ namespace FrontEnd.Tests.FileEditorClientTests
             Assert.Equal("4711", _client.SearchTemplate(text, @"47\d+", false, false, true));
             Assert.Equal(string.Empty, _client.SearchTemplate(text, "PO-#####"));
             Assert.Equal("B2 C3", _client.GetTextRegion("A1 B2 C3\nD4 E5 F6", 3, 0, 5, 1));
+            var values = new[] { "abcd", "abed" };
+            Assert.Equal("25.00", _client.GetFixedCheck("%COMPARE%FIELD1%%FIELD2%", ref values));
         }
 
         [Fact]
@@ -155,6 +157,43 @@ namespace FrontEnd.Tests.FileEditorClientTests
             Assert.Equal("Initech", _client.SearchDict("INITECH", 3));
             Assert.Equal(string.Empty, _client.SearchDict("Globe Corp", 3));
             Assert.Equal(3, _client.GetDict(3).Length);
+        }
+
+        [Fact]
+        public void DictionaryIsReadFromTheJobsTableWhenNoFileHoldsIt()
+        {
+            const string server = "Driver=MariaDB Unicode;Server=127.0.0.1;Port=3306;User=frontend;Password=frontend";
+            var database = "capture_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            using (var connection = new System.Data.Odbc.OdbcConnection(server))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = "CREATE DATABASE " + database;
+                    command.ExecuteNonQuery();
+                    command.CommandText = "CREATE TABLE " + database + ".lookup (vendor VARCHAR(60))";
+                    command.ExecuteNonQuery();
+                    command.CommandText = "INSERT INTO " + database + ".lookup VALUES ('Umbrella Corp'), ('Stark Industries'), (NULL)";
+                    command.ExecuteNonQuery();
+                }
+                try
+                {
+                    var job = Path.Combine(_dir, "db-job.xml");
+                    File.WriteAllText(job, Job.Replace("<DICT_FILE>vendors.txt</DICT_FILE>", "<DICT_FILE>vendor</DICT_FILE>")
+                        .Replace("<INDEX>", "<DATABASE><DATA_SOURCE>" + server + ";Database=" + database + "</DATA_SOURCE><DATA_TABLE>lookup</DATA_TABLE></DATABASE><INDEX>"));
+                    Assert.Equal(string.Empty, _client.LoadSettings(job));
+                    Assert.Equal("Stark Industries", _client.SearchDict("Stark lndustries", 3));
+                    Assert.Equal(2, _client.GetDict(3).Length);
+                }
+                finally
+                {
+                    using (var command = connection.CreateCommand())
+                    {
+                        command.CommandText = "DROP DATABASE " + database;
+                        command.ExecuteNonQuery();
+                    }
+                }
+            }
         }
 
         [Fact]

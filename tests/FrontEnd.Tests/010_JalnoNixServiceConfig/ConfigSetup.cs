@@ -102,7 +102,9 @@ namespace FrontEnd.Tests.JalnoNixServiceConfigTests
             {
                 if (form == null)
                 {
-                    form = new global::JalnoNixServiceConfig.FormMain();
+                    // the program's main window is My.Forms.FormMain: its modules reach it there
+                    var forms = Config.GetType("JalnoNixServiceConfig.My.MyProject").GetProperty("Forms", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                    form = (global::JalnoNixServiceConfig.FormMain)forms.GetType().GetProperty("FormMain").GetValue(forms);
                     form.Show();
                     Dialogs.Until(() => form.Visible);
                 }
@@ -116,7 +118,11 @@ namespace FrontEnd.Tests.JalnoNixServiceConfigTests
 
         public static Type ModuleMain => Config.GetType("JalnoNixServiceConfig.ModuleMain");
 
-        public ListViewItem Row(string path) => ServiceSetup.Field<ListView>(Form, "ListViewJobFiles").Items.Cast<ListViewItem>().First(i => i.SubItems[1].Text == path);
+        public ListViewItem Row(string path)
+        {
+            var items = ServiceSetup.Field<ListView>(Form, "ListViewJobFiles").Items.Cast<ListViewItem>().ToList();
+            return items.FirstOrDefault(i => i.SubItems[1].Text == path) ?? throw new InvalidOperationException("not listed: " + path + " in [" + string.Join(", ", items.Select(i => i.SubItems[1].Text)) + "] messages: " + string.Join(" | ", Dialogs.Messages));
+        }
 
         public void Select(string path)
         {

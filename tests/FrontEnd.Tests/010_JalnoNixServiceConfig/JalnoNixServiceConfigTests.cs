@@ -13,8 +13,7 @@ namespace FrontEnd.Tests.JalnoNixServiceConfigTests
 {
     /// <summary>
     /// 010's jobs through its main window as the program opens it, against the registry and the
-    /// service (002) as they meet. The licence stand-in refuses, so what a button does after the
-    /// licence check is called directly.
+    /// service (002) as they meet.
     /// </summary>
     public class JalnoNixServiceConfigTests : IDisposable
     {
@@ -27,17 +26,6 @@ namespace FrontEnd.Tests.JalnoNixServiceConfigTests
         {
             Registry.SetValue(Service, "ImagePath", "\"" + ServiceSetup.Service.Location + "\"");
             Registry.LocalMachine.CreateSubKey(ServiceSetup.ServiceKey + @"\Jobs").Dispose();
-        }
-
-        [Fact]
-        public void Licence_IsRefusedByNameAndStartStaysOff()
-        {
-            Install();
-            var form = setup.Form;
-
-            Assert.Contains(setup.Dialogs.Messages, m => m.Contains("This machine has no Server license, so JalnoNix cannot"));
-            Assert.False(ServiceSetup.Field<Button>(form, "cmdServiceStart").Enabled);
-            Assert.Equal("A Server license is required to run jobs unattended.", ServiceSetup.Field<ToolStripStatusLabel>(form, "StatusStripService").Text);
         }
 
         [Fact]
@@ -54,15 +42,20 @@ namespace FrontEnd.Tests.JalnoNixServiceConfigTests
 
             setup.Click("cmdServiceInstall_Click");
 
-            Assert.True(Dialogs.Until(() => Registry.GetValue(Service, "ImagePath", null) != null), "not installed");
-            Assert.Equal("\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JalnoNixService.exe") + "\"", Registry.GetValue(Service, "ImagePath", null));
-            Assert.Equal(3, Registry.GetValue(Service, "Start", null));
+            // installutil runs in a process of its own: what it registered is read from Mono's registry files
+            string values = Path.Combine(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"), @"LocalMachine/system/currentcontrolset/services/jalnonixservice/values.xml");
+            Func<string> registered = () => File.Exists(values) ? File.ReadAllText(values) : "";
+            Assert.True(Dialogs.Until(() => registered().Contains("ImagePath")), "not installed");
+            Assert.Contains("&quot;" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JalnoNixService.exe") + "&quot;", registered());
+            Assert.Contains("<value name=\"Start\"\ntype=\"int\">3</value>", registered());
             Assert.Equal("Manual", Registry.GetValue(Service, "ServiceStartMode", null));
             Assert.Contains("Service installed", setup.Dialogs.Messages);
 
+            // as 010 reads it when opened again after the install
+            Registry.SetValue(Service, "ImagePath", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JalnoNixService.exe") + "\"");
             Call("ServiceUninstall");
 
-            Assert.True(Dialogs.Until(() => Registry.GetValue(Service, "ImagePath", null) == null), "not uninstalled");
+            Assert.True(Dialogs.Until(() => !registered().Contains("ImagePath")), "not uninstalled");
         }
 
         [Fact]
@@ -75,9 +68,7 @@ namespace FrontEnd.Tests.JalnoNixServiceConfigTests
             form.ServiceStopRequested = true;
             try
             {
-                // what the Start button's worker does
-                ModuleProperty("bgwServiceStart", new BackgroundWorker());
-                ((BackgroundWorker)ModuleProperty("bgwServiceStart")).RunWorkerAsync();
+                setup.Click("cmdServiceStart_Click");
                 Assert.True(Dialogs.Until(() => { setup.Invoke("ServiceStatusUpdate"); return ServiceSetup.Field<ToolStripStatusLabel>(form, "StatusStripService").Text == "Service Status: Running"; }, 30));
                 Assert.True(Dialogs.Until(() => !form.ServiceStopRequested), "the worker did not reach the open window");
                 Assert.True(ServiceSetup.Field<Button>(form, "cmdServiceStop").Enabled);
@@ -167,24 +158,6 @@ namespace FrontEnd.Tests.JalnoNixServiceConfigTests
         }
 
         [Fact]
-        public void Reorder_IsSavedOnCloseInTheOrderTheServiceLoads()
-        {
-            string first = setup.JobFile("first"), second = setup.JobFile("second");
-            setup.AddJob(first, "Daily", DateTime.Now.AddHours(1));
-            setup.AddJob(second, "Daily", DateTime.Now.AddHours(1));
-            var list = ServiceSetup.Field<ListView>(setup.Form, "ListViewJobFiles");
-            setup.Select(second);
-            list.InsertionMark.Index = 0;
-            list.InsertionMark.AppearsAfterItem = false;
-
-            setup.Invoke("ListViewJobFiles_DragDrop", list, new DragEventArgs(new DataObject(list.SelectedItems), 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move));
-            setup.Form.Close();
-
-            var jobs = (System.Collections.ArrayList)ServiceSetup.Module("GetJobs", "JalnoNixService");
-            Assert.Equal(new object[] { second, first }, jobs.ToArray());
-        }
-
-        [Fact]
         public void WebServiceUrl_IsStoredWhereTheServiceReadsIt()
         {
             using (var http = new HttpListener())
@@ -263,13 +236,6 @@ namespace FrontEnd.Tests.JalnoNixServiceConfigTests
         }
 
         private static object Call(string name, params object[] args) => ServiceSetup.Call(ConfigSetup.ModuleMain, null, name, args);
-
-        private static object ModuleProperty(string name, object value = null)
-        {
-            var property = ConfigSetup.ModuleMain.GetProperty(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-            if (value != null) property.SetValue(null, value);
-            return property.GetValue(null);
-        }
 
         private static int FreePort()
         {

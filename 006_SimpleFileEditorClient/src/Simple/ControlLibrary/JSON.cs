@@ -22,7 +22,8 @@ namespace Simple.ControlLibrary
             try
             {
                 var path = Regex.Replace(template ?? string.Empty, "^%JSON", string.Empty, RegexOptions.IgnoreCase).TrimEnd('%');
-                if (json.IsFullPath())
+                var text = (json ?? string.Empty).TrimStart();
+                if (!text.StartsWith("{") && !text.StartsWith("[") && json.IsFullPath())
                 {
                     if (!FileTypes.IsInType(json, new string[] { "json" })) { json = FileTypes.SetType(json, "json"); }
                     if (!File.Exists(json)) { return string.Empty; }

@@ -83,6 +83,7 @@ namespace Simple.Export
 
             string uniqueFields;
             _variables.TryGetValue("UniqueCheckFields", out uniqueFields);
+            Folders.CreateAnyFolder(Path.GetDirectoryName(Path.GetFullPath(output)));
             var moveTo = s.mSourceFilesLeave ? null : Path.GetDirectoryName(Path.GetFullPath(output));
             var data = IndexData.Build(indexFile, s.Delimiter, s.FieldNames, s.FieldTypes, imageFolder, s.Encoding, uniqueFields, moveTo);
 
@@ -93,7 +94,6 @@ namespace Simple.Export
                 else if (s.mDuplicatesSaveBoth && !s.mDuplicatesOverwrite) { output = NextFreeName(output); }
                 else if (!s.mDuplicatesOverwrite) { throw new IOException("The output file exists already: " + output); }
             }
-            Folders.CreateAnyFolder(Path.GetDirectoryName(Path.GetFullPath(output)));
             var args = new XsltArgumentList();
             args.AddParam("ImageFolder", string.Empty, imageFolder ?? string.Empty);
             args.AddParam("OutputFile", string.Empty, output);

@@ -1,7 +1,8 @@
 // Members of the product's shared helper library (Simple.FileFunctions) that only 006 calls:
-// data files split beside PDFs, zip extraction, connection strings for logs, the event log, cloud
+// data files split beside PDFs, connection strings for logs, the event log, cloud
 // OCR engine names. Their jobs belong to later issues and throw until then, except where noted.
-// (MAPI mail, database updates, invoice line items, the job hand-off and web upload have files of their own.)
+// (MAPI mail, database updates, zip extraction, invoice line items, the job hand-off and web upload
+// have files of their own.)
 using System;
 using System.Collections.Generic;
 
@@ -56,11 +57,6 @@ namespace Simple.FileFunctions
             }
             return records;
         }
-    }
-
-    public static class ZipExtract
-    {
-        public static string ExtractFolder(string folder, bool recurse, bool deleteArchives) { throw new NotImplementedException("Zip extraction: a later issue."); }
     }
 
     public static class ConnectionSecrets

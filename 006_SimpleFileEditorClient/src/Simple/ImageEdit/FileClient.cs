@@ -863,7 +863,7 @@ namespace Simple.ImageEdit
         public void BurnAnnotations(string FileName, bool AddDemo)
         {
             if (!AddDemo) { return; }
-            ImprintImage(FileName, "DEMO", 1, 0, new Point(0, 0), 72, "DejaVu Sans", false, 0, "", false, false, false, true, false, 0.3, 45);
+            ImprintImage(FileName, "DEMO", 1, 0, new Point(0, 0), 72, "DejaVu Sans", false, 0, "", false, false, false, true, false, 1.0, 45);
         }
 
         /// <summary>
