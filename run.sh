@@ -12,7 +12,7 @@ export TESSDATA_PREFIX="${TESSDATA_PREFIX:-}"
 [ -n "$TESSDATA_PREFIX" ] || unset TESSDATA_PREFIX
 OUT="$ROOT/bin"                       # where each project's build output lies: bin/<Project>/
 
-APT_PACKAGES="mono-complete xvfb xauth matchbox-window-manager x11-utils imagemagick mariadb-server mariadb-client odbc-mariadb unixodbc tesseract-ocr tesseract-ocr-eng poppler-utils python3-pyftpdlib"
+APT_PACKAGES="mono-complete xvfb xauth matchbox-window-manager x11-utils imagemagick mariadb-server mariadb-client odbc-mariadb unixodbc tesseract-ocr tesseract-ocr-eng poppler-utils python3-pyftpdlib cups-daemon cups-client"
 
 install() {
   local missing=""
@@ -72,6 +72,7 @@ coversheet_db() {
 
 services() {
   :
+  "$ROOT/006_SimpleFileEditorClient/example/file-printer.sh" && export CUPS_SERVER=127.0.0.1:6631   # 006 AnnoViewer.PrintFile
   mariadb_start
   coversheet_db
 }
@@ -87,7 +88,7 @@ run_tests() {
   with_display
   local log="$RUN/tests.log" rc=0
   # a test that hangs (a modal box nobody closes) must not hold the run past CI's time
-  (cd "$OUT/FrontEnd.Tests" && timeout -k 10 2700 mono "$runner" FrontEnd.Tests.dll -parallel none -noshadow -verbose) 2>&1 | tee "$log" || rc=$?
+  (cd "$OUT/FrontEnd.Tests" && timeout -k 10 2700 mono --debug "$runner" FrontEnd.Tests.dll -parallel none -noshadow -verbose) 2>&1 | tee "$log" || rc=$?
   [ "${PIPESTATUS[0]}" = 0 ] || rc=1
   local total failed skipped
   total=$(grep -oE 'Total: [0-9]+' "$log" | tail -1 | grep -oE '[0-9]+' || echo 0)
@@ -154,6 +155,7 @@ start() {
       echo "logs: $s/log, sent: $s/output, FTP: $s/ftp, mail: $s/mail.log" ;;
     FileEditorClient)   # 006 as its host uses it: activate [hide] | JOB get NAME | JOB set NAME VALUE [SAVEAS] | JOB log LOGFILE | new | view FILE [SECONDS]
       export MONO_REGISTRY_PATH="$RUN/fileeditorclient/registry"
+      "$ROOT/006_SimpleFileEditorClient/example/file-printer.sh" && export CUPS_SERVER=127.0.0.1:6631   # print: .run/fileprinter/out/printed.ps
       with_display
       # FileClient starts ScanProcess.exe beside it and ABBYY/OCRFineReader.exe: 008's and 004's builds, laid out there
       ln -sfn ../OCRFineReader "$OUT/FileEditorClientExample/ABBYY"
@@ -161,10 +163,12 @@ start() {
       mono "$OUT/FileEditorClientExample/FileEditorClientExample.exe" "${@:-activate}" ;;
     JalnoNixService)   # 002 under mono-service (foreground; lock file in the registry folder), installed first as 010 would
       mkdir -p "$MONO_REGISTRY_PATH"
+      local lock="$MONO_REGISTRY_PATH/JalnoNixService.lock"
+      if [ -f "$lock" ] && kill -0 "$(cat "$lock")" 2>/dev/null; then echo "JalnoNixService runs already (pid $(cat "$lock"))" >&2; exit 1; fi
+      rm -f "$lock"   # left by a service that was killed
       grep -qs ImagePath "$MONO_REGISTRY_PATH/LocalMachine/system/currentcontrolset/services/jalnonixservice/values.xml" \
         || mono "$OUT/InstallUtil/installutil.exe" "$OUT/JalnoNixService/JalnoNixService.exe"
-      exec mono /usr/lib/mono/4.5/mono-service.exe -l:"$MONO_REGISTRY_PATH/JalnoNixService.lock" \
-        -d:"$OUT/JalnoNixService" "$OUT/JalnoNixService/JalnoNixService.exe" ;;
+      exec mono /usr/lib/mono/4.5/mono-service.exe -l:"$lock" -d:"$OUT/JalnoNixService" "$OUT/JalnoNixService/JalnoNixService.exe" ;;
     JalnoNixServiceConfig)   # 010's main window under Xvfb (or $DISPLAY), on the same registry folder as JalnoNixService
       with_display
       (cd "$OUT/JalnoNixServiceConfig" && mono JalnoNixServiceConfig.exe "$@") ;;

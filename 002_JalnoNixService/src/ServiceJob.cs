@@ -983,8 +983,8 @@ namespace JalnoNixService
                     {
                         this._lngInterval = constWeek;
 
-                        // Days until the start date's weekday, from 0 to 6. For example, from
-                        // Friday (5) to Tuesday (2) is -3 + 7 = 4 days.
+                        // Days until the start date's weekday, from 0 to 7 (7: today, its time
+                        // passed). For example, from Friday (5) to Tuesday (2) is -3 + 7 = 4 days.
                         var tempDay = (int)_dateStartDate.DayOfWeek - (int)now.DayOfWeek;
                         // Today is the day but its time has passed: next week.
                 if (tempDay < 0 || (tempDay == 0 && diffResult.TotalMilliseconds < 0.0)) { tempDay = tempDay + 7; }

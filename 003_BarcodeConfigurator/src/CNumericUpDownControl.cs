@@ -236,7 +236,7 @@ namespace BarcodeConfigurator
             this.nudValue.Name = "nudValue";
             this.nudValue.Size = new System.Drawing.Size(146, 20);
             this.nudValue.TabIndex = 1;
-            this.nudValue.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
+            // Left-aligned: Mono draws no text in a right-aligned NumericUpDown.
             //
             // CNumericUpDownControl
             //

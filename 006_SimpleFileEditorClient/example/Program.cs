@@ -18,15 +18,20 @@ namespace FileEditorClientExample
     ///   JOB pages|split|merge|... FILE ... file, page, folder and image operations (FileOps.cs)
     ///   JOB xslt|report|datopt|upload|... export, database, web, e-mail, workflow and hand-off operations (Exports.cs)
     ///   new                               FileClient.New()
-    ///   view FILE [SECONDS]               AnnoViewer on FILE, shown for SECONDS (default 5)
+    ///   view FILE [SECONDS] [PAGE] [ZOOM] AnnoViewer on FILE, shown for SECONDS (default 5) at PAGE and PageZoom ZOOM
+    ///   print FILE                        AnnoViewer on FILE, PrintFile() to the default printer
     /// </summary>
     internal static class Program
     {
         [STAThread]
         private static int Main(string[] args)
         {
-            if (args.Length == 0) { Console.WriteLine("usage: activate [hide] | JOB get|set|log ... | new | view FILE [SECONDS]"); return 2; }
-            if (args[0] == "view") { return View(args[1], args.Length > 2 ? int.Parse(args[2]) : 5); }
+            if (args.Length == 0) { Console.WriteLine("usage: activate [hide] | JOB get|set|log ... | new | view FILE [SECONDS] [PAGE] [ZOOM] | print FILE"); return 2; }
+            if (args[0] == "view" || args[0] == "print")
+            {
+                return View(args[1], args.Length > 2 ? int.Parse(args[2]) : 5, args.Length > 3 ? int.Parse(args[3]) : 1,
+                    args.Length > 4 ? double.Parse(args[4], System.Globalization.CultureInfo.InvariantCulture) : 0, args[0] == "print");
+            }
 
             var client = new FileClient();
             var hide = args[0] != "activate" || (args.Length > 1 && args[1] == "hide");
@@ -79,7 +84,7 @@ namespace FileEditorClientExample
         }
 
         /// <summary>Shows an AnnoViewer on the file, as the host's form holds it, for some seconds.</summary>
-        private static int View(string file, int seconds)
+        private static int View(string file, int seconds, int page, double zoom, bool print)
         {
             using (var form = new Form { Text = "AnnoViewer - " + Path.GetFileName(file), Width = 900, Height = 700 })
             {
@@ -90,7 +95,10 @@ namespace FileEditorClientExample
                 form.Shown += (s, e) =>
                 {
                     viewer.Image = Path.GetFullPath(file);
+                    viewer.PageNumber = page;
+                    if (zoom > 0) { viewer.PageZoom = zoom; }
                     Console.WriteLine("AnnoViewer: " + file + ", " + viewer.PageCount + " page(s), page " + viewer.PageNumber + ", colour depth " + viewer.ColorDepth);
+                    if (print) { viewer.PrintFile(); Console.WriteLine("PrintFile: sent to the default printer"); timer.Interval = 1000; }
                     timer.Start();
                 };
                 Application.Run(form);

@@ -90,6 +90,11 @@ namespace System.ServiceProcess
                 throw new InvalidOperationException("Cannot start service " + ServiceName + " on computer '.'.",
                     new InvalidOperationException("An instance of the service is already running."));
 
+            // A lock file left by a service that did not end cleanly (killed) would keep
+            // mono-service from starting: the service is known not to run, so it goes.
+            if (File.Exists(LockFile(ServiceName)))
+                File.Delete(LockFile(ServiceName));
+
             // mono-service puts the service in the background and returns.
             var info = new ProcessStartInfo("mono-service",
                 "-l:\"" + LockFile(ServiceName) + "\" -d:\"" + Path.GetDirectoryName(image) + "\" \"" + image + "\"");

@@ -106,13 +106,18 @@ namespace FrontEnd.Tests.JalnoNixServiceTests
         [Fact]
         public void NoJobsAndNoWebService_TheServiceStopsItself()
         {
+            ServiceSetup.EndService();
+            // the service reads the registry from Mono's files: the empty Jobs key is written out first
+            using (var jobs = Registry.LocalMachine.OpenSubKey(ServiceSetup.ServiceKey + @"\Jobs", true)) jobs.Flush();
             string program = ServiceSetup.Service.Location;
             string lockFile = ServiceSetup.LockFile;
             var service = Process.Start(new ProcessStartInfo("mono",
-                "/usr/lib/mono/4.5/mono-service.exe -l:\"" + lockFile + "\" \"" + program + "\"") { UseShellExecute = false });
+                "/usr/lib/mono/4.5/mono-service.exe -l:\"" + lockFile + "\" \"" + program + "\"") { UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true });
             try
             {
                 Assert.True(service.WaitForExit(30000), "the service kept running with nothing to do");
+                // ended by the stop it asked for (SIGTERM), not by a failed start
+                Assert.True(143 == service.ExitCode, service.StandardOutput.ReadToEnd() + service.StandardError.ReadToEnd());
             }
             finally
             {

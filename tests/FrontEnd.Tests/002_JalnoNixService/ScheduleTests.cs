@@ -32,5 +32,19 @@ namespace FrontEnd.Tests.JalnoNixServiceTests
 
             Assert.Equal(TimeSpan.Parse(expected), TimeSpan.FromMilliseconds(countdown));
         }
+
+        [Fact]
+        public void AStartBeyondWhatATimerWaits_IsReachedInSteps()
+        {
+            // monthly on yesterday's day: 27 days or more ahead, past a timer's 24.8 days
+            string job = setup.JobFile("monthly");
+            setup.AddJob(job, "Monthly", DateTime.Now.AddDays(-1));
+
+            var loaded = setup.Load("monthly");
+
+            var timer = ServiceSetup.Field<System.Timers.Timer>(loaded, "JobStartCountdownTimer");
+            Assert.Equal(int.MaxValue, timer.Interval);
+            Assert.True(ServiceSetup.Field<double>(loaded, "_dblCountdownLeft") > 0);
+        }
     }
 }

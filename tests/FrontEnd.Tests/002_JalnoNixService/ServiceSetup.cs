@@ -28,7 +28,7 @@ namespace FrontEnd.Tests.JalnoNixServiceTests
         public ServiceSetup()
         {
             Directory.CreateDirectory(Folder);
-            Registry.LocalMachine.DeleteSubKeyTree(ServiceKey, false);
+            DeleteServiceKey();
             Registry.LocalMachine.CreateSubKey(ServiceKey + @"\Jobs").Dispose();
             // the launched stand-in inherits this
             Environment.SetEnvironmentVariable("JALNONIX_RECORD", Record);
@@ -67,6 +67,9 @@ namespace FrontEnd.Tests.JalnoNixServiceTests
             Registry.SetValue(key, "RunState", 1);
             Registry.SetValue(key, "CmdArguments", arguments);
             Registry.SetValue(key, "LogLevel", logLevel);
+            // out to Mono's files now, for a service started from here to read
+            foreach (string written in new[] { ServiceKey + @"\Jobs", ServiceKey + @"\" + name })
+                using (var k = Registry.LocalMachine.OpenSubKey(written, true)) k.Flush();
         }
 
         /// <summary>The service's wrapper of one job, as OnStart loads it.</summary>
@@ -108,6 +111,9 @@ namespace FrontEnd.Tests.JalnoNixServiceTests
         public static void EndService()
         {
             try { System.Diagnostics.Process.GetProcessById(int.Parse(File.ReadAllText(LockFile).Trim())).Kill(); } catch (Exception) { }
+            // a killed service leaves its lock file, which would keep the next one from starting
+            Thread.Sleep(200);
+            File.Delete(LockFile);
         }
 
         public static object Module(string name, params object[] args)
@@ -122,10 +128,25 @@ namespace FrontEnd.Tests.JalnoNixServiceTests
                     ((System.Timers.Timer)field.GetValue(owner))?.Stop();
         }
 
+        private static void DeleteServiceKey()
+        {
+            try
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(ServiceKey, false);
+            }
+            catch (IOException)
+            {
+                // another process (installutil /u) removed its folder under this process's cached
+                // key: put the folder back so Mono's registry can drop the key too
+                Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"), "LocalMachine", ServiceKey.ToLowerInvariant().Replace('\\', '/')));
+                Registry.LocalMachine.DeleteSubKeyTree(ServiceKey, false);
+            }
+        }
+
         public virtual void Dispose()
         {
             foreach (var job in jobs) StopTimers(job);
-            Registry.LocalMachine.DeleteSubKeyTree(ServiceKey, false);
+            DeleteServiceKey();
             Environment.SetEnvironmentVariable("JALNONIX_RECORD", null);
             try { Directory.Delete(Folder, true); } catch (IOException) { }
         }

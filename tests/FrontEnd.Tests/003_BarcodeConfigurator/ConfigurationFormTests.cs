@@ -72,8 +72,9 @@ namespace FrontEnd.Tests.Part003
                 DialogDriver.Pump();
 
                 Assert.Single(d.Answered);
-                Assert.Equal(before, d.Preview.BarWidth);
-                Assert.Equal(before, barWidth.Value);
+                // The box shows millimetres to one decimal, so the value comes back as 0.5 mm.
+                Assert.Equal(before, d.Preview.BarWidth, 3);
+                Assert.Equal(before, barWidth.Value, 3);
                 Assert.False(d.Preview.ErrorOccured);
             }
         }
@@ -123,13 +124,13 @@ namespace FrontEnd.Tests.Part003
             {
                 d.Form.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
                 d.Then(() => d.SelectType(Symbology.QRCode))
-                 .Then(() => d.Get<RadioButton>("rbt90").Checked = true)
+                 .Then(() => { d.Get<RadioButton>("rbt90").Checked = true; })
                  .Then(() => d.Get<Button>("btnOK").PerformClick());
 
                 Assert.Equal(DialogResult.OK, d.ShowDialog());
                 Assert.Equal(Symbology.QRCode, d.Source.Symbology);
                 Assert.Equal(Rotate.Rotate90, d.Source.Rotate);
-                Assert.Equal(0.02f, d.Source.BarWidth);
+                Assert.Equal(0.02f, d.Source.BarWidth, 3);
                 Assert.Contains("Symbology", changed);
                 Assert.DoesNotContain("DisplayCode", changed);
                 Assert.Empty(d.Answered);
@@ -155,49 +156,53 @@ namespace FrontEnd.Tests.Part003
                 d.Then(() =>
                 {
                     CBarcodeTypeBase panel = DialogDriver.Field<CBarcodeTypeBase>(d.Form, "m_btbActiveControlSet");
-                    DialogDriver.Field<CSupplementControl>(panel, "m_cscSupplementControl").EanUpcSupplementSeparation = 0.3f;
+                    DialogDriver.Field<CSupplementControl>(panel, "m_cscSupplementControl").EanUpcSupplementSeparation = 0.5f;
                 })
                  .Then(() => d.Get<Button>("btnOK").PerformClick());
 
                 Assert.Equal(DialogResult.OK, d.ShowDialog());
                 Assert.Empty(d.Answered);
-                Assert.Equal(0.3f, source.EanUpcSupplementSeparation, 3);
+                Assert.Equal(0.5f, source.EanUpcSupplementSeparation, 3);
             }
         }
 
         [Fact]
         public void Code128WithoutChecksumWarnsAndNoKeepsTheDialogOpen()
         {
-            using (DialogDriver d = new DialogDriver(Barcode(Symbology.Code39)))
+            BarcodeProfessional source = Barcode(Symbology.Code39);
+            using (DialogDriver d = new DialogDriver(source))
             {
-                CheckBox addChecksum = null;
+                bool openAfterNo = false;
+                Symbology sourceAfterNo = Symbology.UPCA;
                 d.Then(() => d.SelectType(Symbology.Code128))
-                 .Then(() => { addChecksum = (CheckBox)d.Editor("AddChecksum"); addChecksum.Checked = false; })
+                 .Then(() => { ((CheckBox)d.Editor("AddChecksum")).Checked = false; })
                  .Then(() => d.Get<Button>("btnOK").PerformClick())
                  .Answer(DialogDriver.Click("btnNo", true))
                  .Then(() =>
                  {
                      // Still open, and nothing written back yet.
-                     Assert.True(d.Form.Visible);
-                     Assert.Equal(Symbology.Code39, d.Source.Symbology);
+                     openAfterNo = d.Form.Visible;
+                     sourceAfterNo = d.Source.Symbology;
                      d.Get<Button>("btnOK").PerformClick();
                  })
                  .Answer(DialogDriver.Click("btnYes", false));
 
                 Assert.Equal(DialogResult.OK, d.ShowDialog());
+                Assert.True(openAfterNo);
+                Assert.Equal(Symbology.Code39, sourceAfterNo);
                 Assert.Equal(new[] { "Code128 Checksum Warning", "Code128 Checksum Warning" }, d.Answered);
                 Assert.Equal(Symbology.Code128, d.Source.Symbology);
                 Assert.False(d.Source.AddChecksum);
                 Assert.False(RegSettings.Instance.ShowCode128ChecksumWarning);
+            }
 
-                // "Don't show again" holds: the next OK closes without asking.
-                using (DialogDriver again = new DialogDriver(d.Source))
-                {
-                    RegSettings.Instance.ShowCode128ChecksumWarning = false;
-                    again.Then(() => again.Get<Button>("btnOK").PerformClick());
-                    Assert.Equal(DialogResult.OK, again.ShowDialog());
-                    Assert.Empty(again.Answered);
-                }
+            // "Don't show again" holds: the next OK closes without asking.
+            using (DialogDriver again = new DialogDriver(source))
+            {
+                RegSettings.Instance.ShowCode128ChecksumWarning = false;
+                again.Then(() => again.Get<Button>("btnOK").PerformClick());
+                Assert.Equal(DialogResult.OK, again.ShowDialog());
+                Assert.Empty(again.Answered);
             }
         }
 

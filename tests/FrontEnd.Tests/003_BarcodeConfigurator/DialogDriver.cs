@@ -87,9 +87,11 @@ namespace FrontEnd.Tests.Part003
             return this;
         }
 
+        /// <summary>Queues a step posted to the dialog, so that a box it opens runs its own loop
+        /// outside the timer's tick (Mono ticks no timer inside its own handler).</summary>
         public DialogDriver Then(Action step)
         {
-            return Then(() => { step(); return true; });
+            return Then(() => { Form.BeginInvoke(step); return true; });
         }
 
         /// <summary>Waits for a box other than the dialog, records its caption and answers it.</summary>
@@ -101,7 +103,7 @@ namespace FrontEnd.Tests.Part003
                 if (box == null)
                     return false;
                 Answered.Add(box.Text);
-                answer(box);
+                box.BeginInvoke(new Action(() => answer(box)));
                 return true;
             });
         }

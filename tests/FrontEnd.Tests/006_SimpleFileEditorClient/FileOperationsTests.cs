@@ -351,11 +351,29 @@ namespace FrontEnd.Tests.FileEditorClientTests
         }
 
         [Fact]
-        public void BurnWithDemoMarksEveryPage()
+        public void BurnDrawsThePageAnnotationsIntoTheImage()
         {
-            Tiff("a.tif", 2);
-            _client.BurnAnnotations(F("a.tif"), true);
-            Assert.True(BlackPixels(F("a.tif"), 0) > 0 && BlackPixels(F("a.tif"), 1) > 0);
+            using (var page = new AtalaImage(200, 100, PixelFormat.Pixel24bppBgr, Color.White)) { page.Save(F("a.tif"), new TiffEncoder(), null); }
+            // a black rectangle on the page's annotation layer, as the viewer saves it
+            using (var viewer = new Atalasoft.Annotate.UI.AnnotateViewer())
+            {
+                var layer = new Atalasoft.Annotate.UI.LayerAnnotation();
+                viewer.Annotations.Layers.Add(layer);
+                layer.Items.Add(new Atalasoft.Annotate.UI.RectangleAnnotation { Bounds = new RectangleF(10, 10, 50, 40), Fill = new Atalasoft.Annotate.AnnotationBrush(Color.Black) });
+                var xmp = viewer.Annotations.Save(layer, new Atalasoft.Annotate.Formatters.XmpFormatter());
+                using (var tiff = new Atalasoft.Imaging.Codec.Tiff.UpdateableTiffFile(F("a.tif")))
+                {
+                    tiff.ReplaceTiffTag(0, new Atalasoft.Imaging.Codec.Tiff.TiffTag(Atalasoft.Imaging.Codec.Tiff.TiffTagID.XmpData, xmp, Atalasoft.Imaging.Codec.Tiff.TiffTagDataType.Byte));
+                    tiff.Save(F("a.tif"));
+                }
+            }
+            Assert.Equal(0, BlackPixels(F("a.tif"), 0));
+            _client.BurnAnnotations(F("a.tif"), false);
+            Assert.InRange(BlackPixels(F("a.tif"), 0), 50 * 40 * 9 / 10, 51 * 41);
+            using (var fs = File.OpenRead(F("a.tif"))) { Assert.Null(new Atalasoft.Imaging.Metadata.XmpParser().BytesFromImage(fs, 0)); } // no layer left
+
+            _client.BurnAnnotations(F("a.tif"), true); // the demo mark
+            Assert.True(BlackPixels(F("a.tif"), 0) > 51 * 41);
         }
 
         private static int BlackPixels(string file, int frame)

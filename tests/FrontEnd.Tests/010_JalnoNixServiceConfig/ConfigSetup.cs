@@ -132,7 +132,11 @@ namespace FrontEnd.Tests.JalnoNixServiceConfigTests
 
         public override void Dispose()
         {
-            if (form != null && !form.IsDisposed) form.Close();
+            if (form != null && !form.IsDisposed)
+            {
+                form.Close();
+                form.Dispose();
+            }
             Dialogs.Dispose();
             Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\JalnoNix", false);
             base.Dispose();

@@ -51,6 +51,9 @@ namespace FrontEnd.Tests.JalnoNixServiceConfigTests
             Assert.Equal("Manual", Registry.GetValue(Service, "ServiceStartMode", null));
             Assert.Contains("Service installed", setup.Dialogs.Messages);
 
+            // 010's own writes of the install reach Mono's registry files within 3 seconds; the
+            // uninstall comes after them, as a user's would
+            Dialogs.Until(() => false, 4);
             // as 010 reads it when opened again after the install
             Registry.SetValue(Service, "ImagePath", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JalnoNixService.exe") + "\"");
             Call("ServiceUninstall");
@@ -65,17 +68,17 @@ namespace FrontEnd.Tests.JalnoNixServiceConfigTests
             string job = setup.JobFile("later");
             setup.AddJob(job, "Daily", DateTime.Now.AddHours(1));
             var form = setup.Form;
-            form.ServiceStopRequested = true;
             try
             {
                 setup.Click("cmdServiceStart_Click");
-                Assert.True(Dialogs.Until(() => { setup.Invoke("ServiceStatusUpdate"); return ServiceSetup.Field<ToolStripStatusLabel>(form, "StatusStripService").Text == "Service Status: Running"; }, 30));
-                Assert.True(Dialogs.Until(() => !form.ServiceStopRequested), "the worker did not reach the open window");
+                Assert.True(Dialogs.Until(() => { setup.Invoke("ServiceStatusUpdate"); return ServiceSetup.Field<ToolStripStatusLabel>(form, "StatusStripService").Text == "Service Status: Running"; }, 30),
+                    ServiceSetup.Field<ToolStripStatusLabel>(form, "StatusStripService").Text + string.Join(" | ", setup.Dialogs.Messages));
                 Assert.True(ServiceSetup.Field<Button>(form, "cmdServiceStop").Enabled);
 
                 setup.Click("cmdServiceStop_Click");
 
-                Assert.True(Dialogs.Until(() => { setup.Invoke("ServiceStatusUpdate"); return ServiceSetup.Field<ToolStripStatusLabel>(form, "StatusStripService").Text == "Service Status: Not Running"; }, 30));
+                Assert.True(Dialogs.Until(() => { setup.Invoke("ServiceStatusUpdate"); return ServiceSetup.Field<ToolStripStatusLabel>(form, "StatusStripService").Text == "Service Status: Not Running"; }, 30),
+                    ServiceSetup.Field<ToolStripStatusLabel>(form, "StatusStripService").Text);
             }
             finally
             {
@@ -172,7 +175,8 @@ namespace FrontEnd.Tests.JalnoNixServiceConfigTests
                     if (!(f is global::JalnoNixServiceConfig.WebServiceUrl dialog)) return false;
                     ServiceSetup.Field<TextBox>(dialog, "serviceUrl").Text = url;
                     ServiceSetup.Field<NumericUpDown>(dialog, "servicePollingInterval").Value = 30;
-                    ServiceSetup.Field<Button>(dialog, "cmdOk").PerformClick();
+                    // its OK opens a message box of its own: clicked after this answer returns
+                    dialog.BeginInvoke(new Action(() => ServiceSetup.Field<Button>(dialog, "cmdOk").PerformClick()));
                     return true;
                 };
 

@@ -857,13 +857,45 @@ namespace Simple.ImageEdit
         }
 
         /// <summary>
-        /// Burns the annotations into the pages. The annotation layers belong to the viewer (a later issue), so only the
-        /// demo mark is drawn: with AddDemo "DEMO" goes across every page.
+        /// Burns the annotations of a TIFF's pages (the XMP layer the viewer saves with each page) into the page
+        /// images, which then keep no annotation layer. With AddDemo "DEMO" goes across every page.
+        /// PDF annotations are left as they are.
         /// </summary>
         public void BurnAnnotations(string FileName, bool AddDemo)
         {
+            if (FileTypes.IsInType(FileName, "tif"))
+            {
+                var layers = new List<byte[]>();
+                using (var fs = new FileStream(FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                {
+                    var count = RegisteredDecoders.GetImageInfo(fs).FrameCount;
+                    for (int i = 0; i < count; i++) { layers.Add(new Atalasoft.Imaging.Metadata.XmpParser().BytesFromImage(fs, i)); }
+                }
+                if (layers.Any(l => l != null))
+                {
+                    var page = 0;
+                    WritePages(AllPages(FileName), FileName, image => Burnt(image, layers[page++]));
+                }
+            }
             if (!AddDemo) { return; }
             ImprintImage(FileName, "DEMO", 1, 0, new Point(0, 0), 72, "DejaVu Sans", false, 0, "", false, false, false, true, false, 1.0, 45);
+        }
+
+        /// <summary>The page with the annotations of its XMP layer drawn in, as the annotation viewer burns them.</summary>
+        private static AtalaImage Burnt(AtalaImage image, byte[] layer)
+        {
+            if (layer == null) { return image; }
+            using (var viewer = new Atalasoft.Annotate.UI.AnnotateViewer())
+            {
+                viewer.Image = image;
+                var annotations = new Atalasoft.Annotate.UI.LayerAnnotation();
+                viewer.Annotations.Layers.Add(annotations);
+                viewer.Annotations.Load(layer, annotations, Atalasoft.Annotate.AnnotationDataFormat.Xmp);
+                viewer.Burn();
+                var result = (AtalaImage)viewer.Image.Clone();
+                if (image.PixelFormat != PixelFormat.Pixel1bppIndexed) { return result; }
+                using (result) { return result.GetChangedPixelFormat(PixelFormat.Pixel1bppIndexed); }
+            }
         }
 
         /// <summary>
