@@ -86,15 +86,21 @@ run_tests() {
   mkdir -p "$RUN/test-home"
   export HOME="$RUN/test-home"
   with_display
-  local log="$RUN/tests.log" rc=0
-  # a test that hangs (a modal box nobody closes) must not hold the run past CI's time
-  (cd "$OUT/FrontEnd.Tests" && timeout -k 10 2700 mono --debug "$runner" FrontEnd.Tests.dll -parallel none -noshadow -verbose) 2>&1 | tee "$log" || rc=$?
-  [ "${PIPESTATUS[0]}" = 0 ] || rc=1
-  local total failed skipped
-  total=$(grep -oE 'Total: [0-9]+' "$log" | tail -1 | grep -oE '[0-9]+' || echo 0)
-  failed=$(grep -oE 'Failed: [0-9]+' "$log" | tail -1 | grep -oE '[0-9]+' || echo 0)
-  skipped=$(grep -oE 'Skipped: [0-9]+' "$log" | tail -1 | grep -oE '[0-9]+' || echo 0)
-  grep -q 'Errors: 0' "$log" || rc=1
+  # one test process per part (test namespace), so that a part's windows, threads and native
+  # state do not reach the next; a test that hangs (a modal box nobody closes) is ended in time
+  local rc=0 total=0 failed=0 skipped=0 ns log t f k
+  for ns in $(grep -rhoP '^namespace \K[\w.]+' tests/FrontEnd.Tests --include=*.cs | sort -u); do
+    log="$RUN/tests-$ns.log"
+    (cd "$OUT/FrontEnd.Tests" && timeout -k 10 900 mono --debug "$runner" FrontEnd.Tests.dll -parallel none -noshadow -verbose -namespace "$ns") >"$log" 2>&1 || rc=1
+    grep -E '\[FAIL\]|^\s+(Assert|Expected|Actual|System\.)' "$log" | head -40 || true
+    t=$(grep -oE 'Total: [0-9]+' "$log" | tail -1 | grep -oE '[0-9]+' || echo 0)
+    f=$(grep -oE 'Failed: [0-9]+' "$log" | tail -1 | grep -oE '[0-9]+' || echo 0)
+    k=$(grep -oE 'Skipped: [0-9]+' "$log" | tail -1 | grep -oE '[0-9]+' || echo 0)
+    grep -q 'Errors: 0' "$log" || { rc=1; echo "$ns: the run did not finish (see $log)"; tail -5 "$log"; }
+    [ "$t" != 0 ] || rc=1
+    echo "$ns: $t tests, $f failed"
+    total=$((total + t)); failed=$((failed + f)); skipped=$((skipped + k))
+  done
   [ "$failed" = 0 ] || rc=1
   [ "$total" != 0 ] || rc=1
   echo "$((total - failed - skipped)) passed, $failed failed, $skipped skipped"
@@ -153,7 +159,7 @@ start() {
       sleep 1
       ${1:+timeout -s TERM "$1"} mono-service --no-daemon -l:"$s/service.lock" -d:"$OUT/SimpleSendService" SimpleSendService.exe || true
       echo "logs: $s/log, sent: $s/output, FTP: $s/ftp, mail: $s/mail.log" ;;
-    FileEditorClient)   # 006 as its host uses it: activate [hide] | JOB get NAME | JOB set NAME VALUE [SAVEAS] | JOB log LOGFILE | new | view FILE [SECONDS]
+    FileEditorClient)   # 006 as its host uses it: activate [hide] | JOB get NAME | JOB set NAME VALUE [SAVEAS] | JOB log LOGFILE | new | view FILE [SECONDS] [PAGE] [ZOOM] | print FILE | JOB pages|split|merge|insert|replace|delete|savepage|convert|export|formget|formset|print|list|copy|datasplit|rotate|crop|imprint|burn ... (example/FileOps.cs)
       export MONO_REGISTRY_PATH="$RUN/fileeditorclient/registry"
       "$ROOT/006_SimpleFileEditorClient/example/file-printer.sh" && export CUPS_SERVER=127.0.0.1:6631   # print: .run/fileprinter/out/printed.ps
       with_display

@@ -52,6 +52,13 @@ namespace Atalasoft.Annotate.UI
                 var f = text.Font ?? new AnnotationFont();
                 var style = (f.Bold ? FontStyle.Bold : 0) | (f.Italic ? FontStyle.Italic : 0) | (f.Underline ? FontStyle.Underline : 0) | (f.Strikeout ? FontStyle.Strikeout : 0);
                 float size = (float)Math.Max(1, f.Size * (resolution > 0 ? resolution : 96) / 72.0);
+                if (a is RubberStampAnnotation)
+                    using (var probe = new Font(f.Name ?? "Arial", size, FontStyle.Bold, GraphicsUnit.Pixel))
+                    {
+                        // A stamp's text is made smaller until it fits its box.
+                        var measured = g.MeasureString(text.Text, probe);
+                        size = Math.Max(1, size * Math.Min(1f, Math.Min(b.Width / Math.Max(1, measured.Width), b.Height / Math.Max(1, measured.Height))));
+                    }
                 using (var font = new Font(f.Name ?? "Arial", size, style, GraphicsUnit.Pixel))
                 using (var brush = new SolidBrush(text.FontBrush == null ? Color.Black : text.FontBrush.Color))
                 using (var format = new StringFormat())

@@ -543,7 +543,7 @@ namespace Atalasoft.Annotate.UI
             }
         }
 
-        /// <summary>Opens a frame with one annotation layer, holding what the importers find on that page.</summary>
+        /// <summary>Opens a frame with one annotation layer, holding what an importer finds on that page.</summary>
         public override void Open(string fileName, int frame, bool newFile)
         {
             base.Open(fileName, frame, newFile);
@@ -563,9 +563,13 @@ namespace Atalasoft.Annotate.UI
             Annotations.Layers.Clear();
             var layer = new LayerAnnotation();
             Annotations.Layers.Add(layer);
+            // The annotations come from the first importer that finds any on the page.
             foreach (var importer in DataImporters)
-                foreach (var a in importer.Import(stream, frame, Image == null ? 96 : Image.Resolution.X))
-                    layer.Items.Add(a);
+            {
+                var found = importer.Import(stream, frame, Image == null ? 96 : Image.Resolution.X);
+                foreach (var a in found) layer.Items.Add(a);
+                if (found.Count > 0) break;
+            }
             stream.Position = 0;
         }
 

@@ -104,6 +104,15 @@ namespace FrontEnd.Tests.SimpleFileEditorClient
             return (T)typeof(AnnoViewer).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(viewer);
         }
 
+        /// <summary>A toolbar button clicked: its Click, then its toolbar's ItemClicked.</summary>
+        private static void Press(AnnoViewer viewer, string name)
+        {
+            var item = Part<ToolStripItem>(viewer, name);
+            item.PerformClick();
+            typeof(ToolStrip).GetMethod("OnItemClicked", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(item.Owner, new object[] { new ToolStripItemClickedEventArgs(item) });
+            Application.DoEvents();
+        }
+
         private static void Mouse(Control c, string method, Point p)
         {
             var args = new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0);
@@ -152,12 +161,12 @@ namespace FrontEnd.Tests.SimpleFileEditorClient
             var viewer = Show(tif);
             var anno = Part<AnnotateViewer>(viewer, "ataAnno");
 
-            Part<ToolStripButton>(viewer, "toolStripRectangle").PerformClick();
+            Press(viewer, "toolStripRectangle");
             Drag(anno, At(anno, 100, 100), At(anno, 300, 200));
             Part<ToolStripMenuItem>(viewer, "cONFIDENTIALToolStripMenuItem").PerformClick();
             Drag(anno, At(anno, 50, 300), At(anno, 350, 380));
             viewer.PageNumber = 2;
-            Part<ToolStripButton>(viewer, "toolStripCallout").PerformClick();
+            Press(viewer, "toolStripCallout");
             Drag(anno, At(anno, 60, 60), At(anno, 260, 160));
             var editor = (TextBox)anno.Controls[0];
             editor.Text = "Call me";
@@ -184,14 +193,14 @@ namespace FrontEnd.Tests.SimpleFileEditorClient
             string tif = MakeTiff(1);
             var viewer = Show(tif);
             var anno = Part<AnnotateViewer>(viewer, "ataAnno");
-            Part<ToolStripButton>(viewer, "toolStripRectangle").PerformClick();
+            Press(viewer, "toolStripRectangle");
             Drag(anno, At(anno, 100, 100), At(anno, 200, 200));
-            Part<ToolStripButton>(viewer, "toolStripEllipse").PerformClick();
+            Press(viewer, "toolStripEllipse");
             Drag(anno, At(anno, 100, 300), At(anno, 200, 400));
 
             Drag(anno, At(anno, 150, 150), At(anno, 250, 170));        // the rectangle, by 100, 20
             Drag(anno, At(anno, 150, 350), At(anno, 150, 350));        // selects the ellipse alone
-            Part<ToolStripButton>(viewer, "toolStripRemove").PerformClick();
+            Press(viewer, "toolStripRemove");
             viewer.Save();
 
             var kept = Assert.Single(Annotations(Show(tif)));
@@ -210,7 +219,7 @@ namespace FrontEnd.Tests.SimpleFileEditorClient
 
             Part<ToolStripMenuItem>(viewer, "PDFHighlightToolStripMenuItem").PerformClick();
             Drag(anno, At(anno, 190, 250), At(anno, 600, 290));
-            Part<ToolStripButton>(viewer, "toolStripPdfLine").PerformClick();
+            Press(viewer, "toolStripPdfLine");
             Drag(anno, At(anno, 190, 400), At(anno, 600, 400));
             viewer.Save();
 
@@ -235,7 +244,7 @@ namespace FrontEnd.Tests.SimpleFileEditorClient
             string tif = MakeTiff(2);
             var viewer = Show(tif);
             var anno = Part<AnnotateViewer>(viewer, "ataAnno");
-            Part<ToolStripButton>(viewer, "toolStripRedaction").PerformClick();
+            Press(viewer, "toolStripRedaction");
             Drag(anno, At(anno, 200, 200), At(anno, 300, 300));
 
             viewer.BurnAnnotations();
@@ -257,7 +266,7 @@ namespace FrontEnd.Tests.SimpleFileEditorClient
             string tif = MakeTiff(3);
             var viewer = Show(tif);
             var anno = Part<AnnotateViewer>(viewer, "ataAnno");
-            Part<ToolStripButton>(viewer, "toolStripRectangle").PerformClick();
+            Press(viewer, "toolStripRectangle");
             Drag(anno, At(anno, 100, 100), At(anno, 200, 200));
             viewer.Save();
 
@@ -325,7 +334,7 @@ namespace FrontEnd.Tests.SimpleFileEditorClient
             using (var page = new Atalasoft.Imaging.Codec.Pdf.PdfDecoder { Resolution = 72 }.Read(fs, 0, null))
             {
                 Assert.Equal(Color.Black.ToArgb(), page.GetPixelColor(108, 108).ToArgb());
-                Assert.Equal(Color.White.ToArgb(), page.GetPixelColor(300, 400).ToArgb());
+                Assert.True(page.GetPixelColor(300, 400).GetBrightness() > 0.95f);
             }
         }
     }

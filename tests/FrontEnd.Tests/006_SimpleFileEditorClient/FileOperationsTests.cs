@@ -307,6 +307,38 @@ namespace FrontEnd.Tests.FileEditorClientTests
         }
 
         [Fact]
+        public void PrintSendsEveryPdfPageToTheFilePrinter()
+        {
+            // run.sh's file printer (006_SimpleFileEditorClient/example/file-printer.sh) writes each job where its device says
+            if (Environment.GetEnvironmentVariable("CUPS_SERVER") == null) { Environment.SetEnvironmentVariable("CUPS_SERVER", "127.0.0.1:6631"); }
+            var lpstat = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("lpstat", "-v FilePrinter") { UseShellExecute = false, RedirectStandardOutput = true });
+            var device = lpstat.StandardOutput.ReadToEnd();
+            lpstat.WaitForExit();
+            var printed = new FileInfo(device.Substring(device.IndexOf("tofile:") + 7).Trim());
+            var before = DateTime.UtcNow.AddSeconds(-1);
+
+            _client.PrintPDF(Pdf("a.pdf", 3));
+
+            for (int i = 0; i < 100 && !(printed.Exists && printed.LastWriteTimeUtc >= before); i++) { Thread.Sleep(100); printed.Refresh(); }
+            Assert.True(printed.Exists && printed.LastWriteTimeUtc >= before, "nothing printed to " + printed.FullName);
+            Assert.Contains("%%Pages: 3", File.ReadAllText(printed.FullName));
+        }
+
+        [Fact]
+        public void ProcessTurnsInvertsAndScalesEveryPage()
+        {
+            _client.ProcessFile(Tiff("a.tif", 2), false, false, 90, false, false, false, true, true, false, 50);
+            Assert.Equal(new[] { 40, 40 }, Widths(F("a.tif")));
+            Assert.Equal(40 * 55, BlackPixels(F("a.tif"), 1)); // white turned black, 110 x 80 turned and halved
+
+            _client.ProcessFile(Pdf("a.pdf", 1), false, false, 180, false, false, false, false, false, false, 0);
+            var doc = new Atalasoft.PdfDoc.PdfDocument(F("a.pdf"));
+            Assert.Equal(Atalasoft.PdfDoc.PdfPageRotation.Rotate180, doc.Pages[0].Rotation);
+            doc.Close();
+            Assert.Equal(new[] { "P1" }, Texts(F("a.pdf"))); // only turned: the content stays
+        }
+
+        [Fact]
         public void RotateEvenOrOddPages()
         {
             _client.RotateEvenOdd(Tiff("a.tif", 3), false, true, 90);

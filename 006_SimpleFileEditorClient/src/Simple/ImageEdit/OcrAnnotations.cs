@@ -18,18 +18,17 @@ namespace Simple.ImageEdit
     {
         public static bool HasAnnotations(string fileName)
         {
-            var pages = Read(fileName, out _);
-            if (pages == null) { return false; }
-            foreach (var page in pages) { if (page.Items.Count > 0) { return true; } }
-            return false;
+            int count;
+            return Read(fileName, out _, out count) != null && count > 0;
         }
 
         /// <summary>Adds the annotations of each page of the source to the same page of the PDF destFile.</summary>
         public static void CarryOver(string sourceFile, string destFile)
         {
             Dpi[] resolutions;
-            var pages = Read(sourceFile, out resolutions);
-            if (pages == null || !FileTypes.IsPDF(destFile)) { return; }
+            int count;
+            var pages = Read(sourceFile, out resolutions, out count);
+            if (pages == null || count == 0 || !FileTypes.IsPDF(destFile)) { return; }
             var sizes = new System.Drawing.SizeF[pages.Count];
             using (var fs = new FileStream(destFile, FileMode.Open, FileAccess.ReadWrite))
             {
@@ -38,23 +37,24 @@ namespace Simple.ImageEdit
             }
         }
 
-        /// <summary>The annotations of each page, placed in pixels at the page's resolution; null for other files.</summary>
-        private static AnnotationDataCollection Read(string fileName, out Dpi[] resolutions)
+        /// <summary>The annotations of each page, placed in pixels at the page's resolution, and how many; null for other files.</summary>
+        private static AnnotationDataCollection Read(string fileName, out Dpi[] resolutions, out int count)
         {
             resolutions = null;
+            count = 0;
             if (!File.Exists(fileName)) { return null; }
             var pages = new AnnotationDataCollection();
             using (var fs = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 if (FileTypes.IsPDF(fileName))
                 {
-                    int count = RegisteredDecoders.GetImageInfo(fs).FrameCount;
-                    resolutions = new Dpi[count];
+                    int pdfPages = new Atalasoft.Imaging.Codec.Pdf.PdfDecoder().GetImageInfo(fs).FrameCount;
+                    resolutions = new Dpi[pdfPages];
                     var importer = new PdfAnnotationDataImporter();
-                    for (int i = 0; i < count; i++)
+                    for (int i = 0; i < pdfPages; i++)
                     {
                         var layer = new LayerAnnotation();
-                        foreach (var a in importer.Import(fs, i, 72)) { layer.Items.Add(a); }
+                        foreach (var a in importer.Import(fs, i, 72)) { layer.Items.Add(a); count++; }
                         pages.Add(layer.Data);
                         resolutions[i] = new Dpi(72, 72, ResolutionUnit.DotsPerInch);
                     }
@@ -69,6 +69,7 @@ namespace Simple.ImageEdit
                     resolutions[i] = RegisteredDecoders.GetImageInfo(fs, i).Resolution;
                     var xmp = TiffDecoder.GetTiffTag(700, fs, i);
                     pages.Add(xmp == null ? new AnnotationData() : new XmpFormatter().Deserialize((byte[])xmp.Data));
+                    count += pages[i].Items.Count;
                 }
             }
             return pages;

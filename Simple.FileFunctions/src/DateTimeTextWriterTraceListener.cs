@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 
-namespace Simple.OCR.FineReader
+namespace Simple.FileFunctions
 {
     /// <summary>
     /// A trace listener that appends to a log file, each line starting with the date and time it was written.

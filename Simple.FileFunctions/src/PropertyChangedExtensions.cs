@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Linq.Expressions;
 
-namespace Simple.OCR.FineReader
+namespace Simple.FileFunctions
 {
     public static class PropertyChangedExtensions
     {

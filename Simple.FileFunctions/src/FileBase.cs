@@ -1,4 +1,3 @@
-using Simple.FileFunctions;
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -6,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 
-namespace Simple.OCR.FineReader
+namespace Simple.FileFunctions
 {
 	public abstract class FileBase : DependencyObject, INotifyPropertyChanged
 	{
