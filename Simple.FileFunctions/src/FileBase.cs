@@ -364,7 +364,7 @@ namespace Simple.FileFunctions
 				return ms.ToString().Substring(0, ms.ToString().Length - 3) + "." + ms.ToString().Substring(ms.ToString().Length - 3);
 			return "0." + ms.ToString();
 		}
-		private bool CheckSourceDest(string[] SourceFile, string DestFile, bool MultiPageOutput = false)
+		protected bool CheckSourceDest(string[] SourceFile, string DestFile, bool MultiPageOutput = false)
 		{
 			try
 			{

@@ -50,19 +50,10 @@ namespace Simple.ImageEdit
             Diag.Error(ex.Message, ex);
         }
 
-        /// <summary>The sources must exist and be images, PDFs or text; the destination (when given) too, and able to hold many pages when asked.</summary>
-        private void CheckSourceDest(IEnumerable<string> sources, string dest, bool multiPageDest = false)
+        /// <summary>FileBase's source and destination rules; a file that breaks them ends the operation.</summary>
+        private void RequireSourceDest(IEnumerable<string> sources, string dest, bool multiPageDest = false)
         {
-            if (dest != null)
-            {
-                if (multiPageDest && !FileTypes.IsMultiPage(dest)) { throw new Exception("Cannot append pages to single page file " + dest); }
-                if (!FileTypes.IsInType(dest, ImageTypes, "pdf", "txt")) { throw new Exception("Output file not a valid image " + dest); }
-            }
-            foreach (var file in sources)
-            {
-                if (!File.Exists(file)) { throw new Exception("File not found " + file); }
-                if (!FileTypes.IsInType(file, ImageTypes, "pdf", "txt")) { throw new Exception("Source file not a valid image " + file); }
-            }
+            if (!CheckSourceDest(sources.ToArray(), dest, multiPageDest)) { throw LastException; }
         }
 
         private static bool IsPdf(string file) { return FileTypes.IsInType(file, "pdf"); }
@@ -310,7 +301,7 @@ namespace Simple.ImageEdit
         {
             try
             {
-                CheckSourceDest(new[] { SourceFile }, DestFile);
+                RequireSourceDest(new[] { SourceFile }, DestFile);
                 var sources = File.Exists(DestFile) ? new[] { DestFile, SourceFile } : new[] { SourceFile };
                 if (IsText(DestFile)) { AppendText(sources, DestFile, PageSeparator); }
                 else { WritePages(AllPages(sources), DestFile); }
@@ -324,7 +315,7 @@ namespace Simple.ImageEdit
         {
             try
             {
-                CheckSourceDest(SourceFiles, DestFile);
+                RequireSourceDest(SourceFiles, DestFile);
                 var frames = SourceFiles.Select(f => new FileFramePair(f, -1)).ToArray();
                 return ExportSelectedFrames(frames, DestFile, Overwrite, RemoveOriginals);
             }
@@ -337,7 +328,7 @@ namespace Simple.ImageEdit
             try
             {
                 var sources = SourceFiles.Select(p => p.FileName).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
-                CheckSourceDest(sources, DestFile);
+                RequireSourceDest(sources, DestFile);
                 var keep = !Overwrite && File.Exists(DestFile) && !sources.Contains(DestFile, StringComparer.OrdinalIgnoreCase);
                 if (IsText(DestFile))
                 {
@@ -370,7 +361,7 @@ namespace Simple.ImageEdit
         {
             try
             {
-                CheckSourceDest(new[] { SourceFile }, DestFile);
+                RequireSourceDest(new[] { SourceFile }, DestFile);
                 WritePages(AllPages(SourceFile), DestFile);
                 return true;
             }
@@ -382,7 +373,7 @@ namespace Simple.ImageEdit
         {
             try
             {
-                CheckSourceDest(SourceFiles, null);
+                RequireSourceDest(SourceFiles, null);
                 foreach (var file in SourceFiles)
                 {
                     var dest = file.SetType(FileType);
@@ -415,7 +406,7 @@ namespace Simple.ImageEdit
         {
             try
             {
-                CheckSourceDest(new[] { SourceFile }, DestFile);
+                RequireSourceDest(new[] { SourceFile }, DestFile);
                 if (FileSize < 1) { FileSize = 1; }
                 var pages = AllPages(SourceFile);
                 var made = new List<string>();
@@ -443,7 +434,7 @@ namespace Simple.ImageEdit
         {
             try
             {
-                CheckSourceDest(new[] { SourceFile }, DestFile);
+                RequireSourceDest(new[] { SourceFile }, DestFile);
                 var pages = AllPages(SourceFile);
                 if (PageNumber < 2 || PageNumber > pages.Count) { throw new ArgumentOutOfRangeException("PageNumber", "Cannot split " + SourceFile + " (" + pages.Count + " pages) before page " + PageNumber); }
                 WritePages(pages.Skip(PageNumber - 1).ToList(), DestFile);
@@ -458,7 +449,7 @@ namespace Simple.ImageEdit
         {
             try
             {
-                CheckSourceDest(SourceFiles, DestFile);
+                RequireSourceDest(SourceFiles, DestFile);
                 if (IsText(DestFile)) { AppendText(SourceFiles, DestFile, PageSeparator); }
                 else { WritePages(AllPages(SourceFiles), DestFile); }
                 if (MergeText && !IsText(DestFile))
@@ -486,7 +477,7 @@ namespace Simple.ImageEdit
         {
             try
             {
-                CheckSourceDest(new[] { SourceFile }, DestFile, true);
+                RequireSourceDest(new[] { SourceFile }, DestFile, true);
                 var inserted = AllPages(SourceFile);
                 var pages = File.Exists(DestFile) ? AllPages(DestFile) : new List<FileFramePair>();
                 if (InsertBeforePage < 1) { throw new ArgumentOutOfRangeException("InsertBeforePage", "Page " + InsertBeforePage + " is not in " + DestFile); }
@@ -504,7 +495,7 @@ namespace Simple.ImageEdit
         {
             try
             {
-                CheckSourceDest(new[] { SourceFile }, null);
+                RequireSourceDest(new[] { SourceFile }, null);
                 var pages = AllPages(SourceFile);
                 foreach (var page in Pages)
                 {
@@ -523,7 +514,7 @@ namespace Simple.ImageEdit
         {
             try
             {
-                CheckSourceDest(new[] { SourceFile, DestFile }, DestFile, true);
+                RequireSourceDest(new[] { SourceFile, DestFile }, DestFile, true);
                 var pages = AllPages(DestFile);
                 pages[Page(DestFile, OutPageNumber).Frame] = Page(SourceFile, InPageNumber);
                 WritePages(pages, DestFile);
@@ -540,7 +531,7 @@ namespace Simple.ImageEdit
         {
             try
             {
-                CheckSourceDest(new[] { SourceFile }, DestFile);
+                RequireSourceDest(new[] { SourceFile }, DestFile);
                 if (!FileTypes.IsInType(DestFile, "tif")) { throw new Exception("Output file not a TIFF " + DestFile); }
                 var page = Page(SourceFile, PageNumber);
                 var image = ReadImage(SourceFile, page.Frame, NewDPIX);
@@ -568,7 +559,7 @@ namespace Simple.ImageEdit
         {
             try
             {
-                CheckSourceDest(new[] { SourceFile }, DestFile);
+                RequireSourceDest(new[] { SourceFile }, DestFile);
                 if (!IsPdf(SourceFile) || !IsPdf(DestFile)) { throw new Exception("Both files must be PDFs: " + SourceFile + ", " + DestFile); }
                 WritePages(new[] { Page(SourceFile, PageNumber) }, DestFile);
                 return true;
@@ -587,7 +578,7 @@ namespace Simple.ImageEdit
         {
             try
             {
-                CheckSourceDest(new[] { SourceFile }, DestFile);
+                RequireSourceDest(new[] { SourceFile }, DestFile);
                 WritePages(PageNumbers.Select(p => Page(SourceFile, p)).ToList(), DestFile);
                 return true;
             }
