@@ -8,11 +8,13 @@ RUN="$ROOT/.run"                      # state of the runs: registry folders, log
 mkdir -p "$RUN"
 export MONO_IOMAP=all
 export MONO_REGISTRY_PATH="${MONO_REGISTRY_PATH:-$RUN/registry}"
+# Mono's local event log (Windows' event log, e.g. 002's service messages): one file per entry in .run/eventlog/<Log>/
+export MONO_EVENTLOG_TYPE="${MONO_EVENTLOG_TYPE:-local:$RUN/eventlog}"
 export TESSDATA_PREFIX="${TESSDATA_PREFIX:-}"
 [ -n "$TESSDATA_PREFIX" ] || unset TESSDATA_PREFIX
 OUT="$ROOT/bin"                       # where each project's build output lies: bin/<Project>/
 
-APT_PACKAGES="mono-complete xvfb xauth matchbox-window-manager x11-utils imagemagick mariadb-server mariadb-client odbc-mariadb unixodbc tesseract-ocr tesseract-ocr-eng poppler-utils python3-pyftpdlib cups-daemon cups-client"
+APT_PACKAGES="mono-complete xvfb xauth matchbox-window-manager x11-utils imagemagick mariadb-server mariadb-client odbc-mariadb unixodbc tesseract-ocr tesseract-ocr-eng poppler-utils pandoc unzip fonts-dejavu-core python3-pyftpdlib cups-daemon cups-client"
 
 install() {
   local missing=""
@@ -110,14 +112,15 @@ run_tests() {
 start() {
   local name="${1:-}"; shift || true
   case "$name" in
-    IxviZo)   # 012's WebJob.asmx on http://127.0.0.1:PORT/WebJob.asmx (PORT 8085)
-      exec mono "$OUT/IxviZo.Host/IxviZo.Host.exe" "${1:-8085}" "$RUN/ixvizo-site" ;;
+    IxviZo)   # 012's WebJob.asmx on http://127.0.0.1:PORT/WebJob.asmx (PORT 8085), site folder .run/ixvizo-site-PORT
+      exec mono "$OUT/IxviZo.Host/IxviZo.Host.exe" "${1:-8085}" "$RUN/ixvizo-site-${1:-8085}" ;;
     ColumnsToRows)   # 009 on database columnstorows: loads the schema, then the SQL files given (default: the example)
       local db=(mariadb --protocol=tcp -h127.0.0.1 -P3306 -ufrontend -pfrontend)
       "${db[@]}" -e "CREATE DATABASE IF NOT EXISTS columnstorows"
       for f in 009_ColumnsToRows/sql/schema.sql "${@:-009_ColumnsToRows/sql/example.sql}"; do "${db[@]}" columnstorows <"$f"; done
       (cd "$OUT/ColumnsToRows" && mono ColumnsToRows.exe)
-      "${db[@]}" -t columnstorows -e "SELECT * FROM LPS_RowTable; SELECT OrderNo, Flag FROM LPS_ColumnTable" ;;
+      # the tables its settings name (ColumnTable, RowTable), whole
+      "${db[@]}" -t columnstorows -e "$(sed -n '/name="\(ColumnTable\|RowTable\)"/{n;s/.*<value>\(.*\)<\/value>.*/SELECT * FROM `\1`;/p}' "$OUT/ColumnsToRows/ColumnsToRows.exe.config")" ;;
     CoverSheetExample)   # 007's controls on a form: [mm|inch|pixel] [paper] [DSN] [table] [xml] [/filter:..] [/param:..]
       with_display
       (cd "$OUT/CoverSheetExample" && mono CoverSheetExample.exe "$@") ;;
@@ -141,11 +144,12 @@ start() {
     OCRFineReader)   # 004: "Languages" writes the engine's language list; other args (pipe in out -flags) meet the licence check
       (cd "$OUT/OCRFineReader" && mono OCRFineReader.exe "$@")
       if [ $# -eq 0 ] || [[ "$1" == *Languages* ]]; then cat "${TMPDIR:-/tmp}/Brightwater Labs/FRLanguages.txt"; fi ;;
-    SimpleSendService)   # 014 under mono-service on the sample project (runs every minute) for SECONDS (default: until Ctrl-C);
-      local s="$RUN/simplesend" v       # drop files into .run/simplesend/input/scans (*.pdf) and input/reports
+    SimpleSendService)   # 014 under mono-service on [PROJECT.xml[;PROJECT.xml]] (default: the sample, runs every minute) for [SECONDS] (default: until Ctrl-C);
+      local s="$RUN/simplesend" v p="$ROOT/014_SimpleSendService/sample/project.xml"   # drop files into .run/simplesend/input/scans (*.pdf) and input/reports
+      if [[ "${1:-}" == *[!0-9]* ]]; then p=$(IFS=';'; for f in $1; do realpath -m "$f"; done | paste -sd';'); shift; fi
       export MONO_REGISTRY_PATH="$s/registry"
       mkdir -p "$s/input/scans" "$s/input/reports" "$s/output" "$s/log" "$s/ftp"
-      for v in "software/jalnonix/misc|SendServiceProject|$ROOT/014_SimpleSendService/sample/project.xml" \
+      for v in "software/jalnonix/misc|SendServiceProject|$p" \
                "software/jalnonix/defaultfolders|Input|$s/input|Output|$s/output|Log|$s/log" \
                "software/simplesend/debug|LogFile|$s/log/debug.log"; do
         IFS='|' read -r -a kv <<<"$v"; mkdir -p "$MONO_REGISTRY_PATH/LocalMachine/${kv[0]}"
@@ -163,8 +167,9 @@ start() {
       export MONO_REGISTRY_PATH="$RUN/fileeditorclient/registry"
       "$ROOT/006_SimpleFileEditorClient/example/file-printer.sh" && export CUPS_SERVER=127.0.0.1:6631   # print: .run/fileprinter/out/printed.ps
       with_display
-      # FileClient starts ScanProcess.exe beside it and ABBYY/OCRFineReader.exe: 008's and 004's builds, laid out there
+      # FileClient starts ScanProcess.exe beside it and ABBYY/OCRFineReader.exe (OCRProcess.exe for the other engines): 008's and 004's builds, laid out there
       ln -sfn ../OCRFineReader "$OUT/FileEditorClientExample/ABBYY"
+      ln -sfn ABBYY/OCRFineReader.exe "$OUT/FileEditorClientExample/OCRProcess.exe"
       for f in "$OUT"/ScanProcess/*; do [ -e "$OUT/FileEditorClientExample/${f##*/}" ] || ln -s "../ScanProcess/${f##*/}" "$OUT/FileEditorClientExample/"; done
       mono "$OUT/FileEditorClientExample/FileEditorClientExample.exe" "${@:-activate}" ;;
     JalnoNixService)   # 002 under mono-service (foreground; lock file in the registry folder), installed first as 010 would

@@ -19,6 +19,7 @@ namespace BarcodeConfiguratorExample
         private static int Main(string[] args)
         {
             Application.EnableVisualStyles();
+            SimpleCoverSheetShared.COEMLocalizer.Initialize();
 
             BarcodeProfessional barcode = new BarcodeProfessional();
             barcode.Symbology = args.Length > 0 ? (Symbology)Enum.Parse(typeof(Symbology), args[0], true) : Symbology.Code128;

@@ -291,10 +291,15 @@ namespace BarcodeConfigurator
         }
 
         /// <summary>
-        /// The text box fills the width left of the unit label, minus an 8 px gap.
+        /// The text box fills the width left of the unit label, minus an 8 px gap. With AutoSize,
+        /// the control widens so the text box holds a value of two whole digits in the unit's
+        /// format.
         /// </summary>
         private void CBaseTextboxControl_Resize(object sender, EventArgs e)
         {
+            int minimumWidth = txtValue.Left + TextRenderer.MeasureText("0" + m_sFormatString, txtValue.Font).Width + 8 + lblMeasureUnits.Width + 8;
+            if (this.AutoSize && this.Width < minimumWidth)
+                this.Width = minimumWidth;
             this.txtValue.Width = this.Width - lblMeasureUnits.Width - 8;
         }
 

@@ -26,6 +26,7 @@ namespace BarcodeConfigurator
             try
             {
                 base.OnPaint(e);
+                m_bErrorOccured = false;
             }
             catch (Exception)
             {

@@ -847,6 +847,8 @@ namespace BarcodeConfigurator
 		private void BarcodePropertyChanged(Object sender, CBarcodePropertyChangedEventArgs e)
 		{
 			object previousValue = null;
+			// Only a change that stops a drawing preview from drawing is rolled back.
+			bool drewBefore = !bpDummyBarcode.ErrorOccured;
 			try
 			{
 				// The old value is read before the new one is written so it can be restored. An
@@ -859,7 +861,7 @@ namespace BarcodeConfigurator
 			{
 			}
 
-			if (bpDummyBarcode.ErrorOccured)
+			if (drewBefore && bpDummyBarcode.ErrorOccured)
 			{
 				MessageBox.Show(CBarcodeConfigurationLocalizer.Error_InvalidPropertyValue, CBarcodeConfigurationLocalizer.ApplicationCaption);
 				// The preview is rolled back, and the editor that raised the change is handed the

@@ -18,6 +18,13 @@ namespace FileEditorClientExample
     {
         public static int Run(FileClient client, string[] args)
         {
+            // A call that throws reaches the host as a COM error, which it shows before it goes on.
+            try { return RunOperation(client, args); }
+            catch (Exception ex) { Console.WriteLine(args[1] + ": error 0x" + ex.HResult.ToString("X8") + ": " + ex.Message); return 1; }
+        }
+
+        private static int RunOperation(FileClient client, string[] args)
+        {
             var a = args.Skip(2).Select(x => x.Contains("/") || x.Contains(".") ? Path.GetFullPath(x) : x).ToArray();
             Func<int, string[]> rest = from => a.Skip(from).ToArray();
             bool ok;
@@ -47,7 +54,10 @@ namespace FileEditorClientExample
                 case "copy":
                     // The host puts its stop file into the destination and waits until the batch removes it.
                     Directory.CreateDirectory(a[1]);
-                    var stop = Path.Combine(a[1], "STOPFILE.txt"); // the sample job's stop file
+                    var job = new System.Xml.XmlDocument();
+                    job.Load(Path.GetFullPath(args[0]));
+                    var name = job.SelectSingleNode("//STOP_FILE")?.InnerText;
+                    var stop = Path.Combine(a[1], string.IsNullOrWhiteSpace(name) ? "STOPFILE.txt" : name); // the job's stop file (or the default)
                     File.WriteAllText(stop, "");
                     client.CopyToFolder(a[1], rest(2).Contains("move"), a[0], true, rest(2).Contains("split"));
                     for (int i = 0; i < 600 && File.Exists(stop); i++) { Thread.Sleep(100); }

@@ -17,6 +17,8 @@ namespace FileEditorClientExample
     ///   JOB scan|ocr|barcodes|match ...   capture operations (Capture.cs)
     ///   JOB pages|split|merge|... FILE ... file, page, folder and image operations (FileOps.cs)
     ///   JOB xslt|report|datopt|upload|... export, database, web, e-mail, workflow and hand-off operations (Exports.cs)
+    ///   JOB tags|rotatepage|matchzone|... tags, page analysis, zones and protected PDFs (PageAnalysis.cs)
+    ///   JOB cleanup|redact|translate|procedures|editprocedure ...  clean-up, log connection strings, licensed calls (CleanUp.cs)
     ///   new                               FileClient.New()
     ///   view FILE [SECONDS] [PAGE] [ZOOM] AnnoViewer on FILE, shown for SECONDS (default 5) at PAGE and PageZoom ZOOM
     ///   print FILE                        AnnoViewer on FILE, PrintFile() to the default printer
@@ -77,6 +79,11 @@ namespace FileEditorClientExample
                 case "xslt": case "report": case "datopt": case "tablerows": case "fulltext": case "upload": case "download": case "sharepoint": case "email":
                 case "fetchmail": case "pdfa": case "exif": case "customexport": case "autofill": case "workflow": case "handoff":
                     return Exports.Run(client, args); // export, database, web, e-mail, workflow and hand-off operations: see Exports.cs
+                case "tags": case "autorotate": case "rotatepage": case "blank": case "pixels": case "boxline": case "zoneadjust": case "matchzone":
+                case "passwordbox": case "pdfpassword": case "viewpdf":
+                    return PageAnalysis.Run(client, args); // tags, page analysis, zones and protected PDFs: see PageAnalysis.cs
+                case "cleanup": case "redact": case "translate": case "procedures": case "editprocedure":
+                    return CleanUp.Run(client, args); // page clean-up, connection strings, translation and procedure windows: see CleanUp.cs
                 default:
                     Console.WriteLine("unknown operation: " + string.Join(" ", args));
                     return 2;

@@ -1829,20 +1829,11 @@ namespace Simple.FileEditor.Client
 
         private void ataAnno_MouseUp(object sender, MouseEventArgs e)
         {
-            ZoneX = e.X;
-            ZoneY = e.Y;
-            if (ZoneX < this._StartX)
-            {
-                ZoneW = this._StartX - ZoneX;
-                ZoneH = this._StartY - ZoneY;
-            }
-            else
-            {
-                ZoneW = ZoneX - this._StartX;
-                ZoneH = ZoneY - this._StartY;
-                ZoneX = this._StartX;
-                ZoneY = this._StartY;
-            }
+            // Each axis on its own: the zone starts at the smaller coordinate, whichever way it was dragged.
+            ZoneX = Math.Min(e.X, this._StartX);
+            ZoneY = Math.Min(e.Y, this._StartY);
+            ZoneW = Math.Abs(e.X - this._StartX);
+            ZoneH = Math.Abs(e.Y - this._StartY);
         }
         private int _StartX = 0, _StartY = 0;
         private void ataAnno_MouseDown(object sender, MouseEventArgs e)

@@ -854,7 +854,7 @@ namespace Simple.FileEditor.Client
                 {
                     // When every type is listed, OCR text sidecars are removed so they are not
                     // treated as documents.
-                    fileList.RemoveAll(cFile => Path.GetExtension(cFile).ToLower() == ocrFileType);
+                    fileList.RemoveAll(cFile => Path.GetExtension(cFile).TrimStart('.').ToLower() == ocrFileType.TrimStart('.'));
                 }
             }
             if (SortByDate)

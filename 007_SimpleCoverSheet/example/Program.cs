@@ -71,7 +71,10 @@ namespace CoverSheetExample
             root.BackColor = Color.White;
             Panel page = new Panel { Size = root.Size, Location = new Point(20, 20) };
             Control view = (Control)surface.View;
-            view.Dock = DockStyle.Fill;
+            // the view lays the root at an offset inside it: shifted back, the page's corner is the
+            // root's, so the rulers measure from the page
+            view.Dock = DockStyle.None;
+            view.Bounds = new Rectangle(-root.Left, -root.Top, root.Right, root.Bottom);
             page.Controls.Add(view);
             frame.DesignPanel = page;
             frame.MeasureUnits = unit;
@@ -96,11 +99,18 @@ namespace CoverSheetExample
             connection.ConnectionString = "DSN=" + dsn;
             bool connected = connection.TestConnection();
             Console.WriteLine("Connection " + connection.ConnectionString + " test: " + (connected ? "OK" : "failed"));
+            System.Data.DataTable preview = null;
             if (connected)
             {
                 Console.WriteLine("Tables: " + string.Join(", ", connection.GetConnectionTableNames()));
+                preview = CBindingSource.GetTableDataPreview(connection, table, 0);
+                if (preview == null)
+                    Console.WriteLine("Couldn't retrieve data from connection: table " + table);
+            }
+            if (preview != null)
+            {
                 CBindingSource source = (CBindingSource)host.CreateComponent(typeof(CBindingSource), "source1");
-                string[] columns = CBindingSource.GetTableDataPreview(connection, table, 0).Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName).ToArray();
+                string[] columns = preview.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName).ToArray();
                 source.SetDataSourceConfiguration(connection, table, columns);
                 source.LoadData();
                 Console.WriteLine("Rows of " + table + ": " + source.BindingSource.Rows.Count);

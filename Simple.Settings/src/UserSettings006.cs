@@ -33,10 +33,13 @@ namespace Simple.Settings
         public bool FastCopy { get { return ConfigFile.Job.Advanced.FastCopy; } }
         public bool FastExport { get { return ConfigFile.Job.Advanced.FastExport; } }
 
-        /// <summary>Whether every field template is fixed text; read by the tag replacement of a later issue.</summary>
+        /// <summary>
+        /// Whether every field template is fixed text: none holds a variable part of a template ("#",
+        /// "@", "?", "*" or a %TOKEN% such as %DATE%). The tag replacement then takes %DATE% as a tag.
+        /// </summary>
         public bool AllFixedStrings
         {
-            get { throw new NotImplementedException("Tags: a later issue."); }
+            get { return ConfigFile.Job.Index.FieldList.All(f => string.IsNullOrEmpty(f.Template) || f.Template.IndexOfAny("#@?*%".ToCharArray()) < 0); }
         }
 
         /// <summary>The names of the fields, in field order, for a field-select list.</summary>

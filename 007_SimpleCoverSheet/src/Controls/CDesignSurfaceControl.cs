@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Reflection;
 using SimpleCoversheet.Controls;
 using System.Drawing.Drawing2D;
 using System.Drawing.Text;
@@ -408,7 +409,20 @@ namespace SimpleCoversheet.Controls
 				}
 			}
 
-			m_svcSelectionService.SetSelectedComponents( new object[] { rediscoveredComponent } );
+			try
+			{
+				m_svcSelectionService.SetSelectedComponents( new object[] { rediscoveredComponent } );
+			}
+			catch( InvalidCastException )
+			{
+				// Mono's designer hears SelectionChanged first and frames controls only: it throws for
+				// a component before the other listeners (the property grid's) hear of the new
+				// selection, so they are told here.
+				Delegate changed = (Delegate)m_svcSelectionService.GetType( ).GetField( "SelectionChanged", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( m_svcSelectionService );
+				foreach( EventHandler listener in changed.GetInvocationList( ) )
+					if( listener.Method.DeclaringType.Assembly != typeof( DesignSurface ).Assembly )
+						listener( m_svcSelectionService, EventArgs.Empty );
+			}
 		}
 		#endregion
 

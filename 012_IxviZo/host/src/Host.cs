@@ -1,7 +1,7 @@
 // Stands in for the ASP.NET host (IIS) of 012's WebJob.asmx: Debian's xsp4 crashes on Mono 6.8.
 // It lays out the site (WebJob.asmx, bin/IxviZo.dll), creates the ASP.NET application domain and
 // hands each request of an HttpListener on 127.0.0.1 to HttpRuntime.ProcessRequest.
-// Usage: IxviZo.Host.exe [PORT] [SITE_FOLDER]   (port 8085, site folder "site" beside the exe)
+// Usage: IxviZo.Host.exe [PORT] [SITE_FOLDER]   (port 8085, site folder "site-PORT" beside the exe)
 using System;
 using System.IO;
 using System.Linq;
@@ -17,7 +17,7 @@ namespace IxviZo.Host
         public static void Main(string[] args)
         {
             int port = args.Length > 0 ? int.Parse(args[0]) : 8085;
-            string site = Path.GetFullPath(args.Length > 1 ? args[1] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "site"));
+            string site = Path.GetFullPath(args.Length > 1 ? args[1] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "site-" + port));
             Directory.CreateDirectory(Path.Combine(site, "bin"));
             using (Stream page = typeof(Program).Assembly.GetManifestResourceStream("WebJob.asmx"))
             using (FileStream file = File.Create(Path.Combine(site, "WebJob.asmx")))
@@ -25,8 +25,12 @@ namespace IxviZo.Host
             foreach (string assembly in new[] { typeof(IxviZo.WebJob).Assembly.Location, typeof(Program).Assembly.Location })
                 File.Copy(assembly, Path.Combine(site, "bin", Path.GetFileName(assembly)), true);
 
-            var host = (SiteHost)ApplicationHost.CreateApplicationHost(typeof(SiteHost), "/", site);
-            host.Listen(port);
+            // ASP.NET unloads the site's domain on a change to the site folder: a new domain serves on, as IIS recycles
+            while (true)
+            {
+                try { ((SiteHost)ApplicationHost.CreateApplicationHost(typeof(SiteHost), "/", site)).Listen(port); }
+                catch (AppDomainUnloadedException) { }
+            }
         }
     }
 
@@ -43,11 +47,15 @@ namespace IxviZo.Host
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             listener.Start();
             Console.WriteLine($"IxviZo: http://127.0.0.1:{port}/WebJob.asmx");
-            while (true)
+            try
             {
-                HttpListenerContext context = listener.GetContext();
-                ThreadPool.QueueUserWorkItem(_ => HttpRuntime.ProcessRequest(new ListenerWorkerRequest(context)));
+                while (true)
+                {
+                    HttpListenerContext context = listener.GetContext();
+                    ThreadPool.QueueUserWorkItem(_ => HttpRuntime.ProcessRequest(new ListenerWorkerRequest(context)));
+                }
             }
+            finally { listener.Close(); }   // the port is free for the next domain
         }
     }
 

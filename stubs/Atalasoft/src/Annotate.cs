@@ -545,7 +545,11 @@ namespace Atalasoft.Annotate.Importers
             document.CopyTo(copy);
             document.Position = 0;
             copy.Position = 0;
-            using (var doc = PdfReader.Open(copy, PdfDocumentOpenMode.Import))
+            // A protected PDF, which this importer has no password for, shows no annotations.
+            PdfSharp.Pdf.PdfDocument opened;
+            try { opened = PdfReader.Open(copy, PdfDocumentOpenMode.Import); }
+            catch (PdfReaderException) { return list; }
+            using (var doc = opened)
             {
                 if (page < 0 || page >= doc.PageCount) return list;
                 var pdfPage = doc.Pages[page];

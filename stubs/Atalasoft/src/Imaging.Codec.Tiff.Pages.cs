@@ -180,8 +180,9 @@ namespace Atalasoft.Imaging.Codec
         {
             FieldValue[] x = tif.GetField(TiffTag.XRESOLUTION), y = tif.GetField(TiffTag.YRESOLUTION), unit = tif.GetField(TiffTag.RESOLUTIONUNIT);
             if (x == null || y == null) return new Dpi(96, 96, ResolutionUnit.DotsPerInch);
-            bool cm = unit != null && (ResUnit)unit[0].ToInt() == ResUnit.CENTIMETER;
-            return new Dpi(x[0].ToFloat(), y[0].ToFloat(), cm ? ResolutionUnit.DotsPerCentimeter : ResolutionUnit.DotsPerInch);
+            // Pixels per centimetre are read as the dots per inch they make.
+            double perInch = unit != null && (ResUnit)unit[0].ToInt() == ResUnit.CENTIMETER ? 2.54 : 1;
+            return new Dpi(x[0].ToFloat() * perInch, y[0].ToFloat() * perInch, ResolutionUnit.DotsPerInch);
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stands in for Atalasoft's OCR engine layer (namespace Atalasoft.Ocr): the engine base that prepares each image
 // (raising ImageIntroduction, ImageTransformation and ImageSendOff), recognises it by handing on to the engine
-// stand-in in stubs/ABBYY (Debian's tesseract), and translates a whole image source to a searchable PDF.
+// stand-in in stubs/ABBYY (Debian's tesseract), and translates a whole image source to a searchable PDF (PDF/A through
+// PDFsharp when the PdfTranslator asks for it), hOCR, ALTO or the formats of Ocr.Writers.cs.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -386,7 +387,7 @@ namespace Atalasoft.Ocr
         }
 
         /// <summary>Recognises every image of the source and writes them out in the given format
-        /// (application/pdf: each page image with its text beneath, as a searchable PDF).</summary>
+        /// (application/pdf: each page image with its text beneath, as a searchable PDF; others: see OcrWriters).</summary>
         public void Translate(ImageSource images, string mimeType, Stream output)
         {
             string format;
@@ -395,7 +396,10 @@ namespace Atalasoft.Ocr
                 case "application/pdf": format = "pdf"; break;
                 case "text/html": format = "hocr"; break;
                 case "text/xml-alto": format = "alto"; break;
-                default: throw new NotSupportedException("No translator writes " + mimeType + ".");
+                default:
+                    if (!OcrWriters.Writes(mimeType)) throw new NotSupportedException("No translator writes " + mimeType + ".");
+                    format = null;
+                    break;
             }
             if (!_initialized) Initialize();
             string folder = Path.Combine(Path.GetTempPath(), "ocr-" + Guid.NewGuid().ToString("N"));
@@ -403,6 +407,8 @@ namespace Atalasoft.Ocr
             try
             {
                 var pages = new List<string>();
+                var recognized = new List<OcrPage>();
+                var dpis = new List<float>();
                 int total = Math.Max(1, images.TotalImages);
                 while (images.HasMoreImages())
                 {
@@ -410,8 +416,17 @@ namespace Atalasoft.Ocr
                     if (image == null) continue;
                     AtalaImage prepared = Prepare(image);
                     string png = Path.Combine(folder, pages.Count + ".png");
-                    File.WriteAllBytes(png, Gdi.Png(prepared));
-                    pages.Add(FREngine.Tesseract.Render(png, Path.Combine(folder, pages.Count.ToString()), LanguageCodes(), (int)prepared.Resolution.X, format));
+                    if (format == null)
+                    {
+                        recognized.Add(RecognizePrepared(prepared, null));
+                        dpis.Add((float)prepared.Resolution.X);
+                        pages.Add(png); // counted only: the page is read from memory
+                    }
+                    else
+                    {
+                        File.WriteAllBytes(png, Gdi.Png(prepared));
+                        pages.Add(FREngine.Tesseract.Render(png, Path.Combine(folder, pages.Count.ToString()), LanguageCodes(), (int)prepared.Resolution.X, format));
+                    }
                     if (!ReferenceEquals(prepared, image)) prepared.Dispose();
                     images.Release(image);
                     if (DocumentProgress != null)
@@ -422,7 +437,8 @@ namespace Atalasoft.Ocr
                     }
                 }
                 if (pages.Count == 0) throw new InvalidOperationException("No image to translate.");
-                if (format == "pdf") WritePdf(pages, output);
+                if (format == null) OcrWriters.Write(mimeType, recognized, dpis, output, folder);
+                else if (format == "pdf") WritePdf(pages, output, Translators.FindLast(t => t is PdfTranslator) as PdfTranslator);
                 else
                     foreach (string page in pages)
                     {
@@ -436,9 +452,11 @@ namespace Atalasoft.Ocr
             }
         }
 
-        private static void WritePdf(List<string> pages, Stream output)
+        /// <summary>The pages as one PDF; PDF/A (with its identification and an sRGB output intent) when the settings ask for it.</summary>
+        private static void WritePdf(List<string> pages, Stream output, PdfTranslator settings)
         {
-            if (pages.Count == 1)
+            bool pdfA = settings != null && settings.DocumentType == Atalasoft.PdfDoc.PdfDocumentType.PdfX;
+            if (pages.Count == 1 && !pdfA)
             {
                 byte[] bytes = File.ReadAllBytes(pages[0]);
                 output.Write(bytes, 0, bytes.Length);
@@ -449,6 +467,8 @@ namespace Atalasoft.Ocr
                 foreach (string page in pages)
                     using (var part = PdfReader.Open(page, PdfDocumentOpenMode.Import))
                         foreach (PdfSharp.Pdf.PdfPage p in part.Pages) doc.AddPage(p);
+                // after the pages: PDFsharp's PDF/A takes no imported page
+                if (pdfA) doc.SetPdfA();
                 doc.Save(output, false);
             }
         }

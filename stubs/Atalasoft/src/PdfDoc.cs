@@ -1,4 +1,5 @@
-// Stands in for Atalasoft's PDF document library (namespace Atalasoft.PdfDoc): opens a PDF, reads and sets each
+// Stands in for Atalasoft's PDF document library (namespace Atalasoft.PdfDoc): opens a PDF (a protected one with its
+// password), reads and sets each
 // page's rotation, composes documents from the pages of others, reads and sets form fields and saves, handing on
 // to PDFsharp; a page's text is read by PdfPig. The page content is left as it is.
 using System;
@@ -73,12 +74,43 @@ namespace Atalasoft.PdfDoc
             Pages = new List<PdfPage>();
         }
 
-        public PdfDocument(string fileName)
+        public PdfDocument(string fileName) : this(new MemoryStream(File.ReadAllBytes(fileName)), null) { }
+
+        public PdfDocument(string fileName, string password) : this(new MemoryStream(File.ReadAllBytes(fileName)), password) { }
+
+        /// <summary>
+        /// A PDF opened with its user or owner password (PDFsharp refuses a wrong one). A protected document's pages
+        /// are taken into a copy without the protection, which is what is read and saved.
+        /// </summary>
+        public PdfDocument(Stream stream, string password)
         {
-            _source = new MemoryStream(File.ReadAllBytes(fileName));
+            _source = new MemoryStream();
+            stream.Position = 0;
+            stream.CopyTo(_source);
+            stream.Position = 0;
+            if (!string.IsNullOrEmpty(password)) _source = Unprotected(_source, password);
             _doc = PdfReader.Open(new MemoryStream(_source.ToArray()), PdfDocumentOpenMode.Modify);
             Pages = new List<PdfPage>();
             for (int i = 0; i < _doc.PageCount; i++) Pages.Add(new PdfPage(_doc.Pages[i], _source, this, i));
+        }
+
+        private static MemoryStream Unprotected(MemoryStream source, string password)
+        {
+            try
+            {
+                using (PdfReader.Open(new MemoryStream(source.ToArray()), PdfDocumentOpenMode.Import)) return source;
+            }
+            catch (PdfReaderException) { }
+            using (var doc = PdfReader.Open(new MemoryStream(source.ToArray()), password, PdfDocumentOpenMode.Import))
+            {
+                using (var copy = new PdfSharp.Pdf.PdfDocument())
+                {
+                    foreach (PdfSharp.Pdf.PdfPage page in doc.Pages) copy.AddPage(page);
+                    var result = new MemoryStream();
+                    copy.Save(result, false);
+                    return result;
+                }
+            }
         }
 
         public List<PdfPage> Pages { get; private set; }
@@ -95,10 +127,17 @@ namespace Atalasoft.PdfDoc
 
         public void Save(string fileName)
         {
+            var data = new MemoryStream();
+            Save(data);
+            File.WriteAllBytes(fileName, data.ToArray());
+        }
+
+        public void Save(Stream stream)
+        {
             if (_doc == null) throw new ObjectDisposedException("PdfDocument");
             bool unchanged = Pages.Count == _doc.PageCount;
             for (int i = 0; unchanged && i < Pages.Count; i++) unchanged = Pages[i].Owner == this && Pages[i].Index == i;
-            if (unchanged && _doc.PageCount > 0) { _doc.Save(fileName); return; }
+            if (unchanged && _doc.PageCount > 0) { _doc.Save(stream, false); return; }
             if (Pages.Count == 0) throw new InvalidOperationException("A PDF needs at least one page.");
             using (var output = new PdfSharp.Pdf.PdfDocument())
             {
@@ -107,7 +146,7 @@ namespace Atalasoft.PdfDoc
                     PdfSharp.Pdf.PdfPage added = output.AddPage(page.Owner.ImportPage(page.Index));
                     added.Rotate = (int)page.Rotation;
                 }
-                output.Save(fileName);
+                output.Save(stream, false);
             }
         }
 

@@ -16,6 +16,9 @@ namespace Neodynamic.WinControls.BarcodeProfessional
     {
         public float Width;
         public float Height;
+        /// <summary>The code as the symbol holds it, where the human-readable text shows more
+        /// than Code: EAN/UPC padded and with their check digit, Code 39 with its check character.</summary>
+        public string Text;
         public readonly List<RectangleF> Bars = new List<RectangleF>();
     }
 
@@ -38,11 +41,12 @@ namespace Neodynamic.WinControls.BarcodeProfessional
             else
             {
                 BarcodeFormat format;
-                string contents = Contents(b, code, out format, out Dictionary<EncodeHintType, object> hints);
+                string contents = Contents(b, code, out format, out Dictionary<EncodeHintType, object> hints, out string text);
                 BitMatrix matrix = contents == null
                     ? PlainPattern(code)
                     : new MultiFormatWriter().encode(contents, format, 0, 0, hints);
                 symbol = FromMatrix(b, matrix, format, contents == null);
+                symbol.Text = text ?? EanUpcText(format, contents);
             }
 
             if (b.EanUpcSupplement != Supplement.None && IsEanUpc(b.Symbology))
@@ -57,8 +61,9 @@ namespace Neodynamic.WinControls.BarcodeProfessional
         }
 
         /// <summary>The text ZXing encodes, or null for the symbologies drawn as a stand-in.</summary>
-        private static string Contents(BarcodeProfessional b, string code, out BarcodeFormat format, out Dictionary<EncodeHintType, object> hints)
+        private static string Contents(BarcodeProfessional b, string code, out BarcodeFormat format, out Dictionary<EncodeHintType, object> hints, out string text)
         {
+            text = null;
             hints = new Dictionary<EncodeHintType, object> { { EncodeHintType.MARGIN, 0 } };
             format = BarcodeFormat.CODE_128;
             switch (b.Symbology)
@@ -79,7 +84,14 @@ namespace Neodynamic.WinControls.BarcodeProfessional
                                 throw new ArgumentException("Code 39 without the extended set takes 0-9, A-Z, space and - . $ / + % only.");
                     }
                     format = BarcodeFormat.CODE_39;
-                    return code;
+                    if (b.Symbology == Symbology.Code32 || !b.AddChecksum)
+                        return code;
+                    // The mod 43 check character of the symbol's characters (the full ASCII pairs
+                    // when the code needs them), shown in the text with DisplayChecksum.
+                    string symbols = code.All(c => Code39Basic.IndexOf(c) >= 0) ? code : string.Concat(code.Select(FullAscii));
+                    char check = Code39Basic[symbols.Sum(c => Code39Basic.IndexOf(c)) % 43];
+                    text = b.DisplayChecksum ? code + check : null;
+                    return symbols + check;
                 case Symbology.Code93:
                     format = BarcodeFormat.CODE_93;
                     return code;
@@ -147,6 +159,38 @@ namespace Neodynamic.WinControls.BarcodeProfessional
             }
         }
 
+        /// <summary>Code 39 full ASCII: the basic characters that stand for c.</summary>
+        private static string FullAscii(char c)
+        {
+            if (c == ' ' || c == '-' || c == '.' || (c >= '0' && c <= '9') || (c >= 'A' && c <= 'Z')) return c.ToString();
+            if (c == 0) return "%U";
+            if (c == '@') return "%V";
+            if (c == '`') return "%W";
+            if (c < 27) return "$" + (char)('A' + c - 1);
+            if (c < 32) return "%" + (char)('A' + c - 27);
+            if (c < '-' || c == '/' || c == ':') return "/" + (char)('A' + c - 33);
+            if (c < '@') return "%" + (char)('F' + c - 59);
+            if (c < '`') return "%" + (char)('K' + c - 91);
+            if (c < '{') return "+" + (char)('A' + c - 97);
+            if (c < 128) return "%" + (char)('P' + c - 123);
+            throw new ArgumentException("Code 39 takes ASCII characters only.");
+        }
+
+        /// <summary>The digits an EAN/UPC symbol holds, its check digit included; null for the
+        /// other formats.</summary>
+        private static string EanUpcText(BarcodeFormat format, string contents)
+        {
+            int length = format == BarcodeFormat.EAN_13 ? 13 : format == BarcodeFormat.UPC_A ? 12
+                : format == BarcodeFormat.EAN_8 || format == BarcodeFormat.UPC_E ? 8 : 0;
+            if (length == 0 || contents == null || contents.Length == length)
+                return length == 0 ? null : contents;
+            string digits = format == BarcodeFormat.UPC_E ? ZXing.OneD.UPCEReader.convertUPCEtoUPCA(contents) : contents;
+            int sum = 0;
+            for (int i = 0; i < digits.Length; i++)
+                sum += (digits[digits.Length - 1 - i] - '0') * (i % 2 == 0 ? 3 : 1);
+            return contents + (char)('0' + (10 - sum % 10) % 10);
+        }
+
         /// <summary>The digits of a fixed-length EAN/UPC code: a shorter code is padded with
         /// leading zeros, one with its check digit (length + 1) passes whole, a longer one is cut.</summary>
         private static string Digits(string code, int length)
@@ -200,11 +244,18 @@ namespace Neodynamic.WinControls.BarcodeProfessional
                 if (b.BarHeight <= 0)
                     throw new ArgumentOutOfRangeException(nameof(b.BarHeight), "The bar height must be greater than 0.");
                 bool guards = !standIn && b.GuardBar && b.GuardBarHeight > b.BarHeight;
+                float left = 0;
                 for (int x = 0; x < m.Width; x++)
+                {
+                    // Code 39's wide elements (two modules) are BarRatio narrow ones wide.
+                    bool wide = format == BarcodeFormat.CODE_39 && ((x > 0 && m[x - 1, 0] == m[x, 0]) || (x + 1 < m.Width && m[x + 1, 0] == m[x, 0]));
+                    float width = wide ? module * b.BarRatio / 2f : module;
                     if (m[x, 0])
-                        s.Bars.Add(new RectangleF(x * module, 0, module,
+                        s.Bars.Add(new RectangleF(left, 0, width,
                             guards && IsGuard(format, x, m.Width) ? b.GuardBarHeight : b.BarHeight));
-                s.Width = m.Width * module;
+                    left += width;
+                }
+                s.Width = left;
                 s.Height = guards ? b.GuardBarHeight : b.BarHeight;
             }
             else

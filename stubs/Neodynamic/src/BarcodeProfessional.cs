@@ -174,14 +174,16 @@ namespace Neodynamic.WinControls.BarcodeProfessional
                 e.Graphics.DrawImageUnscaled(image, 0, 0);
         }
 
-        /// <summary>The code as printed: Code 39 and Codabar with their start and stop characters
-        /// when DisplayStartStopChar is set.</summary>
-        private string HumanReadableCode()
+        /// <summary>The code as printed: as the symbol holds it (EAN/UPC with their check digit,
+        /// Code 39 with its check character when DisplayChecksum is set), Code 39 and Codabar with
+        /// their start and stop characters when DisplayStartStopChar is set.</summary>
+        private string HumanReadableCode(BarcodeSymbol symbol)
         {
-            if (!DisplayStartStopChar) return Code;
-            if (Symbology == Symbology.Code39) return "*" + Code + "*";
+            string code = symbol.Text ?? Code;
+            if (!DisplayStartStopChar) return code;
+            if (Symbology == Symbology.Code39) return "*" + code + "*";
             if (Symbology == Symbology.Codabar) return CodabarStartChar + Code + CodabarStopChar;
-            return Code;
+            return code;
         }
 
         /// <summary>Draws the barcode at dpi dots per inch; throws for a code or setting that can't
@@ -193,7 +195,7 @@ namespace Neodynamic.WinControls.BarcodeProfessional
                 throw new ArgumentOutOfRangeException(nameof(QuietZoneWidth), "Margins and widths can't be negative.");
 
             // Texts: (text, alignment) in the order they are drawn, above rows outermost first.
-            string code = DisplayCode ? HumanReadableCode() : null;
+            string code = DisplayCode ? HumanReadableCode(symbol) : null;
             string text = string.IsNullOrEmpty(Text) ? null : Text;
             float bearer = BearerBarStyle == BearerBarStyle.None ? 0 : BearerBarWidth;
             float frame = BearerBarStyle == BearerBarStyle.Frame ? bearer : 0;

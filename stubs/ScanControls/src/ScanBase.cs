@@ -2,7 +2,8 @@
 // folder: SCANCONTROLS_FEEDER (default %TEMP%\ScanControls) holds one subfolder per scanner
 // source, and each image file in a source is one sheet of paper, fed in name order and moved to
 // the source's "tray" subfolder once scanned. The chosen source and the resolution are kept in
-// HKCU\Software\ScanControls\<driver>.
+// HKCU\Software\ScanControls\<driver>. A PDF or TIFF file takes many pages (BitMiracle.LibTiff.NET writes
+// the TIFF, since libgdiplus cannot add frames), other image files one.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -12,6 +13,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using BitMiracle.LibTiff.Classic;
 using Microsoft.Win32;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
@@ -112,7 +114,7 @@ namespace Simple.ScanControls
         }
 
         /// <summary>
-        /// Scans the feeder into one file: every sheet into a PDF, the first sheet into an image file.
+        /// Scans the feeder into one file: every sheet into a PDF or TIFF, the first sheet into another image file.
         /// </summary>
         public void ScanFile(string file)
         {
@@ -120,7 +122,7 @@ namespace Simple.ScanControls
             try
             {
                 var pages = new List<Bitmap>();
-                for (var page = NextPage(); page != null; page = IsPdf(file) ? NextPage() : null) { pages.Add(page); }
+                for (var page = NextPage(); page != null; page = IsPdf(file) || IsTiff(file) ? NextPage() : null) { pages.Add(page); }
                 if (pages.Count == 0) { throw new InvalidOperationException("No paper in the feeder."); }
                 WritePages(file, pages, -1, false);
                 pages.ForEach(p => p.Dispose());
@@ -319,12 +321,26 @@ namespace Simple.ScanControls
         }
 
         /// <summary>
-        /// Writes the pages into the file: a PDF takes them at index (-1 appends; with replace the
-        /// page at index gives way), an image file holds one page.
+        /// Writes the pages into the file: a PDF or TIFF takes them at index (-1 appends; with replace
+        /// the page at index gives way), another image file holds one page.
         /// </summary>
         private static void WritePages(string file, List<Bitmap> pages, int index, bool replace)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(file)));
+            if (IsTiff(file))
+            {
+                var all = index >= 0 && File.Exists(file) ? TiffPages(file) : new List<Bitmap>();
+                var kept = all.ToList();
+                if (replace)
+                {
+                    if (index >= all.Count) { throw new ArgumentOutOfRangeException(nameof(index), "Page " + (index + 1) + " is not in " + Path.GetFileName(file) + "."); }
+                    all.RemoveAt(index);
+                }
+                all.InsertRange(index < 0 ? all.Count : Math.Min(index, all.Count), pages);
+                WriteTiff(file, all);
+                kept.ForEach(p => p.Dispose());
+                return;
+            }
             if (!IsPdf(file))
             {
                 if (pages.Count != 1 || (index > 0 || (index == 0 && !replace && File.Exists(file))))
@@ -356,6 +372,63 @@ namespace Simple.ScanControls
                     }
                 }
                 doc.Save(file);
+            }
+        }
+
+        private static bool IsTiff(string file)
+        {
+            var ext = Path.GetExtension(file).ToLowerInvariant();
+            return ext == ".tif" || ext == ".tiff";
+        }
+
+        private static List<Bitmap> TiffPages(string file)
+        {
+            var pages = new List<Bitmap>();
+            using (var tiff = Image.FromFile(file))
+            {
+                for (var i = 0; i < tiff.GetFrameCount(FrameDimension.Page); i++)
+                {
+                    tiff.SelectActiveFrame(FrameDimension.Page, i);
+                    var page = new Bitmap(tiff);
+                    page.SetResolution(tiff.HorizontalResolution, tiff.VerticalResolution);
+                    pages.Add(page);
+                }
+            }
+            return pages;
+        }
+
+        /// <summary>Writes the pages as one colour TIFF, a page each, LZW compressed.</summary>
+        private static void WriteTiff(string file, List<Bitmap> pages)
+        {
+            using (var tif = Tiff.Open(file, "w"))
+            {
+                for (var i = 0; i < pages.Count; i++)
+                {
+                    var page = pages[i];
+                    tif.SetField(TiffTag.IMAGEWIDTH, page.Width);
+                    tif.SetField(TiffTag.IMAGELENGTH, page.Height);
+                    tif.SetField(TiffTag.BITSPERSAMPLE, 8);
+                    tif.SetField(TiffTag.SAMPLESPERPIXEL, 3);
+                    tif.SetField(TiffTag.PHOTOMETRIC, Photometric.RGB);
+                    tif.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
+                    tif.SetField(TiffTag.COMPRESSION, Compression.LZW);
+                    tif.SetField(TiffTag.ROWSPERSTRIP, page.Height);
+                    tif.SetField(TiffTag.XRESOLUTION, page.HorizontalResolution);
+                    tif.SetField(TiffTag.YRESOLUTION, page.VerticalResolution);
+                    tif.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);
+                    tif.SetField(TiffTag.SUBFILETYPE, FileType.PAGE);
+                    tif.SetField(TiffTag.PAGENUMBER, i, pages.Count);
+                    var data = page.LockBits(new Rectangle(0, 0, page.Width, page.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
+                    var row = new byte[page.Width * 3];
+                    for (var y = 0; y < page.Height; y++)
+                    {
+                        System.Runtime.InteropServices.Marshal.Copy(data.Scan0 + y * data.Stride, row, 0, row.Length);
+                        for (var x = 0; x < row.Length; x += 3) { var b = row[x]; row[x] = row[x + 2]; row[x + 2] = b; }
+                        tif.WriteScanline(row, y);
+                    }
+                    page.UnlockBits(data);
+                    tif.WriteDirectory();
+                }
             }
         }
 

@@ -43,6 +43,11 @@ namespace System.ServiceProcess
         /// <summary>The program registered for the service, or null when it is not installed.</summary>
         private string ImagePath()
         {
+            // The service manager reads the key as the installer left it: Mono keeps one copy of a
+            // key per process while a handle to it is open, so this process's handles are closed
+            // (its changes written out) first.
+            using (Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\" + ServiceName)) { }
+            using (Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\" + ServiceName, true)) { }
             using (var key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\" + ServiceName))
             {
                 var path = key?.GetValue("ImagePath") as string;

@@ -80,6 +80,36 @@ namespace FrontEnd.Tests.Part003
         }
 
         [Fact]
+        public void AfterACodeThePreviewCannotDrawAValidChangeDrawsAgain()
+        {
+            using (DialogDriver d = new DialogDriver(Barcode(Symbology.Code39)))
+            {
+                d.Show();
+                d.Get<TextBox>("txtDummyValue").Text = "ab";
+                Assert.True(d.Preview.ErrorOccured);
+
+                ((CheckBox)d.Editor("Extended")).Checked = true;
+                DialogDriver.Pump();
+
+                Assert.Empty(d.Answered);
+                Assert.True(d.Preview.Extended);
+                Assert.False(d.Preview.ErrorOccured);
+            }
+        }
+
+        [Fact]
+        public void MainDimensionBoxesShowTheirWholeValue()
+        {
+            using (DialogDriver d = new DialogDriver(Barcode(Symbology.Code39)))
+            {
+                d.Show();
+                TextBox barHeight = d.Editor("BarHeight").Controls.OfType<TextBox>().Single();
+                Assert.Equal("12.7", barHeight.Text);
+                Assert.True(barHeight.ClientSize.Width >= TextRenderer.MeasureText(barHeight.Text, barHeight.Font).Width);
+            }
+        }
+
+        [Fact]
         public void FontColoursRotationAndAlignmentReachThePreview()
         {
             using (DialogDriver d = new DialogDriver(Barcode(Symbology.Code128)))

@@ -84,6 +84,33 @@ namespace FrontEnd.Tests.OCRFineReader
         }
 
         [Fact]
+        public void PdfAOutputIsIdentifiedAsPdfAWithAnOutputIntent()
+        {
+            string page = pages.Text("letter.png", Letter);
+            string output = pages.PathOf("letter.pdf");
+
+            Editor("-mp").OCRImage(page, output, "English");
+
+            Assert.Contains("<pdfaid:part>", Run("pdfinfo", "-meta \"" + output + "\""));
+            Assert.Contains("/OutputIntents", File.ReadAllText(output));
+            Assert.Contains("warehouse", Run("pdftotext", "\"" + output + "\" -"));
+        }
+
+        [Fact]
+        public void OfficeFormatsHoldTheTextOfThePage()
+        {
+            string page = pages.Text("letter.png", Letter);
+            foreach (string type in new[] { "docx", "xlsx", "xps" })
+            {
+                string output = pages.PathOf("letter." + type);
+
+                Editor("-m").OCRImage(page, output, "English");
+
+                Assert.Contains("warehouse", type == "docx" ? Run("pandoc", "-f docx -t plain \"" + output + "\"") : Run("unzip", "-p \"" + output + "\""));
+            }
+        }
+
+        [Fact]
         public void TextFileHoldsEachPageSeparatedByAPageBreak()
         {
             string first = pages.Text("p1.png", new[] { "First page about apples", "and green orchards." });

@@ -210,6 +210,14 @@ namespace FrontEnd.Tests.SimpleFileEditorClient
         }
 
         [Fact]
+        public void Zone_DraggedUpRightHasItsCornerAndSize()
+        {
+            var viewer = Show(MakeTiff(1));
+            Drag(Part<AnnotateViewer>(viewer, "ataAnno"), new Point(100, 200), new Point(300, 150));
+            Assert.Equal(new[] { 100, 150, 200, 50 }, new[] { viewer.ZoneX, viewer.ZoneY, viewer.ZoneW, viewer.ZoneH });
+        }
+
+        [Fact]
         public void PdfAnnotations_AreSavedIntoThePdfAndLoadBack()
         {
             string pdf = MakePdf(new[] { "Invoice 1001", "Total 250.00" }, new[] { "Page two" });

@@ -261,7 +261,8 @@ namespace FrontEnd.Tests.FileEditorClientTests
             foreach (var name in new[] { "page10.tif", "page2.tif", "a.pdf", "notes.txt", "STOPFILE.txt", "Thumbs.db" }) { File.WriteAllText(F("in/" + name), ""); }
             var listed = _client.GetFileList(F("in"), "tif,pdf").Select(Path.GetFileName).ToArray();
             Assert.Equal(new[] { "a.pdf", "page2.tif", "page10.tif" }, listed);
-            Assert.Equal(new[] { "a.pdf", "notes.txt", "page10.tif", "page2.tif" }, _client.GetFileList(F("in"), "*", false, false).Select(Path.GetFileName).ToArray());
+            // A full listing leaves out the job's OCR text files (txt).
+            Assert.Equal(new[] { "a.pdf", "page10.tif", "page2.tif" }, _client.GetFileList(F("in"), "*", false, false).Select(Path.GetFileName).ToArray());
             Assert.Equal(new[] { "page2.tif" }, _client.GetFileList(F("in"), "*2.tif").Select(Path.GetFileName).ToArray());
         }
 

@@ -54,6 +54,26 @@ namespace FrontEnd.Tests.CoverSheet
         }
 
         [Fact]
+        public void ClickingAComponentInTheStripSelectsIt()
+        {
+            using (DesignSurface surface = new DesignSurface())
+            using (CDesignSurfaceControl frame = new CDesignSurfaceControl())
+            {
+                surface.BeginLoad(typeof(UserControl));
+                IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+                ISelectionService selection = (ISelectionService)host.GetService(typeof(ISelectionService));
+                frame.SetDesignersHost(host);
+                IComponent connection = host.CreateComponent(typeof(CDataSourceConnection), "connection1");
+                List<object> shown = new List<object>();
+                selection.SelectionChanged += (s, e) => shown.AddRange(selection.GetSelectedComponents().Cast<object>());
+
+                frame.ComponentsPanel.Controls.OfType<CCustomLabel>().Single(l => l.Tag == connection).Selected = true;
+
+                Assert.Equal(new object[] { connection }, shown);
+            }
+        }
+
+        [Fact]
         public void IndentedLabelXmlLoadsBackEveryProperty()
         {
             CTextLabel label = new CTextLabel { MeasureUnits = GraphicsUnit.Millimeter, Text = "Invoice", Position = new PointF(12.5F, 30F) };

@@ -62,6 +62,24 @@ namespace FrontEnd.Tests.ScanProcessTests
             }
         }
 
+        [Fact]
+        public void FileScansEverySheetIntoAMultiPageTiff()
+        {
+            using (var run = new ScanRun())
+            {
+                run.Feed("Scanner", 3);
+                run.Start(run.Out("doc.tif"), run.Job(false), "-f");
+                Assert.True(run.Closed());
+                using (var tiff = System.Drawing.Image.FromFile(run.Out("doc.tif")))
+                {
+                    var widths = Enumerable.Range(0, tiff.GetFrameCount(System.Drawing.Imaging.FrameDimension.Page))
+                        .Select(i => { tiff.SelectActiveFrame(System.Drawing.Imaging.FrameDimension.Page, i); return tiff.Width; });
+                    Assert.Equal(new[] { 41, 42, 43 }, widths.ToArray());
+                }
+                Assert.Equal(0, run.InFeeder("Scanner"));
+            }
+        }
+
         [Theory]
         [InlineData("-i2", new double[] { 100, 41, 200 })]
         [InlineData("-rp2", new double[] { 100, 41 })]

@@ -51,11 +51,13 @@ namespace FrontEnd.Tests.JalnoNixServiceConfigTests
             Assert.Equal("Manual", Registry.GetValue(Service, "ServiceStartMode", null));
             Assert.Contains("Service installed", setup.Dialogs.Messages);
 
-            // 010's own writes of the install reach Mono's registry files within 3 seconds; the
-            // uninstall comes after them, as a user's would
+            // Mono writes a process's copy of a key out within 3 seconds: 010's does not replace
+            // installutil's values, and the open window sees the install
             Dialogs.Until(() => false, 4);
-            // as 010 reads it when opened again after the install
-            Registry.SetValue(Service, "ImagePath", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JalnoNixService.exe") + "\"");
+            Assert.Contains("ImagePath", registered());
+            Assert.Contains("<value name=\"ServiceStartMode\"\ntype=\"string\">Manual</value>", registered());
+            setup.Invoke("ServiceStatusUpdate");
+            Assert.Equal("Service Status: Not Running", ServiceSetup.Field<ToolStripStatusLabel>(setup.Form, "StatusStripService").Text);
             Call("ServiceUninstall");
 
             Assert.True(Dialogs.Until(() => !registered().Contains("ImagePath")), "not uninstalled");
@@ -65,8 +67,8 @@ namespace FrontEnd.Tests.JalnoNixServiceConfigTests
         public void StartAndStop_RunTheServiceWithLiveStatus()
         {
             Install();
-            string job = setup.JobFile("later");
-            setup.AddJob(job, "Daily", DateTime.Now.AddHours(1));
+            string job = setup.JobFile("soon");
+            setup.AddJob(job, "Daily", DateTime.Now.AddSeconds(12));
             var form = setup.Form;
             try
             {
@@ -74,6 +76,11 @@ namespace FrontEnd.Tests.JalnoNixServiceConfigTests
                 Assert.True(Dialogs.Until(() => { setup.Invoke("ServiceStatusUpdate"); return ServiceSetup.Field<ToolStripStatusLabel>(form, "StatusStripService").Text == "Service Status: Running"; }, 30),
                     ServiceSetup.Field<ToolStripStatusLabel>(form, "StatusStripService").Text + string.Join(" | ", setup.Dialogs.Messages));
                 Assert.True(ServiceSetup.Field<Button>(form, "cmdServiceStop").Enabled);
+
+                // the service's run of the job shows in the open window: its Last Run and Job
+                Assert.Single(setup.Runs(1));
+                Assert.True(Dialogs.Until(() => { setup.Invoke("ServiceStatusUpdate"); return DateTime.TryParse(setup.Row(job).SubItems[5].Text, out _); }, 10), "Last Run: " + setup.Row(job).SubItems[5].Text);
+                Assert.Equal("soon.sic", setup.Row(job).SubItems[2].Text);
 
                 setup.Click("cmdServiceStop_Click");
 
@@ -140,24 +147,47 @@ namespace FrontEnd.Tests.JalnoNixServiceConfigTests
         }
 
         [Fact]
-        public void PauseAndRestart_SetTheRunStateTheServiceReads()
+        public void PauseAndRestart_WhileTheServiceRuns()
         {
             Install();
             string job = setup.JobFile("paused");
-            setup.AddJob(job, "Daily", DateTime.Now.AddHours(1));
-            var loaded = setup.Load("paused");
-            setup.Select(job);
+            setup.AddJob(job, "Daily", DateTime.Now.AddSeconds(15));
+            var status = ServiceSetup.Field<ToolStripStatusLabel>(setup.Form, "StatusStripService");
+            try
+            {
+                setup.Click("cmdServiceStart_Click");
+                Assert.True(Dialogs.Until(() => { setup.Invoke("ServiceStatusUpdate"); return status.Text == "Service Status: Running"; }, 30), status.Text);
+                setup.Select(job);
 
-            setup.Click("cmdStopJob_Click");
-            setup.Invoke("ServiceStatusUpdate");
+                setup.Click("cmdStopJob_Click");
 
-            Assert.Equal("Paused", setup.Row(job).SubItems[0].Text);
-            Assert.Equal(0, ServiceSetup.Call(loaded.GetType(), loaded, "GetJobRunState"));
+                // the service writes the job's key every 6 seconds, and at the start time it reads the pause
+                Assert.Empty(setup.Runs(1, 20));
+                setup.Invoke("ServiceStatusUpdate");
+                Assert.Equal("Paused", setup.Row(job).SubItems[0].Text);
 
-            setup.Select(job);
-            setup.Click("cmdRestartJob_Click");
+                setup.Select(job);
+                setup.Click("cmdRestartJob_Click");
 
-            Assert.Equal(1, ServiceSetup.Call(loaded.GetType(), loaded, "GetJobRunState"));
+                // and the restart stays through the service's next write
+                Dialogs.Until(() => false, 7);
+                setup.Invoke("ServiceStatusUpdate");
+                Assert.Equal("Scheduled", setup.Row(job).SubItems[0].Text);
+            }
+            finally
+            {
+                ServiceSetup.EndService();
+            }
+        }
+
+        [Fact]
+        public void Close_WithNoJobSelected_TheWindowCloses()
+        {
+            var form = setup.Form;
+
+            form.Close();
+
+            Assert.True(form.IsDisposed, string.Join(" | ", setup.Dialogs.Messages));
         }
 
         [Fact]

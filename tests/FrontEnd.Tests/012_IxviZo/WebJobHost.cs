@@ -13,7 +13,7 @@ namespace FrontEnd.Tests.IxviZoTests
     public sealed class WebJobHost : IDisposable
     {
         private readonly Process process;
-        private readonly string site = Path.Combine(Path.GetTempPath(), "ixvizo-test-" + Guid.NewGuid().ToString("N"));
+        public readonly string site = Path.Combine(Path.GetTempPath(), "ixvizo-test-" + Guid.NewGuid().ToString("N"));
 
         public string Url { get; }
 

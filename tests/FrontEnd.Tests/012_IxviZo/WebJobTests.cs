@@ -119,5 +119,22 @@ namespace FrontEnd.Tests.IxviZoTests
             Assert.Equal("", wait.Result);
             Assert.True(client.IsSessionClosing(session));
         }
+
+        [Fact]
+        public void The_host_serves_again_after_ASPNET_unloads_the_site()
+        {
+            WebJob client = Client();
+            client.AddJob(Guid.NewGuid(), "before.sic");
+            // a change to the site folder makes ASP.NET unload the site's domain, as IIS recycles it
+            System.IO.File.Copy(typeof(IxviZo.WebJob).Assembly.Location, System.IO.Path.Combine(host.site, "bin", "IxviZo.dll"), true);
+
+            string[] jobs = null;
+            for (int i = 0; i < 60 && (jobs == null || jobs.Length > 0); i++)
+            {
+                Thread.Sleep(500);
+                try { jobs = client.GetAllJobs(); } catch (Exception) { }
+            }
+            Assert.Empty(jobs);   // a new domain, with a new queue, answers
+        }
     }
 }

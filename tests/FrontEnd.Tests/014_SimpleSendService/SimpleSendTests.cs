@@ -103,6 +103,41 @@ namespace FrontEnd.Tests.SimpleSendTests
         }
 
         [Fact]
+        public void Service_TwoProjectsDueAtOnceEachWriteTheirOwnLog()
+        {
+            Put(P("in", "a.pdf"));
+            Put(P("in", RegSettings.Instance.StopFileName));   // both runs wait on it, so they overlap
+            string[] names = { "a", "b" };
+            RegSettings.Instance.SendServiceProject = string.Join(";", names.Select(n =>
+            {
+                CProject project = NewProject(P("in"));
+                project.Options.LogFile = P(n + ".log");
+                project.FileSyncs.Add(new CFileSync { Name = "copy " + n, TransferItems = { Item(P("copy-" + n)) } });
+                return Save(project, n + ".xml");
+            }));
+
+            Service service = new Service();
+            service.Start();
+            try
+            {
+                service.Tick();
+                Assert.Equal(2, service.ProjectRunners.Count);
+                Thread.Sleep(1000);
+                File.Delete(P("in", RegSettings.Instance.StopFileName));
+                foreach (CProjectRunner runner in service.ProjectRunners) Wait(runner);
+            }
+            finally { service.Stop(); }
+            string sDebug = File.ReadAllText(P("debug.log"));
+            foreach (string n in names)
+            {
+                string sLog = File.ReadAllText(P(n + ".log")), sOther = P((n == "a" ? "b" : "a") + ".xml");
+                Assert.Single(sLog.Split(new[] { P(n + ".xml") }, StringSplitOptions.None).Skip(1));
+                Assert.DoesNotContain(sOther, sLog);
+                Assert.Contains("Started running project " + P(n + ".xml"), sDebug);
+            }
+        }
+
+        [Fact]
         public void Ftp_UploadsTheRefreshedFileSetAndMovesTheSentFiles()
         {
             using (FtpServer ftp = new FtpServer(P("ftproot")))

@@ -8,6 +8,8 @@ using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
 using Atalasoft.Imaging;
+using Atalasoft.Imaging.Codec.Pdf;
+using Simple.FileFunctions;
 using Simple.OCREdit;
 using Simple.Settings;
 using ZXing;
@@ -59,9 +61,10 @@ namespace Simple.BarcodeEdit
         public virtual void RecognizeBarcodes()
         {
             RawResults = new List<BarcodeStats>();
-            var reader = new BarcodeReader { AutoRotate = true, Options = new DecodingOptions { TryHarder = EnhancedAnalysis } };
+            // TryHarder reads every row of the page, not only the middle ones.
+            var reader = new BarcodeReader { AutoRotate = true, Options = new DecodingOptions { TryHarder = true, TryInverted = EnhancedAnalysis } };
             Result[] found;
-            using (var page = new AtalaImage(Image, PageNumber - 1, null))
+            using (var page = ReadPage())
             using (var bitmap = page.ToBitmap())
             {
                 found = reader.DecodeMultiple(bitmap) ?? new Result[0];
@@ -84,6 +87,16 @@ namespace Simple.BarcodeEdit
                 .GroupBy(b => b.Type + "\n" + b.Value).Select(g => g.First())
                 .OrderBy(b => b.y).ThenBy(b => b.x).ToList();
             for (var i = 0; i < BarcodeResults.Count; i++) { BarcodeResults[i].Sequence = i; }
+        }
+
+        /// <summary>Page PageNumber of Image; a PDF page drawn by the PDF decoder at the job's PDF resolution.</summary>
+        private AtalaImage ReadPage()
+        {
+            if (!FileTypes.IsInType(Image, "pdf")) { return new AtalaImage(Image, PageNumber - 1, null); }
+            using (var fs = new FileStream(Image, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                return new PdfDecoder { Resolution = Settings == null ? 400 : Settings.ConfigFile.Job.Advanced.PdfX }.Read(fs, PageNumber - 1, null);
+            }
         }
 
         /// <summary>The normal names of the wanted symbologies, or null for every one.</summary>

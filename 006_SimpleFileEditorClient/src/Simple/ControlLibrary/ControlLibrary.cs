@@ -1,6 +1,6 @@
 // Stands in for the product's control library (Simple.ControlLibrary), not in the repo: the host
-// dialogs (WPF windows), audit records and OAuth tokens that FileClient calls. The dialogs are plain
-// windows with the members FileClient reads; their content belongs to a later issue. (E-mail, JSON
+// dialogs (WPF windows), audit records and OAuth tokens that FileClient calls. WPF doesn't run on Mono and the
+// dialogs aren't rebuilt here: they are plain windows with the members FileClient reads. (E-mail, JSON
 // lookup and the table row writer have files of their own.)
 using System;
 using System.Collections.Generic;
@@ -29,7 +29,7 @@ namespace Simple.ControlLibrary
         public string Value1 { get; set; }
         public string Value2 { get; set; }
         public int SelectedItem { get; set; } = -1;
-        public string GetSelection() { throw new NotImplementedException("Autofill dialog: a later issue."); }
+        public string GetSelection() { throw new NotSupportedException("The WPF autofill dialog doesn't run on Mono and isn't rebuilt here."); }
     }
 
     public class IndexDialog : HostDialogWindow
@@ -39,7 +39,7 @@ namespace Simple.ControlLibrary
         public string RowDelimiter { get; set; }
         public int PreviewPage { get; set; }
         public string DocumentFile { get; set; }
-        public string GetValues() { throw new NotImplementedException("Index dialog: a later issue."); }
+        public string GetValues() { throw new NotSupportedException("The WPF index dialog doesn't run on Mono and isn't rebuilt here."); }
     }
 
     public enum ScanOpenCancelResult { None, UserCancel, Done }

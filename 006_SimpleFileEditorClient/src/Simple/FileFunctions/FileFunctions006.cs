@@ -1,6 +1,6 @@
 // Members of the product's shared helper library (Simple.FileFunctions) that only 006 calls:
 // data files split beside PDFs, connection strings for logs, the event log, cloud
-// OCR engine names. Their jobs belong to later issues and throw until then, except where noted.
+// OCR engine names.
 // (MAPI mail, database updates, zip extraction, invoice line items, the job hand-off and web upload
 // have files of their own.)
 using System;
@@ -61,7 +61,22 @@ namespace Simple.FileFunctions
 
     public static class ConnectionSecrets
     {
-        public static string Redact(string connectionString) { throw new NotImplementedException("Connection strings in logs: a later issue."); }
+        /// <summary>
+        /// A pair whose name speaks of a secret (Password, Pwd, a key, token, secret or signature), its value quoted
+        /// ("..", '..' or {..}) or not.
+        /// </summary>
+        private static readonly System.Text.RegularExpressions.Regex Secret = new System.Text.RegularExpressions.Regex(
+            @"(?<=^|;)[^;=]*(password|pwd|secret|token|key|signature)[^;=]*=\s*(""(?:[^""]|"""")*""|'(?:[^']|'')*'|\{(?:[^}]|\}\})*\}|[^;]*)\s*(;|$)",
+            System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+
+        /// <summary>
+        /// The connection string without the pairs that hold a secret; the rest is left as written. For example,
+        /// "Server=db;User Id=sa;Password='a;b';" gives "Server=db;User Id=sa;".
+        /// </summary>
+        public static string Redact(string connectionString)
+        {
+            return Secret.Replace(connectionString ?? string.Empty, string.Empty);
+        }
     }
 
     public static class EventLogWriter
@@ -73,10 +88,29 @@ namespace Simple.FileFunctions
         }
     }
 
+    /// <summary>
+    /// A job's text engine that names a cloud OCR service rather than a local engine (FineReader, SimpleOCR, LLM):
+    /// "Cloud:provider:model", e.g. "Cloud:OpenAI:gpt-4o". The model TextMarker, or none ("Cloud:AWS"), asks for
+    /// the service's text output only; any other model reads the page as an image.
+    /// </summary>
     public static class CloudOcrTarget
     {
         public const string TextMarker = "text";
-        public static bool IsCloudValue(string value) { throw new NotImplementedException("Cloud OCR: a later issue."); }
-        public static bool TryParse(string value, out string provider, out string model) { throw new NotImplementedException("Cloud OCR: a later issue."); }
+        private const string Prefix = "Cloud:";
+
+        public static bool IsCloudValue(string value) { return TryParse(value, out _, out _); }
+
+        public static bool TryParse(string value, out string provider, out string model)
+        {
+            provider = string.Empty;
+            model = string.Empty;
+            value = (value ?? string.Empty).Trim();
+            if (!value.StartsWith(Prefix, StringComparison.OrdinalIgnoreCase)) { return false; }
+            var parts = value.Substring(Prefix.Length).Split(new[] { ':' }, 2);
+            if (parts[0].Trim().Length == 0) { return false; }
+            provider = parts[0].Trim();
+            model = parts.Length > 1 && parts[1].Trim().Length > 0 ? parts[1].Trim() : TextMarker;
+            return true;
+        }
     }
 }

@@ -1,7 +1,8 @@
 // Stands in for the product's image-control library (Simple.ImageControls), not in the repo: the
 // WPF image editor that ImageViewer hosts, its browser data, twips conversion, the ActiveX helpers
-// and COM registration. WPF and COM don't run here: the editor keeps the state ImageViewer reads and
-// writes; showing, saving and redrawing files belong to a later issue.
+// and COM registration. WPF and COM don't run on Mono and the editor isn't rebuilt here: it keeps the
+// state ImageViewer reads and writes, and what only the WPF editor does (zoom, display, zones, burning
+// annotations and saving) throws NotSupportedException.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -126,17 +127,19 @@ namespace Simple.ImageControls
             public bool MousePan { get; set; }
             public bool MouseNone { get; set; }
 
+            private const string WpfOnly = "The WPF image editor doesn't run on Mono and isn't rebuilt here.";
+
             public string[] GetFileList() { return CurrentFileList.ToArray(); }
             public void CancelCurrentOp() { ProcessingInBackground = false; }
-            public void ZoomTo(int x, int y, int w, int h) { throw new NotImplementedException("Image editor zoom: a later issue."); }
+            public void ZoomTo(int x, int y, int w, int h) { throw new NotSupportedException(WpfOnly); }
             public void Exit(object sender, EventArgs e) { }
-            public void BurnAnnotations(bool newOnly) { throw new NotImplementedException("Image editor annotations: a later issue."); }
-            public void BurnAnnotationsAsync() { throw new NotImplementedException("Image editor annotations: a later issue."); }
+            public void BurnAnnotations(bool newOnly) { throw new NotSupportedException(WpfOnly); }
+            public void BurnAnnotationsAsync() { throw new NotSupportedException(WpfOnly); }
             public void ShowImageViewer() { }
-            public void RefreshFile() { throw new NotImplementedException("Image editor display: a later issue."); }
-            public void RefreshPage() { throw new NotImplementedException("Image editor display: a later issue."); }
-            public void AddRectangles(string[] coordinates) { throw new NotImplementedException("Image editor zones: a later issue."); }
-            public void Save(bool force, bool burn, bool burnNew) { throw new NotImplementedException("Image editor save: a later issue."); }
+            public void RefreshFile() { throw new NotSupportedException(WpfOnly); }
+            public void RefreshPage() { throw new NotSupportedException(WpfOnly); }
+            public void AddRectangles(string[] coordinates) { throw new NotSupportedException(WpfOnly); }
+            public void Save(bool force, bool burn, bool burnNew) { throw new NotSupportedException(WpfOnly); }
         }
     }
 

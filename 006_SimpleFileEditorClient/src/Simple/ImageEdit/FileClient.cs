@@ -2,8 +2,9 @@
 // the worker the COM FileClient hands its file operations to. Naming, resolution, compression and
 // the processing log come from FileBase. TIFF and image pages go through the imaging toolkit's codecs,
 // PDF pages through its PDF document (pages are carried over as they are, not redrawn); images go into
-// PDFs and PDFs into images through its PDF encoder and decoder. Page numbers are 1-based. OCR, tags
-// and the password box belong to other issues and throw until then.
+// PDFs and PDFs into images through its PDF encoder and decoder (a protected PDF with PdfPassword). Page
+// numbers are 1-based. Words and their bounds on a page, and the page turned upright, come from the OCR
+// engine reached through the toolkit.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -24,11 +25,6 @@ namespace Simple.ImageEdit
 {
     public partial class FileClient : FileBase
     {
-        private static Exception Later(string job)
-        {
-            return new NotImplementedException(job + ": a later issue.");
-        }
-
         private const string ImageTypes = "jpg,jp2,jpe,gif,png,bmp,tif,ico,wbmp,tla,pcd,pcx,tga,heif,heic,emf,raw,raf,dcm,cr2,nef,arw";
 
         /// <summary>When set, text is not extracted from PDFs as pages are opened.</summary>
@@ -38,7 +34,20 @@ namespace Simple.ImageEdit
 
         public void SetLicenseKeys() { AtalasoftLicensing.Ensure(); }
 
-        public string PasswordBox(string prompt, string defaultValue) { throw Later("Password box"); }
+        /// <summary>Asks for a password in a small window that hides what is typed; the text given, or an empty string when cancelled.</summary>
+        public string PasswordBox(string prompt, string defaultValue)
+        {
+            using (var form = new System.Windows.Forms.Form { Text = "Password", FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog, MinimizeBox = false, MaximizeBox = false, StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen, ClientSize = new Size(320, 105) })
+            {
+                var box = new System.Windows.Forms.TextBox { Text = defaultValue ?? string.Empty, UseSystemPasswordChar = true, Left = 10, Top = 40, Width = 300 };
+                var ok = new System.Windows.Forms.Button { Text = "OK", DialogResult = System.Windows.Forms.DialogResult.OK, Left = 150, Top = 72 };
+                var cancel = new System.Windows.Forms.Button { Text = "Cancel", DialogResult = System.Windows.Forms.DialogResult.Cancel, Left = 235, Top = 72 };
+                form.Controls.AddRange(new System.Windows.Forms.Control[] { new System.Windows.Forms.Label { Text = prompt, Left = 10, Top = 10, Width = 300, Height = 25 }, box, ok, cancel });
+                form.AcceptButton = ok;
+                form.CancelButton = cancel;
+                return form.ShowDialog() == System.Windows.Forms.DialogResult.OK ? box.Text : string.Empty;
+            }
+        }
 
         #region Pages
 
@@ -64,7 +73,7 @@ namespace Simple.ImageEdit
         {
             if (IsPdf(file))
             {
-                var doc = new PdfDocument(file);
+                var doc = new PdfDocument(file, PdfPassword);
                 try { return doc.Pages.Count; }
                 finally { doc.Close(); }
             }
@@ -95,13 +104,13 @@ namespace Simple.ImageEdit
         }
 
         /// <summary>A page as an image; PDF pages are drawn at the PDF resolution.</summary>
-        private AtalaImage ReadImage(string file, int frame, int resolution = 0)
+        internal AtalaImage ReadImage(string file, int frame, int resolution = 0)
         {
             if (IsPdf(file))
             {
                 using (var fs = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
-                    return new PdfDecoder { Resolution = resolution > 0 ? resolution : PDFXResolution }.Read(fs, frame, null);
+                    return new AdvancedPdfDecoder { Resolution = resolution > 0 ? resolution : PDFXResolution, Password = PdfPassword }.Read(fs, frame, null);
                 }
             }
             return new AtalaImage(file, frame, null);
@@ -173,20 +182,25 @@ namespace Simple.ImageEdit
             {
                 foreach (var page in pages)
                 {
-                    if (IsPdf(page.FileName) && change == null)
+                    // An image page, or a PDF page the change gives a new image, becomes a PDF of its own first, whose page is then taken over.
+                    var single = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".pdf");
+                    var redrawn = !IsPdf(page.FileName);
+                    if (redrawn || change != null)
                     {
-                        if (!opened.ContainsKey(page.FileName)) { opened[page.FileName] = new PdfDocument(page.FileName); }
+                        using (var image = Converted(ReadImage(page.FileName, page.Frame)))
+                        {
+                            var changed = change == null ? image : change(image);
+                            redrawn = redrawn || !ReferenceEquals(changed, image);
+                            if (redrawn) { temps.Add(single); using (var fs = new FileStream(single, FileMode.Create, FileAccess.Write)) { PdfEncoderFor().Save(fs, changed, null); } }
+                            if (!ReferenceEquals(changed, image)) { changed.Dispose(); }
+                        }
+                    }
+                    if (!redrawn)
+                    {
+                        // A PDF page the change leaves alone is carried over as it is.
+                        if (!opened.ContainsKey(page.FileName)) { opened[page.FileName] = new PdfDocument(page.FileName, PdfPassword); }
                         output.Pages.Add(opened[page.FileName].Pages[page.Frame]);
                         continue;
-                    }
-                    // An image page becomes a PDF of its own first, whose page is then taken over.
-                    var single = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".pdf");
-                    temps.Add(single);
-                    using (var image = Converted(ReadImage(page.FileName, page.Frame)))
-                    {
-                        var changed = change == null ? image : change(image);
-                        using (var fs = new FileStream(single, FileMode.Create, FileAccess.Write)) { PdfEncoderFor().Save(fs, changed, null); }
-                        if (!ReferenceEquals(changed, image)) { changed.Dispose(); }
                     }
                     opened[single] = new PdfDocument(single);
                     output.Pages.Add(opened[single].Pages[0]);
@@ -533,6 +547,7 @@ namespace Simple.ImageEdit
             {
                 RequireSourceDest(new[] { SourceFile }, DestFile);
                 if (!FileTypes.IsInType(DestFile, "tif")) { throw new Exception("Output file not a TIFF " + DestFile); }
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(DestFile)));
                 var page = Page(SourceFile, PageNumber);
                 var image = ReadImage(SourceFile, page.Frame, NewDPIX);
                 try
@@ -757,22 +772,40 @@ namespace Simple.ImageEdit
         #endregion
 
         // Tags
-        public void SetTagFlag(bool AllFixedStrings) { throw Later("Tags"); }
-        public string ReplaceTags(string Value, string FileName) { throw Later("Tags"); }
+        private bool _allFixedStrings;
+
+        /// <summary>Whether the job's field templates are all fixed text (UserSettings.AllFixedStrings): %DATE% is then a tag, not a template's date.</summary>
+        public void SetTagFlag(bool AllFixedStrings) { _allFixedStrings = AllFixedStrings; }
+
+        /// <summary>
+        /// The value with its tags put in: %TAB%, %LF% and %n% (character code n) as characters; %CONFIGFILEFOLDER% as the
+        /// folder of FileName (the job file) and the name of a special folder or environment variable as its value; with
+        /// the tag flag %DATE% as today's date (yyyy-MM-dd). Other tags stay as they are.
+        /// </summary>
+        public string ReplaceTags(string Value, string FileName)
+        {
+            if (string.IsNullOrEmpty(Value)) { return string.Empty; }
+            return System.Text.RegularExpressions.Regex.Replace(Value, "%([A-Za-z_][A-Za-z0-9_]*|[0-9]{1,5})%", m =>
+            {
+                var tag = m.Groups[1].Value;
+                if (tag == "TAB" || tag == "LF" || char.IsDigit(tag[0])) { return m.Value.ReplaceAscii(); }
+                if (tag.Equals("DATE", StringComparison.OrdinalIgnoreCase)) { return _allFixedStrings ? DateTime.Now.ToString("yyyy-MM-dd") : m.Value; }
+                return m.Value.ReplaceDefaultSpecialFolders(FileName);
+            });
+        }
 
         #region Image processing
 
         /// <summary>
         /// Changes every page of FileName (written to OutFile, or in place): turned by Rotate degrees, inverted, scaled to
         /// Resize percent or resampled to the PDF resolution, and written again with the current compression (Recompress).
-        /// PDF pages that are only turned keep their content. Despeckle, deskew, black border and hole punch removal
-        /// are not done (no command for them here) and are logged.
+        /// PDF pages that are only turned keep their content. Black border, hole punch and speck removal and deskew
+        /// (the imaging toolkit's document clean-up commands) come first, in that order.
         /// </summary>
         public void ProcessFile(string FileName, bool Despeckle, bool Deskew, int Rotate, bool BlackBorder, bool HolePunch, bool AutoRotate, bool Invert, string OutFile, bool Recompress, bool Resample, int Resize)
         {
-            if (Despeckle || Deskew || BlackBorder || HolePunch) { Diag.Warn("Despeckle, deskew, border and hole punch removal are not available: " + FileName); }
             var dest = string.IsNullOrEmpty(OutFile) ? FileName : OutFile;
-            var raster = Invert || Resample || (Resize > 0 && Resize != 100) || (Rotate % 90 != 0);
+            var raster = Despeckle || Deskew || BlackBorder || HolePunch || Invert || Resample || (Resize > 0 && Resize != 100) || (Rotate % 90 != 0);
             if (IsPdf(FileName) && !raster)
             {
                 if (Rotate % 360 != 0) { RotatePdfPages(FileName, dest, p => true, Rotate); }
@@ -783,6 +816,10 @@ namespace Simple.ImageEdit
             WritePages(AllPages(FileName), dest, image =>
             {
                 var result = image;
+                if (BlackBorder) { result = new BorderRemovalCommand().Apply(result).Image; }
+                if (HolePunch) { result = new HolePunchRemovalCommand().Apply(result).Image; }
+                if (Despeckle) { result = new DocumentDespeckleCommand().Apply(result).Image; }
+                if (Deskew) { result = new AutoDeskewCommand().Apply(result).Image; }
                 if (Rotate % 360 != 0) { result = Turn(result, Rotate); }
                 if (Invert) { result = Inverted(result); }
                 if (Resize > 0 && Resize != 100) { result = Scaled(result, result.Width * Resize / 100, result.Height * Resize / 100, result.Resolution.X, result.Resolution.Y); }
@@ -794,7 +831,18 @@ namespace Simple.ImageEdit
             });
         }
 
-        public void AutoRotate(string FileName) { throw Later("Auto-rotation"); }
+        /// <summary>Every page of the file turned upright as the OCR engine finds it (SimpleOCR.Upright); PDF pages are drawn at the PDF resolution.</summary>
+        public void AutoRotate(string FileName)
+        {
+            ChangePages(FileName, (page, image) => Simple.OCREdit.SimpleOCR.Upright(image));
+        }
+
+        /// <summary>Writes the file again with each page (from 0) as change gives it back.</summary>
+        internal void ChangePages(string FileName, Func<int, AtalaImage, AtalaImage> change)
+        {
+            var index = 0;
+            WritePages(AllPages(FileName), FileName, image => change(index++, image));
+        }
 
         /// <summary>Turns the even and/or odd pages (1-based) of the file by Angle degrees clockwise.</summary>
         public void RotateEvenOdd(string SourceFile, bool EvenPages, bool OddPages, int Angle)
@@ -825,6 +873,7 @@ namespace Simple.ImageEdit
         public void CropImage(string SourceFile, string DestFile, Rectangle Region, int Page, bool Binarize)
         {
             var frame = this.Page(SourceFile, Page).Frame;
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(DestFile)));
             using (var image = ReadImage(SourceFile, frame))
             {
                 var area = Rectangle.Intersect(Region, new Rectangle(0, 0, image.Width, image.Height));
@@ -894,7 +943,7 @@ namespace Simple.ImageEdit
         /// (pixels of the page; from the bottom right corner with BottomRight). With PageNumbers the page number follows
         /// after Separator, padded to PageLength digits. An Imprint that names an image file puts that image there
         /// instead. Background puts a white box behind the text; Opacity (0 to 1) and Rotation (degrees) apply to it.
-        /// PDF pages are drawn at the PDF resolution and replaced by the imprinted image.
+        /// PDF pages imprinted are drawn at the PDF resolution and replaced by the imprinted image; the others are carried over as they are.
         /// </summary>
         public void ImprintImage(string FileName, string Imprint, int StartPage, int EndPage, Point Position, int FontSize, string Font, bool BottomRight, int PageLength, string Separator, bool Background, bool Annotation, bool PageNumbers, bool Bold, bool Italic, double Opacity, int Rotation)
         {
@@ -1040,9 +1089,75 @@ namespace Simple.ImageEdit
         #endregion
 
         // Text positions (the OCR worker is in FileClientOcr.cs)
-        public List<RectangleF> FindAllTextBoundingBoxes(string SourceFile, string Text) { throw Later("Zone registration"); }
-        public List<RectangleF> FindAllTextBoundingBoxes(string SourceFile, Func<string, bool> Matches) { throw Later("Zone registration"); }
-        public List<RectangleF> GetIntersectingRectangles(List<RectangleF> Words, RectangleF Region) { throw Later("Zone registration"); }
-        public string MatchZoneToText(string SourceFile, int Page, int X, int Y, int W, int H, int XRes, int YRes) { throw Later("Zone matching"); }
+        /// <summary>FindAllTextBoundingBoxes for the runs of words that read Text (in any case, one space between words).</summary>
+        public List<RectangleF> FindAllTextBoundingBoxes(string SourceFile, string Text)
+        {
+            var text = string.Join(" ", Text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
+            return FindAllTextBoundingBoxes(SourceFile, segment => string.Equals(segment, text, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// The bounds (pixels of page 1; a PDF page drawn at the PDF resolution) of the runs of words of a line, as the OCR
+        /// engine reads them, that Matches takes (their words joined by a space): from each word the shortest run, left
+        /// out when the run without its first word is taken too.
+        /// </summary>
+        public List<RectangleF> FindAllTextBoundingBoxes(string SourceFile, Func<string, bool> Matches)
+        {
+            List<List<Atalasoft.Ocr.OcrWord>> lines;
+            using (var image = ReadImage(SourceFile, Page(SourceFile, 1).Frame)) { lines = WordLines(image); }
+            var found = new List<RectangleF>();
+            foreach (var line in lines)
+            {
+                for (int first = 0; first < line.Count; first++)
+                {
+                    for (int last = first; last < line.Count; last++)
+                    {
+                        if (!Matches(Joined(line, first, last))) { continue; }
+                        if (last == first || !Matches(Joined(line, first + 1, last)))
+                        {
+                            found.Add(line.Skip(first).Take(last - first + 1).Select(w => (RectangleF)w.Bounds).Aggregate(RectangleF.Union));
+                        }
+                        break;
+                    }
+                }
+            }
+            return found;
+        }
+
+        private static string Joined(List<Atalasoft.Ocr.OcrWord> line, int first, int last)
+        {
+            return string.Join(" ", line.Skip(first).Take(last - first + 1).Select(w => w.Text));
+        }
+
+        /// <summary>The lines of words the OCR engine reads on the page, in reading order, each word with its bounds in pixels.</summary>
+        private static List<List<Atalasoft.Ocr.OcrWord>> WordLines(AtalaImage image)
+        {
+            using (var engine = new Atalasoft.Ocr.Abbyy.AbbyyEngine())
+            {
+                return engine.Recognize(image).Regions.SelectMany(r => r.Lines).Select(l => l.Words).Where(w => w.Count > 0).ToList();
+            }
+        }
+
+        /// <summary>The words whose bounds meet the region.</summary>
+        public List<RectangleF> GetIntersectingRectangles(List<RectangleF> Words, RectangleF Region)
+        {
+            return Words.Where(w => w.IntersectsWith(Region)).ToList();
+        }
+
+        /// <summary>
+        /// The words the OCR engine reads on Page (from 1) whose bounds meet the zone X, Y, W, H, in pixels at XRes by YRes
+        /// dots per inch (a PDF page is drawn at XRes; an image's own resolution scales the zone), in reading order:
+        /// words joined by a space, lines by a line break.
+        /// </summary>
+        public string MatchZoneToText(string SourceFile, int Page, int X, int Y, int W, int H, int XRes, int YRes)
+        {
+            using (var image = ReadImage(SourceFile, this.Page(SourceFile, Page).Frame, XRes))
+            {
+                double sx = image.Resolution.X / XRes, sy = image.Resolution.Y / YRes;
+                var zone = new RectangleF((float)(X * sx), (float)(Y * sy), (float)(W * sx), (float)(H * sy));
+                var lines = WordLines(image).Select(l => string.Join(" ", l.Where(w => zone.IntersectsWith(w.Bounds)).Select(w => w.Text)));
+                return string.Join(Environment.NewLine, lines.Where(l => l.Length > 0));
+            }
+        }
     }
 }

@@ -1,6 +1,6 @@
 // The product's OCR library (Simple.OCREdit), not in the repo: template matching (OCRMatch), written
-// from what FileClient and ImageViewer call; the pixel and page helpers (SimpleOCR) and the OCR
-// editor, whose jobs (blank pages, auto-rotation) belong to a later issue.
+// from what FileClient and ImageViewer call; the pixel and page helpers (SimpleOCR: blank pages, pixel
+// counts, box lines, pages turned upright by the OCR engine) and the OCR editor.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -180,15 +180,119 @@ namespace Simple.OCREdit
         }
     }
 
+    /// <summary>
+    /// Pixel work on pages: a pixel is dark when it is darker than middle gray. Pages of a file are
+    /// counted from 0, as the image is read.
+    /// </summary>
     public class SimpleOCR : FileBase
     {
-        public static bool AutoRotatePage(string imageFile, int page, bool eraseBlackBorders) { throw new NotImplementedException("Auto-rotation: a later issue."); }
+        /// <summary>
+        /// Turns the page of the image file upright (Upright) and, with eraseBlackBorders, removes the black
+        /// border a scanner leaves; the file is written again. True when the page was turned.
+        /// </summary>
+        public static bool AutoRotatePage(string imageFile, int page, bool eraseBlackBorders)
+        {
+            var fc = new ImageEdit.FileClient();
+            var count = fc.GetPageCount(imageFile);
+            if (fc.LastException != null) { throw fc.LastException; }
+            if (page < 0 || page >= count) { throw new ArgumentOutOfRangeException("page", "Page " + page + " (from 0) is not in " + imageFile + " (" + count + " pages)"); }
+            var turned = false;
+            fc.ChangePages(imageFile, (index, image) =>
+            {
+                if (index != page) { return image; }
+                var upright = Upright(image);
+                turned = !ReferenceEquals(upright, image);
+                return eraseBlackBorders ? WithoutBorders(upright) : upright;
+            });
+            return turned;
+        }
 
-        public int CountPixels(AtalaImage image, Rectangle region, string regionFile) { throw new NotImplementedException("Pixel counts: a later issue."); }
+        /// <summary>
+        /// The page turned upright by the OCR engine's auto-rotation: the page the engine prepares is taken from
+        /// its ImageTransformation event, and recognition runs on a small white image instead. The page itself
+        /// when it stands upright; otherwise it is disposed.
+        /// </summary>
+        public static AtalaImage Upright(AtalaImage page)
+        {
+            AtalaImage upright = null;
+            using (var engine = new Atalasoft.Ocr.Abbyy.AbbyyEngine())
+            {
+                engine.PreprocessingOptions.AutoRotate = true;
+                engine.ImageTransformation += (s, e) =>
+                {
+                    upright = ReferenceEquals(e.ImageIn, page) ? page : (AtalaImage)e.ImageIn.Clone();
+                    e.ImageOut = new AtalaImage(10, 10, PixelFormat.Pixel1bppIndexed, Color.White);
+                };
+                try { engine.Recognize(page); }
+                catch (Exception) when (upright != null) { }
+            }
+            if (!ReferenceEquals(upright, page)) { page.Dispose(); }
+            return upright;
+        }
 
-        public int FindYCoordinate(string file, int page, int start, int threshold, int margin) { throw new NotImplementedException("Box lines: a later issue."); }
+        /// <summary>The page with the black border a scanner leaves removed (the toolkit's border removal).</summary>
+        private static AtalaImage WithoutBorders(AtalaImage image)
+        {
+            using (image) { return new Atalasoft.Imaging.ImageProcessing.Document.BorderRemovalCommand().Apply(image).Image; }
+        }
 
-        public bool IsBlankPage(AtalaImage image, decimal percent) { throw new NotImplementedException("Blank pages: a later issue."); }
+        /// <summary>
+        /// The dark pixels in the region of the image (cut to the image), or in the whole image when the region is
+        /// empty. With a regionFile the region is written there too, in gray, as the file's type.
+        /// </summary>
+        public int CountPixels(AtalaImage image, Rectangle region, string regionFile)
+        {
+            var area = region.Width <= 0 || region.Height <= 0 ? new Rectangle(0, 0, image.Width, image.Height) : Rectangle.Intersect(region, new Rectangle(0, 0, image.Width, image.Height));
+            if (area.Width <= 0 || area.Height <= 0) { throw new ArgumentException("The region is outside the page"); }
+            using (var gray = image.GetChangedPixelFormat(PixelFormat.Pixel8bppGrayscale))
+            using (var part = new AtalaImage(area.Width, area.Height, PixelFormat.Pixel8bppGrayscale))
+            using (var from = gray.PixelMemory.AcquirePixelAccessor())
+            using (var to = part.PixelMemory.AcquirePixelAccessor())
+            {
+                var count = 0;
+                for (int y = 0; y < area.Height; y++)
+                {
+                    var row = to.AcquireScanline(y);
+                    Buffer.BlockCopy(from.AcquireScanline(area.Y + y), area.X, row, 0, area.Width);
+                    count += row.Count(b => b < 128);
+                    from.ReleaseScanline();
+                    to.ReleaseScanline();
+                }
+                part.Resolution = image.Resolution;
+                if (!string.IsNullOrEmpty(regionFile)) { part.Save(regionFile, new ImageEdit.FileClient().GetImageEncoder(regionFile), null); }
+                return count;
+            }
+        }
+
+        /// <summary>
+        /// The first row from start down on the page (from 0; a PDF page drawn at the PDF resolution) with at least
+        /// threshold dark pixels - the top line of a box -, moved by margin; -1 when no row has as many.
+        /// </summary>
+        public int FindYCoordinate(string file, int page, int start, int threshold, int margin)
+        {
+            var fc = new ImageEdit.FileClient { PDFXResolution = PDFXResolution };
+            var count = fc.GetPageCount(file);
+            if (fc.LastException != null) { throw fc.LastException; }
+            if (page < 0 || page >= count) { throw new ArgumentOutOfRangeException("page", "Page " + page + " (from 0) is not in " + file + " (" + count + " pages)"); }
+            using (var image = fc.ReadImage(file, page))
+            using (var gray = image.GetChangedPixelFormat(PixelFormat.Pixel8bppGrayscale))
+            using (var pixels = gray.PixelMemory.AcquirePixelAccessor())
+            {
+                for (int y = Math.Max(0, start); y < gray.Height; y++)
+                {
+                    var dark = pixels.AcquireScanline(y).Count(b => b < 128);
+                    pixels.ReleaseScanline();
+                    if (dark >= threshold) { return y + margin; }
+                }
+                return -1;
+            }
+        }
+
+        /// <summary>Whether the page is blank: its dark pixels are fewer than percent of all its pixels.</summary>
+        public bool IsBlankPage(AtalaImage image, decimal percent)
+        {
+            return CountPixels(image, Rectangle.Empty, string.Empty) * 100m < percent * image.Width * image.Height;
+        }
     }
 
     public class OCREditor : FileBase

@@ -1,13 +1,15 @@
 // Stands in for the product's scripting-procedure library (Simple.Workflow), not in the repo:
-// procedures (.sqb) in their plainest form, run behind the host's licence checks. The procedure
-// list and editor windows belong to a later issue and throw until then.
+// procedures (.sqb) in their plainest form, run behind the host's licence checks, and the windows
+// that list (with edit and run) and edit them, behind the scripting licence too.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Windows.Forms;
 using System.Xml;
+using Simple.FileFunctions;
 
 namespace Simple.Workflow
 {
@@ -74,14 +76,195 @@ namespace Simple.Workflow.Engine
             return procedure.Run(parameters, tables);
         }
 
-        public static void ShowProcedureList(object owner, bool modal)
+        /// <summary>Where the procedure list looks for procedures and the editor saves new ones.</summary>
+        public static string ProcedureFolder
         {
-            throw new NotImplementedException("Procedure list window: a later issue.");
+            get { return Folders.GetWritableAppDataPath(Path.Combine((WorkflowRuntime.Options ?? new WorkflowHostOptions()).HostName ?? "JalnoNix", "Procedures")); }
         }
 
+        /// <summary>The scripting licence, as RunJob meets it: a refusal is told to an interactive user and logged.</summary>
+        private static bool Licensed()
+        {
+            var options = WorkflowRuntime.Options ?? new WorkflowHostOptions();
+            if (options.VerifyLicense != null && options.VerifyLicense()) { return true; }
+            const string message = "Scripting procedures are not included in this license.";
+            Diag.Warn(message);
+            if (options.Interactive) { MessageBox.Show(message, options.HostName); }
+            return false;
+        }
+
+        public static void ShowProcedureList(object owner, bool modal)
+        {
+            if (!Licensed()) { return; }
+            var window = new ProcedureListWindow(ProcedureFolder);
+            if (modal) { using (window) { window.ShowDialog(owner as IWin32Window); } }
+            else { window.Show(owner as IWin32Window); }
+        }
+
+        /// <summary>Edits the procedure (a new one when jobPath is empty); true when it was saved.</summary>
         public static bool ShowProcedureEditor(string jobPath, object owner)
         {
-            throw new NotImplementedException("Procedure editor window: a later issue.");
+            if (!Licensed()) { return false; }
+            using (var editor = new ProcedureEditorWindow(jobPath)) { return editor.ShowDialog(owner as IWin32Window) == DialogResult.OK; }
+        }
+    }
+
+    /// <summary>The procedures of a folder, with New, Edit and Run.</summary>
+    public class ProcedureListWindow : Form
+    {
+        private readonly ListBox _list = new ListBox { Dock = DockStyle.Fill };
+
+        public ProcedureListWindow(string folder)
+        {
+            Folder = folder;
+            Text = "Scripting Procedures";
+            var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true };
+            AddButton(buttons, "New", () => Edit(string.Empty));
+            AddButton(buttons, "Edit", () => { if (Selected != null) { Edit(Selected); } });
+            AddButton(buttons, "Run", () => { if (Selected != null) { MessageBox.Show(this, Run(Selected), Text); } });
+            AddButton(buttons, "Close", Close);
+            _list.DoubleClick += (s, e) => { if (Selected != null) { Edit(Selected); } };
+            Controls.Add(_list);
+            Controls.Add(buttons);
+            Fill();
+        }
+
+        public string Folder { get; }
+
+        /// <summary>The procedures listed, by file name without .sqb.</summary>
+        public List<string> Procedures
+        {
+            get { var names = new List<string>(); foreach (var item in _list.Items) { names.Add((string)item); } return names; }
+        }
+
+        public string Selected
+        {
+            get { return _list.SelectedItem as string; }
+            set { _list.SelectedItem = value; }
+        }
+
+        public void Fill()
+        {
+            _list.Items.Clear();
+            if (!Directory.Exists(Folder)) { return; }
+            var files = Directory.GetFiles(Folder, "*.sqb");
+            Array.Sort(files, StringComparer.OrdinalIgnoreCase);
+            foreach (var file in files) { _list.Items.Add(Path.GetFileNameWithoutExtension(file)); }
+        }
+
+        /// <summary>Runs the procedure with its own parameters; what the run came to.</summary>
+        public string Run(string name)
+        {
+            var result = WorkflowHost.RunJob(Path.Combine(Folder, name + ".sqb"), null, this, null);
+            return result.Succeeded ? "The procedure ran." : result.Error == null ? "The procedure did not complete." : result.Error.Message;
+        }
+
+        private void Edit(string name)
+        {
+            using (var editor = new ProcedureEditorWindow(name.Length == 0 ? string.Empty : Path.Combine(Folder, name + ".sqb"), Folder))
+            {
+                if (editor.ShowDialog(this) == DialogResult.OK) { Fill(); Selected = Path.GetFileNameWithoutExtension(editor.JobPath); }
+            }
+        }
+
+        internal static void AddButton(FlowLayoutPanel panel, string text, Action click)
+        {
+            var button = new Button { Text = text, AutoSize = true };
+            button.Click += (s, e) => click();
+            panel.Controls.Add(button);
+        }
+    }
+
+    /// <summary>A procedure's parameters (name, default value) and steps (an action and its settings), saved as its .sqb.</summary>
+    public class ProcedureEditorWindow : Form
+    {
+        private static readonly string[] StepSettings = { "action", "table", "file", "delimiter", "customer", "date", "number" };
+        private readonly TextBox _name = new TextBox { Dock = DockStyle.Top };
+        private readonly string _folder;
+
+        public ProcedureEditorWindow(string jobPath, string folder = null)
+        {
+            JobPath = jobPath ?? string.Empty;
+            _folder = folder ?? WorkflowHost.ProcedureFolder;
+            Text = File.Exists(JobPath) ? Path.GetFileNameWithoutExtension(JobPath) : "New procedure";
+            Size = new System.Drawing.Size(720, 480);
+            Parameters.Columns.Add("name", "Parameter");
+            Parameters.Columns.Add("value", "Value");
+            foreach (var setting in StepSettings) { Steps.Columns.Add(setting, setting); }
+            if (JobPath.Length > 0) { _name.Text = Path.GetFileNameWithoutExtension(JobPath); _name.ReadOnly = true; }
+            // A path with no file yet is a new procedure that will be saved there.
+            if (File.Exists(JobPath))
+            {
+                var xml = new XmlDocument();
+                xml.Load(JobPath);
+                foreach (XmlElement p in xml.SelectNodes("/PROCEDURE/PARAMETER")) { Parameters.Rows.Add(p.GetAttribute("name"), p.InnerText); }
+                foreach (XmlElement step in xml.SelectNodes("/PROCEDURE/STEP"))
+                {
+                    foreach (XmlAttribute a in step.Attributes) { if (!Steps.Columns.Contains(a.Name)) { Steps.Columns.Add(a.Name, a.Name); } }
+                    var row = Steps.Rows[Steps.Rows.Add()];
+                    foreach (XmlAttribute a in step.Attributes) { row.Cells[a.Name].Value = a.Value; }
+                }
+            }
+            var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true };
+            ProcedureListWindow.AddButton(buttons, "Save", () =>
+            {
+                var problem = Save();
+                if (problem.Length == 0) { DialogResult = DialogResult.OK; } else { MessageBox.Show(this, problem, Text); }
+            });
+            ProcedureListWindow.AddButton(buttons, "Cancel", () => { DialogResult = DialogResult.Cancel; });
+            var split = new SplitContainer { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal };
+            Parameters.Dock = DockStyle.Fill;
+            Steps.Dock = DockStyle.Fill;
+            split.Panel1.Controls.Add(Parameters);
+            split.Panel2.Controls.Add(Steps);
+            Controls.Add(split);
+            Controls.Add(_name);
+            Controls.Add(buttons);
+        }
+
+        /// <summary>The procedure's file: the one opened, or the one a new procedure was saved as.</summary>
+        public string JobPath { get; private set; }
+
+        /// <summary>The name a new procedure is saved under (in the procedure folder).</summary>
+        public string ProcedureName
+        {
+            get { return _name.Text; }
+            set { _name.Text = value; }
+        }
+
+        public DataGridView Parameters { get; } = new DataGridView();
+        public DataGridView Steps { get; } = new DataGridView();
+
+        /// <summary>Writes the procedure: an empty string, or why not (a new one without a name, a step without an action).</summary>
+        public string Save()
+        {
+            var name = ProcedureName.Trim();
+            string problem = null;
+            if (JobPath.Length == 0 && (name.Length == 0 || name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)) { problem = "Give the procedure a name that can be a file name."; }
+            var xml = new XmlDocument();
+            var root = xml.AppendChild(xml.CreateElement("PROCEDURE"));
+            foreach (DataGridViewRow row in Parameters.Rows)
+            {
+                if (row.IsNewRow || string.IsNullOrWhiteSpace(Convert.ToString(row.Cells[0].Value))) { continue; }
+                var p = (XmlElement)root.AppendChild(xml.CreateElement("PARAMETER"));
+                p.SetAttribute("name", Convert.ToString(row.Cells[0].Value).Trim());
+                p.InnerText = Convert.ToString(row.Cells[1].Value);
+            }
+            foreach (DataGridViewRow row in Steps.Rows)
+            {
+                if (row.IsNewRow) { continue; }
+                var step = (XmlElement)root.AppendChild(xml.CreateElement("STEP"));
+                foreach (DataGridViewColumn column in Steps.Columns)
+                {
+                    var value = Convert.ToString(row.Cells[column.Index].Value);
+                    if (!string.IsNullOrEmpty(value)) { step.SetAttribute(column.Name, value); }
+                }
+                if (step.GetAttribute("action").Length == 0) { problem = problem ?? "Every step needs an action."; }
+            }
+            if (problem != null) { return problem; }
+            if (JobPath.Length == 0) { Directory.CreateDirectory(_folder); JobPath = Path.Combine(_folder, name + ".sqb"); }
+            xml.Save(JobPath);
+            return string.Empty;
         }
     }
 

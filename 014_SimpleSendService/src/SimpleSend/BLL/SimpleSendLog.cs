@@ -12,11 +12,12 @@ namespace SimpleSend.BLL
     public static class SimpleSendLog
     {
         private static readonly object ms_Sync = new object();
-        private static StringBuilder ms_Text = new StringBuilder();
-        private static List<string> ms_Errors = new List<string>();
-        private static string ms_sLogFile = string.Empty;
-        private static bool ms_bOverwrite;
-        private static string ms_sProject = string.Empty;
+        // each project's thread gathers its own text for its own log file
+        [ThreadStatic] private static StringBuilder ms_Text;
+        [ThreadStatic] private static List<string> ms_Errors;
+        [ThreadStatic] private static string ms_sLogFile;
+        [ThreadStatic] private static bool ms_bOverwrite;
+        [ThreadStatic] private static string ms_sProject;
 
         public static void ResetLog()
         {
@@ -47,7 +48,7 @@ namespace SimpleSend.BLL
         }
 
         /// <summary>The text gathered so far.</summary>
-        public static string Text { get { lock (ms_Sync) return ms_Text.ToString(); } }
+        public static string Text { get { lock (ms_Sync) return ms_Text?.ToString() ?? string.Empty; } }
 
         /// <summary>Writes the text to the project's log file (replaced or appended, as the project says).</summary>
         public static void SaveLog()
@@ -67,7 +68,7 @@ namespace SimpleSend.BLL
         {
             lock (ms_Sync)
             {
-                if (ms_Errors.Count == 0) return;
+                if (ms_Errors == null || ms_Errors.Count == 0) return;
                 DebugLog.AddToLog(string.Format("Project {0} ended with transfer errors: {1}", ms_sProject,
                     string.Join(" ", ms_Errors)), Simple.FileFunctions.DiagLevel.Error);
             }
@@ -75,6 +76,7 @@ namespace SimpleSend.BLL
 
         private static void Add(string sText)
         {
+            if (ms_Text == null) ResetLog();
             lock (ms_Sync) ms_Text.Append(sText.Replace("\r\n", "\n").Replace("\n", Environment.NewLine));
         }
     }

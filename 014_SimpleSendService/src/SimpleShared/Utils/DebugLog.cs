@@ -10,9 +10,11 @@ namespace SimpleShared.Utils
     public static class DebugLog
     {
         private static readonly object ms_Sync = new object();
-        private static List<string> ms_Lines = new List<string>();
+        // each project's thread gathers its own lines for the file it names
+        [ThreadStatic] private static List<string> ms_Lines;
+        [ThreadStatic] private static string ms_sFileName;
 
-        public static string FileName { get; set; } = string.Empty;
+        public static string FileName { get { return ms_sFileName ?? string.Empty; } set { ms_sFileName = value; } }
 
         public static void ResetLog()
         {
@@ -21,6 +23,7 @@ namespace SimpleShared.Utils
 
         public static void AddToLog(string sText, DiagLevel level)
         {
+            if (ms_Lines == null) ResetLog();
             lock (ms_Sync) ms_Lines.Add(string.Format("{0:yyyy-MM-dd HH:mm:ss.fff} {1,-5} {2}", DateTime.Now, level, sText));
         }
 
@@ -28,7 +31,7 @@ namespace SimpleShared.Utils
         {
             lock (ms_Sync)
             {
-                if (string.IsNullOrEmpty(FileName) || ms_Lines.Count == 0) return;
+                if (string.IsNullOrEmpty(FileName) || ms_Lines == null || ms_Lines.Count == 0) return;
                 string sFolder = Path.GetDirectoryName(Path.GetFullPath(FileName));
                 Directory.CreateDirectory(sFolder);
                 File.AppendAllLines(FileName, ms_Lines);

@@ -1,5 +1,6 @@
 // Stands in for the product's job-settings wizard (Simple.Settings.Wizard), not in the repo: a WPF
-// window that edits a job file and saves it. WPF doesn't run here; its pages belong to a later issue.
+// window that edits a job file and saves it. WPF doesn't run on Mono and the wizard isn't rebuilt here: the
+// window keeps only the members FileClient sets and reads.
 using System.Windows;
 
 namespace Simple.Settings.Wizard
