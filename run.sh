@@ -14,7 +14,7 @@ export TESSDATA_PREFIX="${TESSDATA_PREFIX:-}"
 [ -n "$TESSDATA_PREFIX" ] || unset TESSDATA_PREFIX
 OUT="$ROOT/bin"                       # where each project's build output lies: bin/<Project>/
 
-APT_PACKAGES="mono-complete xvfb xauth matchbox-window-manager x11-utils imagemagick mariadb-server mariadb-client odbc-mariadb unixodbc tesseract-ocr tesseract-ocr-eng poppler-utils pandoc unzip fonts-dejavu-core python3-pyftpdlib cups-daemon cups-client"
+APT_PACKAGES="mono-complete xvfb xauth matchbox-window-manager x11-utils imagemagick mariadb-server mariadb-client odbc-mariadb unixodbc tesseract-ocr tesseract-ocr-eng poppler-utils pandoc unzip fonts-dejavu-core python3-pyftpdlib cups-daemon cups-client apertium apertium-en-es"
 
 install() {
   local missing=""
@@ -179,6 +179,7 @@ start() {
       rm -f "$lock"   # left by a service that was killed
       grep -qs ImagePath "$MONO_REGISTRY_PATH/LocalMachine/system/currentcontrolset/services/jalnonixservice/values.xml" \
         || mono "$OUT/InstallUtil/installutil.exe" "$OUT/JalnoNixService/JalnoNixService.exe"
+      mkdir -p "$MONO_REGISTRY_PATH/LocalMachine/system/currentcontrolset/services/jalnonixservice/jobs"   # 010's Install makes the Jobs key
       exec mono /usr/lib/mono/4.5/mono-service.exe -l:"$lock" -d:"$OUT/JalnoNixService" "$OUT/JalnoNixService/JalnoNixService.exe" ;;
     JalnoNixServiceConfig)   # 010's main window under Xvfb (or $DISPLAY), on the same registry folder as JalnoNixService
       with_display

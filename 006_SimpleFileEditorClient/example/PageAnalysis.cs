@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Simple.FileEditor.Client;
 
@@ -18,7 +19,8 @@ namespace FileEditorClientExample
     ///   JOB zoneadjust FILE PAGE X Y W H TEXT GetZoneAdjustment
     ///   JOB matchzone FILE PAGE X Y W H   MatchZoneToText
     ///   JOB passwordbox PROMPT            PasswordBox
-    ///   JOB pdfpassword FILE PASSWORD OUT PdfPassword, then GetPageCount and ConvertTiffFile to OUT
+    ///   JOB pdfpassword FILE PASSWORD OUT [OP ARGS...] PdfPassword, then GetPageCount, ConvertTiffFile to OUT and GetPDFText;
+    ///                                     with OP the file operation OP ARGS (FileOps.cs: split, merge, savepage...) after them
     ///   JOB viewpdf FILE PASSWORD         an AnnoViewer with PDFPassword on FILE for 5 seconds
     /// </summary>
     internal static class PageAnalysis
@@ -60,8 +62,8 @@ namespace FileEditorClientExample
                     return 0;
                 case "pdfpassword":
                     client.PdfPassword = args[3];
-                    Console.WriteLine("GetPageCount: " + client.GetPageCount(file) + "; ConvertTiffFile: " + client.ConvertTiffFile(file, Path.GetFullPath(args[4])));
-                    return 0;
+                    Console.WriteLine("GetPageCount: " + client.GetPageCount(file) + "; ConvertTiffFile: " + client.ConvertTiffFile(file, Path.GetFullPath(args[4])) + "; GetPDFText: \"" + client.GetPDFText(file).Trim() + "\"");
+                    return args.Length > 5 ? FileOps.Run(client, new[] { args[0] }.Concat(args.Skip(5)).ToArray()) : 0;
                 case "viewpdf":
                     using (var form = new Form { Text = "AnnoViewer - " + Path.GetFileName(file), Width = 900, Height = 700 })
                     {

@@ -64,30 +64,28 @@ namespace FrontEnd.Tests.FileEditorClientTests
         [Fact]
         public void TranslationIsWrittenOverEachLine()
         {
-            var client = Client("<OCR><LLM_TRANSLATE_TO>German</LLM_TRANSLATE_TO></OCR>");
             var scan = F("letter.tif");
-            using (var page = new AtalaImage(850, 1100, PixelFormat.Pixel1bppIndexed, Color.White) { Resolution = new Dpi(100, 100, ResolutionUnit.DotsPerInch) })
+            using (var bitmap = new Bitmap(850, 1100))
             {
-                page.Save(scan, new TiffEncoder(), null);
+                using (var g = Graphics.FromImage(bitmap))
+                {
+                    g.Clear(Color.White);
+                    g.DrawString("The house is red", new Font("DejaVu Sans", 28, GraphicsUnit.Pixel), Brushes.Black, 100, 100);
+                }
+                bitmap.Save(F("letter.png"), System.Drawing.Imaging.ImageFormat.Png);
             }
-            // no LLM service answers here: nothing is written, and the client says why
+            using (var page = new AtalaImage(F("letter.png"), 0, null)) { page.Resolution = new Dpi(100, 100, ResolutionUnit.DotsPerInch); page.Save(scan, new TiffEncoder(), null); }
+
+            var client = Client("<OCR><LLM_TRANSLATE_TO>Spanish</LLM_TRANSLATE_TO></OCR>");
+            Assert.Equal(F("letter_Spanish.pdf"), client.TranslateDocument(scan));
+            Assert.Equal(string.Empty, client.LastTranslationMessage);
+            var text = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pdftotext", "\"" + F("letter_Spanish.pdf") + "\" -") { UseShellExecute = false, RedirectStandardOutput = true }).StandardOutput.ReadToEnd();
+            Assert.Equal("La casa es roja", text.Trim());
+
+            // no translator from English to German is installed: nothing is written, and the client says why
+            client = Client("<OCR><LLM_TRANSLATE_TO>German</LLM_TRANSLATE_TO></OCR>");
             Assert.Equal(string.Empty, client.TranslateDocument(scan));
             Assert.StartsWith("The document was not translated", client.LastTranslationMessage);
-
-            // what TranslateDocument does with the LLM's answer
-            var json = "{\"pages\":[{\"page\":1,\"width\":850,\"height\":1100,\"lines\":[{\"x\":100,\"y\":100,\"width\":400,\"height\":40,\"text\":\"Hallo Welt\"}]}]}";
-            Assert.True(Simple.ImageEdit.TranslatedPdfWriter.Write(scan, F("letter_German.pdf"), json, "Arial", null, false, out var problem), problem);
-            Assert.Null(problem);
-            using (var pdf = UglyToad.PdfPig.PdfDocument.Open(F("letter_German.pdf")))
-            {
-                var words = pdf.GetPage(1).GetWords().ToList();
-                Assert.Equal(new[] { "Hallo", "Welt" }, words.Select(w => w.Text));
-                Assert.InRange(words[0].BoundingBox.Left, 72, 80); // 100 pixels at 100 dpi
-                Assert.InRange(words[0].BoundingBox.Bottom, 792 - 72 - 29, 792 - 72 - 10);
-            }
-            Assert.False(Simple.ImageEdit.TranslatedPdfWriter.Write(scan, F("other.pdf"), json.Replace("\"page\":1", "\"page\":2"), "Arial", null, false, out problem));
-            Assert.Equal("The translation names page 2, but the document has 1 pages.", problem);
-            Assert.False(File.Exists(F("other.pdf")));
         }
 
         [Fact]

@@ -191,15 +191,20 @@ namespace FrontEnd.Tests.FileEditorClientTests
             timer.Dispose();
         }
 
-        /// <summary>A two-page PDF opened only with the user password "s3cret".</summary>
+        /// <summary>A two-page PDF opened only with the user password "s3cret"; page i has a box 100 * i by 50 points and the text "Page i".</summary>
         private string ProtectedPdf()
         {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Atalasoft.PdfDoc.PdfDocument).TypeHandle); // PDFsharp gets the system's fonts
             using (var doc = new PdfSharp.Pdf.PdfDocument())
             {
                 for (int i = 1; i <= 2; i++)
                 {
                     var page = doc.AddPage();
-                    using (var g = PdfSharp.Drawing.XGraphics.FromPdfPage(page)) { g.DrawRectangle(PdfSharp.Drawing.XBrushes.Black, 72, 72, 100 * i, 50); }
+                    using (var g = PdfSharp.Drawing.XGraphics.FromPdfPage(page))
+                    {
+                        g.DrawRectangle(PdfSharp.Drawing.XBrushes.Black, 72, 72, 100 * i, 50);
+                        g.DrawString("Page " + i, new PdfSharp.Drawing.XFont("DejaVu Sans", 20), PdfSharp.Drawing.XBrushes.Black, 72, 400);
+                    }
                 }
                 doc.SecuritySettings.UserPassword = "s3cret";
                 doc.SecuritySettings.OwnerPassword = "owner";
@@ -218,7 +223,8 @@ namespace FrontEnd.Tests.FileEditorClientTests
             _client.PdfPassword = "s3cret";
             Assert.Equal(2, _client.GetPageCount(pdf));
             Assert.True(_client.SaveTiffPage(pdf, F("page2.tif"), 2));
-            Assert.Equal(200 * 50, _client.CountPixels(F("page2.tif"), 0, 0, 0, 0, 0));
+            Assert.Equal(200 * 50, _client.CountPixels(F("page2.tif"), 0, 0, 0, 612, 300));
+            Assert.Equal("Page 2", _client.GetPDFText(pdf, "", true, 2).Trim());
         }
 
         [Fact]

@@ -2,7 +2,7 @@
 // the worker the COM FileClient hands its file operations to. Naming, resolution, compression and
 // the processing log come from FileBase. TIFF and image pages go through the imaging toolkit's codecs,
 // PDF pages through its PDF document (pages are carried over as they are, not redrawn); images go into
-// PDFs and PDFs into images through its PDF encoder and decoder (a protected PDF with PdfPassword). Page
+// PDFs and PDFs into images through its PDF encoder and decoder (a protected PDF opens with PdfPassword in all of them). Page
 // numbers are 1-based. Words and their bounds on a page, and the page turned upright, come from the OCR
 // engine reached through the toolkit.
 using System;
@@ -298,7 +298,7 @@ namespace Simple.ImageEdit
         {
             try
             {
-                if (new PdfDecoder().IsValidFormat(fs)) { return new PdfDecoder().GetImageInfo(fs).FrameCount; }
+                if (new PdfDecoder().IsValidFormat(fs)) { return new AdvancedPdfDecoder { Password = PdfPassword }.GetImageInfo(fs).FrameCount; }
                 return RegisteredDecoders.GetImageInfo(fs).FrameCount;
             }
             catch (Exception ex) { HandleErr(ex); return 0; }
@@ -606,7 +606,7 @@ namespace Simple.ImageEdit
             if (!IsPdf(FileName)) { return false; }
             try
             {
-                var doc = new PdfDocument(FileName);
+                var doc = new PdfDocument(FileName, PdfPassword);
                 try { return doc.Pages[Page(FileName, PageNum).Frame].HasText(); }
                 finally { doc.Close(); }
             }
@@ -619,7 +619,7 @@ namespace Simple.ImageEdit
             try
             {
                 var temp = FixedFileName + ".fix";
-                var doc = new PdfDocument(FileName);
+                var doc = new PdfDocument(FileName, PdfPassword);
                 try { doc.Save(temp); }
                 finally { doc.Close(); }
                 Files.Move(temp, FixedFileName, true, false, false);
@@ -661,7 +661,7 @@ namespace Simple.ImageEdit
         /// <summary>Whether the PDF opens with its bookmarks (outline) shown.</summary>
         public void SetPDFDisplayOutline(bool Show, string FileName)
         {
-            var doc = new PdfDocument(FileName);
+            var doc = new PdfDocument(FileName, PdfPassword);
             try
             {
                 doc.DisplayOutline = Show;
@@ -680,7 +680,7 @@ namespace Simple.ImageEdit
             try
             {
                 string text;
-                var doc = new PdfDocument(SourceFile);
+                var doc = new PdfDocument(SourceFile, PdfPassword);
                 try
                 {
                     text = PageNumber > 0 ? doc.Pages[Page(SourceFile, PageNumber).Frame].ExtractText()
@@ -701,7 +701,7 @@ namespace Simple.ImageEdit
         public bool HasTextLayer(string FileName)
         {
             if (!IsPdf(FileName)) { return false; }
-            var doc = new PdfDocument(FileName);
+            var doc = new PdfDocument(FileName, PdfPassword);
             try { return doc.Pages.Any(p => p.HasText()); }
             finally { doc.Close(); }
         }
@@ -711,7 +711,7 @@ namespace Simple.ImageEdit
         {
             try
             {
-                var doc = new PdfDocument(FileName);
+                var doc = new PdfDocument(FileName, PdfPassword);
                 try { return doc.Form.GetValue(FieldName) ?? string.Empty; }
                 finally { doc.Close(); }
             }
@@ -724,7 +724,7 @@ namespace Simple.ImageEdit
             try
             {
                 var missing = new List<string>();
-                var doc = new PdfDocument(FileName);
+                var doc = new PdfDocument(FileName, PdfPassword);
                 try
                 {
                     for (int i = 0; i < FieldNames.Length; i++)
@@ -745,7 +745,7 @@ namespace Simple.ImageEdit
         {
             using (var fs = new FileStream(FilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
-                var pdf = new PdfDecoder();
+                var pdf = new AdvancedPdfDecoder { Password = PdfPassword };
                 if (pdf.IsValidFormat(fs)) { return pdf; }
                 return RegisteredDecoders.GetDecoder(fs);
             }
@@ -856,7 +856,7 @@ namespace Simple.ImageEdit
 
         private void RotatePdfPages(string SourceFile, string DestFile, Func<int, bool> chosen, int angle)
         {
-            var doc = new PdfDocument(SourceFile);
+            var doc = new PdfDocument(SourceFile, PdfPassword);
             try
             {
                 for (int i = 0; i < doc.Pages.Count; i++)
