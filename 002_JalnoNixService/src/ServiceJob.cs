@@ -494,9 +494,7 @@ namespace JalnoNixService
         /// </summary>
         private bool SetJobRunState(int NewRunState)
         {
-            SiModule.RegistryRefresh(@"SYSTEM\CurrentControlSet\Services\JalnoNixService\" + _strJobName);
             My.MyProject.Computer.Registry.SetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\JalnoNixService\" + _strJobName, "RunState", NewRunState);
-            SiModule.RegistryRefresh(@"SYSTEM\CurrentControlSet\Services\JalnoNixService\" + _strJobName);
             if (NewRunState == 1)
             {
                 SiModule.EnableDisableJob(_strJobName, true);
@@ -618,9 +616,9 @@ namespace JalnoNixService
             }
 
             // LastJob records only the file name, not the full path.
-            SiModule.RegistryRefresh(@"SYSTEM\CurrentControlSet\Services\JalnoNixService\" + _strJobName);
+            Reg32.RegistryRefresh(@"SYSTEM\CurrentControlSet\Services\JalnoNixService\" + _strJobName);
             My.MyProject.Computer.Registry.SetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\JalnoNixService\" + _strJobName, "LastJob", Path.GetFileName(cJob));
-            SiModule.RegistryRefresh(@"SYSTEM\CurrentControlSet\Services\JalnoNixService\" + _strJobName);
+            Reg32.RegistryRefresh(@"SYSTEM\CurrentControlSet\Services\JalnoNixService\" + _strJobName);
 
             if (Perpetual)
             {
@@ -1064,7 +1062,7 @@ namespace JalnoNixService
         private RegistryKey GetKey(string JobName)
         {
             // read as the configuration program (010) last wrote it
-            SiModule.RegistryRefresh(@"SYSTEM\CurrentControlSet\Services\JalnoNixService\" + JobName);
+            Reg32.RegistryRefresh(@"SYSTEM\CurrentControlSet\Services\JalnoNixService\" + JobName);
             return My.MyProject.Computer.Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\JalnoNixService\" + JobName, true);
         }
 
@@ -1075,7 +1073,7 @@ namespace JalnoNixService
         private void JobStatusUpadate(DateTime StartTime, string JobName, int PID, int Retry = 0)
         {
             string strInputValue;
-            SiModule.RegistryRefresh(@"SYSTEM\CurrentControlSet\Services\JalnoNixService\" + JobName);
+            Reg32.RegistryRefresh(@"SYSTEM\CurrentControlSet\Services\JalnoNixService\" + JobName);
             // if zero then set to default time
             if (Retry > 0)
                 strInputValue = Retry.ToString();

@@ -425,21 +425,10 @@ namespace JalnoNixService
             strLastBatch = Strings.CStr(My.MyProject.Computer.Registry.GetValue(@"HKEY_CURRENT_USER\Software\VB and VBA Program Settings\" + strOEM + @"\" + FolderJobName, "LastBatch", ""));
             strResumeStep = Strings.CStr(My.MyProject.Computer.Registry.GetValue(@"HKEY_CURRENT_USER\Software\VB and VBA Program Settings\" + strOEM + @"\" + FolderJobName, "ResumeStep", "0"));
 
-            RegistryRefresh(@"SYSTEM\CurrentControlSet\Services\JalnoNixService\" + JobName);
+            Reg32.RegistryRefresh(@"SYSTEM\CurrentControlSet\Services\JalnoNixService\" + JobName);
             My.MyProject.Computer.Registry.SetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\JalnoNixService\" + JobName, "LastBatch", strLastBatch);
             My.MyProject.Computer.Registry.SetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\JalnoNixService\" + JobName, "ResumeStep", strResumeStep);
-            RegistryRefresh(@"SYSTEM\CurrentControlSet\Services\JalnoNixService\" + JobName);
-        }
-
-        /// <summary>
-        /// Mono's registry keeps one copy of a key's values in a process while a handle to it is
-        /// open, and a flush writes that whole copy back. Closing the key's handles writes out what
-        /// the service changed, and the next read loads what the configuration program wrote.
-        /// </summary>
-        public static void RegistryRefresh(string SubKey)
-        {
-            using (Registry.LocalMachine.OpenSubKey(SubKey)) { }
-            using (Registry.LocalMachine.OpenSubKey(SubKey, true)) { }
+            Reg32.RegistryRefresh(@"SYSTEM\CurrentControlSet\Services\JalnoNixService\" + JobName);
         }
 
         public static string GetLastBatch(string JobName)

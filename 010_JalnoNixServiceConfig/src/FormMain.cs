@@ -1329,7 +1329,7 @@ namespace JalnoNixServiceConfig
                     // Written out before installutil adds its values to the same key. Shell is
                     // called with Wait false, so installutil is still running when the Jobs key is
                     // created and the "installed" message appears.
-                    ModuleMain.RegistryRefresh("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService");
+                    Reg32.RegistryRefresh("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService");
                     Interaction.Shell(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "installutil.exe") + " /LogFile= \"" + strService + "\"", AppWinStyle.Hide, false);
 
                     My.MyProject.Computer.Registry.LocalMachine.CreateSubKey("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\Jobs");
@@ -1765,8 +1765,8 @@ namespace JalnoNixServiceConfig
                 My.MyProject.Computer.Registry.SetValue("HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + JobName, "RetriesBeforeKill", "60");
                 My.MyProject.Computer.Registry.SetValue("HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + JobName, "RunState", 1);
                 My.MyProject.Computer.Registry.SetValue("HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + JobName, "CmdArguments", "");
-                ModuleMain.RegistryRefresh("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\Jobs");
-                ModuleMain.RegistryRefresh("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + JobName);
+                Reg32.RegistryRefresh("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\Jobs");
+                Reg32.RegistryRefresh("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + JobName);
 
                 return true;
             }
@@ -1795,9 +1795,9 @@ namespace JalnoNixServiceConfig
                 // The enum is written as its integer value. GetRunState casts that integer back.
                 // Written into the key as the service left it, and out at once for the service.
                 int sJobState = Convert.ToInt16(JobState);
-                ModuleMain.RegistryRefresh("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + JobName);
+                Reg32.RegistryRefresh("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + JobName);
                 My.MyProject.Computer.Registry.SetValue("HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + JobName, "RunState", sJobState);
-                ModuleMain.RegistryRefresh("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + JobName);
+                Reg32.RegistryRefresh("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + JobName);
                 return true;
             }
             catch (Exception)
@@ -1849,7 +1849,7 @@ namespace JalnoNixServiceConfig
 
             try
             {
-                ModuleMain.RegistryRefresh("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + JobName);
+                Reg32.RegistryRefresh("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + JobName);
                 My.MyProject.Computer.Registry.SetValue("HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + JobName, "Frequency", Frequency);
                 // FrequencyDaily holds whether interval mode is checked, as "True" or "False".
                 // GetJobSettings reads it back with Conversions.ToBoolean.
@@ -1868,7 +1868,7 @@ namespace JalnoNixServiceConfig
                 // with "60".
                 My.MyProject.Computer.Registry.SetValue("HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + JobName, "RetriesBeforeKill", JobTimeout);
                 My.MyProject.Computer.Registry.SetValue("HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + JobName, "EnableAppLog", EnableAppLog.ToString());
-                ModuleMain.RegistryRefresh("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + JobName);
+                Reg32.RegistryRefresh("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + JobName);
 
                 // Update Status
 
@@ -2253,7 +2253,7 @@ namespace JalnoNixServiceConfig
         {
             // A missing ImagePath value is treated as not installed. Otherwise the service counts
             // as running when the service manager reports it running. installutil writes the key.
-            ModuleMain.RegistryRefresh("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService");
+            Reg32.RegistryRefresh("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService");
             if (My.MyProject.Computer.Registry.GetValue(
                     "HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Services\\JalnoNixService", "ImagePath",
                     null) == null)
@@ -2286,7 +2286,7 @@ namespace JalnoNixServiceConfig
                 var jobName = Path.GetFileNameWithoutExtension(JobPath);
 
                 // The service writes the job's run values: read as it left them.
-                ModuleMain.RegistryRefresh("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + jobName);
+                Reg32.RegistryRefresh("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + jobName);
                 jobRun = Conversions.ToString(My.MyProject.Computer.Registry.GetValue("HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + jobName, "JobRun", ""));
                 jobPID = Conversions.ToString(My.MyProject.Computer.Registry.GetValue("HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + jobName, "JobPID", ""));
 
@@ -2324,7 +2324,7 @@ namespace JalnoNixServiceConfig
                             // and JobRunCompleted is stamped, so the next tick sees an empty
                             // JobPID.
                             My.MyProject.Computer.Registry.SetValue("HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + jobName, "JobRunCompleted", System.DateTime.Now);
-                            ModuleMain.RegistryRefresh("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + jobName);
+                            Reg32.RegistryRefresh("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService\\" + jobName);
                             processAlive = false;
                         }
                     }

@@ -264,17 +264,6 @@ namespace JalnoNixServiceConfig
             return Key;
         }
 
-        /// <summary>
-        /// Mono's registry keeps one copy of a key's values in a process while a handle to it is
-        /// open, and a flush writes that whole copy back. Closing the key's handles writes out what
-        /// this program changed, and the next read loads what the service or installutil wrote.
-        /// </summary>
-        public static void RegistryRefresh(string SubKey)
-        {
-            using (Registry.LocalMachine.OpenSubKey(SubKey)) { }
-            using (Registry.LocalMachine.OpenSubKey(SubKey, true)) { }
-        }
-
         public static bool JobDelete(string JobFilePath)
         {
             string JobName;
@@ -376,7 +365,7 @@ namespace JalnoNixServiceConfig
 
             // Acts only when the service is registered, which is judged by its ImagePath value
             // being present, as installutil wrote it.
-            RegistryRefresh("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService");
+            Simple.FileFunctions.Reg32.RegistryRefresh("SYSTEM\\CurrentControlSet\\Services\\JalnoNixService");
             if (JalnoNixServiceConfig.My.MyProject.Computer.Registry.GetValue("HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Services\\JalnoNixService", "ImagePath", null) != null)
             {
                 try

@@ -238,6 +238,18 @@ namespace Simple.FileFunctions
         }
 
         /// <summary>
+        /// Mono's registry keeps one copy of a key's values in a process while a handle to it is
+        /// open, and a flush writes that whole copy back. Closing the key's handles writes out what
+        /// this program changed, and the next read loads what another program (the service, the
+        /// configuration program, installutil) wrote.
+        /// </summary>
+        public static void RegistryRefresh(string SubKey)
+        {
+            using (Registry.LocalMachine.OpenSubKey(SubKey)) { }
+            using (Registry.LocalMachine.OpenSubKey(SubKey, true)) { }
+        }
+
+        /// <summary>
         /// The caller owns the returned key and must dispose it. Null means it is missing or
         /// unreadable.
         /// </summary>

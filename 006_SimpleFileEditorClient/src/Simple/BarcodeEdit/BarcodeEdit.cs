@@ -8,8 +8,6 @@ using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
 using Atalasoft.Imaging;
-using Atalasoft.Imaging.Codec.Pdf;
-using Simple.FileFunctions;
 using Simple.OCREdit;
 using Simple.Settings;
 using ZXing;
@@ -64,7 +62,8 @@ namespace Simple.BarcodeEdit
             // TryHarder reads every row of the page, not only the middle ones.
             var reader = new BarcodeReader { AutoRotate = true, Options = new DecodingOptions { TryHarder = true, TryInverted = EnhancedAnalysis } };
             Result[] found;
-            using (var page = ReadPage())
+            // A PDF page is drawn by the PDF decoder at the job's PDF resolution, as the file operations read it.
+            using (var page = new ImageEdit.FileClient().ReadImage(Image, PageNumber - 1, Settings == null ? 0 : Settings.ConfigFile.Job.Advanced.PdfX))
             using (var bitmap = page.ToBitmap())
             {
                 found = reader.DecodeMultiple(bitmap) ?? new Result[0];
@@ -87,16 +86,6 @@ namespace Simple.BarcodeEdit
                 .GroupBy(b => b.Type + "\n" + b.Value).Select(g => g.First())
                 .OrderBy(b => b.y).ThenBy(b => b.x).ToList();
             for (var i = 0; i < BarcodeResults.Count; i++) { BarcodeResults[i].Sequence = i; }
-        }
-
-        /// <summary>Page PageNumber of Image; a PDF page drawn by the PDF decoder at the job's PDF resolution.</summary>
-        private AtalaImage ReadPage()
-        {
-            if (!FileTypes.IsInType(Image, "pdf")) { return new AtalaImage(Image, PageNumber - 1, null); }
-            using (var fs = new FileStream(Image, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-            {
-                return new PdfDecoder { Resolution = Settings == null ? 400 : Settings.ConfigFile.Job.Advanced.PdfX }.Read(fs, PageNumber - 1, null);
-            }
         }
 
         /// <summary>The normal names of the wanted symbologies, or null for every one.</summary>

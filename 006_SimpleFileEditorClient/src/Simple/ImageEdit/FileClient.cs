@@ -96,7 +96,7 @@ namespace Simple.ImageEdit
         }
 
         /// <summary>The frame of a 1-based page number, checked against the file's pages.</summary>
-        private FileFramePair Page(string file, int pageNumber)
+        internal FileFramePair Page(string file, int pageNumber)
         {
             var count = Count(file);
             if (pageNumber < 1 || pageNumber > count) { throw new ArgumentOutOfRangeException("PageNumber", "Page " + pageNumber + " is not in " + file + " (" + count + " pages)"); }

@@ -193,9 +193,7 @@ namespace Simple.OCREdit
         public static bool AutoRotatePage(string imageFile, int page, bool eraseBlackBorders)
         {
             var fc = new ImageEdit.FileClient();
-            var count = fc.GetPageCount(imageFile);
-            if (fc.LastException != null) { throw fc.LastException; }
-            if (page < 0 || page >= count) { throw new ArgumentOutOfRangeException("page", "Page " + page + " (from 0) is not in " + imageFile + " (" + count + " pages)"); }
+            fc.Page(imageFile, page + 1); // a page the file doesn't have ends here
             var turned = false;
             fc.ChangePages(imageFile, (index, image) =>
             {
@@ -271,10 +269,7 @@ namespace Simple.OCREdit
         public int FindYCoordinate(string file, int page, int start, int threshold, int margin)
         {
             var fc = new ImageEdit.FileClient { PDFXResolution = PDFXResolution };
-            var count = fc.GetPageCount(file);
-            if (fc.LastException != null) { throw fc.LastException; }
-            if (page < 0 || page >= count) { throw new ArgumentOutOfRangeException("page", "Page " + page + " (from 0) is not in " + file + " (" + count + " pages)"); }
-            using (var image = fc.ReadImage(file, page))
+            using (var image = fc.ReadImage(file, fc.Page(file, page + 1).Frame))
             using (var gray = image.GetChangedPixelFormat(PixelFormat.Pixel8bppGrayscale))
             using (var pixels = gray.PixelMemory.AcquirePixelAccessor())
             {

@@ -57,6 +57,8 @@ namespace Simple.Workflow.Engine
 
     public static class WorkflowHost
     {
+        private const string NotLicensed = "Scripting procedures are not included in this license.";
+
         /// <summary>
         /// Runs a procedure once the host's licence checks pass: the scripting licence, and the
         /// QuickBooks feature for a procedure with a QuickBooks step.
@@ -66,7 +68,7 @@ namespace Simple.Workflow.Engine
             var options = WorkflowRuntime.Options ?? new WorkflowHostOptions();
             if (options.VerifyLicense == null || !options.VerifyLicense())
             {
-                return new WorkflowResult { Error = new InvalidOperationException("Scripting procedures are not included in this license.") };
+                return new WorkflowResult { Error = new InvalidOperationException(NotLicensed) };
             }
             var procedure = Procedure.Load(jobPath);
             if (procedure.UsesQuickBooks && (options.VerifyQuickBooksFeature == null || !options.VerifyQuickBooksFeature()))
@@ -87,9 +89,8 @@ namespace Simple.Workflow.Engine
         {
             var options = WorkflowRuntime.Options ?? new WorkflowHostOptions();
             if (options.VerifyLicense != null && options.VerifyLicense()) { return true; }
-            const string message = "Scripting procedures are not included in this license.";
-            Diag.Warn(message);
-            if (options.Interactive) { MessageBox.Show(message, options.HostName); }
+            Diag.Warn(NotLicensed);
+            if (options.Interactive) { MessageBox.Show(NotLicensed, options.HostName); }
             return false;
         }
 
@@ -225,20 +226,13 @@ namespace Simple.Workflow.Engine
         /// <summary>The procedure's file: the one opened, or the one a new procedure was saved as.</summary>
         public string JobPath { get; private set; }
 
-        /// <summary>The name a new procedure is saved under (in the procedure folder).</summary>
-        public string ProcedureName
-        {
-            get { return _name.Text; }
-            set { _name.Text = value; }
-        }
-
         public DataGridView Parameters { get; } = new DataGridView();
         public DataGridView Steps { get; } = new DataGridView();
 
         /// <summary>Writes the procedure: an empty string, or why not (a new one without a name, a step without an action).</summary>
         public string Save()
         {
-            var name = ProcedureName.Trim();
+            var name = _name.Text.Trim(); // a new procedure's name in the procedure folder
             string problem = null;
             if (JobPath.Length == 0 && (name.Length == 0 || name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)) { problem = "Give the procedure a name that can be a file name."; }
             var xml = new XmlDocument();
