@@ -14,7 +14,7 @@ export TESSDATA_PREFIX="${TESSDATA_PREFIX:-}"
 [ -n "$TESSDATA_PREFIX" ] || unset TESSDATA_PREFIX
 OUT="$ROOT/bin"                       # where each project's build output lies: bin/<Project>/
 
-APT_PACKAGES="mono-complete xvfb xauth matchbox-window-manager x11-utils imagemagick mariadb-server mariadb-client odbc-mariadb unixodbc tesseract-ocr tesseract-ocr-eng poppler-utils pandoc unzip fonts-dejavu-core python3-pyftpdlib cups-daemon cups-client apertium apertium-en-es"
+APT_PACKAGES="mono-complete xvfb xauth matchbox-window-manager x11-utils imagemagick mariadb-server mariadb-client odbc-mariadb unixodbc tesseract-ocr tesseract-ocr-eng poppler-utils pandoc unzip fonts-dejavu-core python3-pyftpdlib cups-daemon cups-client apertium apertium-en-es qpdf"
 
 install() {
   local missing=""

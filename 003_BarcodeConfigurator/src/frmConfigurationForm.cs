@@ -847,7 +847,11 @@ namespace BarcodeConfigurator
 		private void BarcodePropertyChanged(Object sender, CBarcodePropertyChangedEventArgs e)
 		{
 			object previousValue = null;
-			// Only a change that stops a drawing preview from drawing is rolled back.
+			// Only a change that stops a drawing preview from drawing is rolled back. While the
+			// sample code blanks the preview, the change is judged on the type's own sample.
+			string blankingCode = bpDummyBarcode.ErrorOccured ? bpDummyBarcode.Code : null;
+			if (blankingCode != null)
+				bpDummyBarcode.Code = ((CBarcodeTypeDummyValueAttribute)Attribute.GetCustomAttribute(m_btbActiveControlSet.GetType(), typeof(CBarcodeTypeDummyValueAttribute))).DummyValue;
 			bool drewBefore = !bpDummyBarcode.ErrorOccured;
 			try
 			{
@@ -878,6 +882,8 @@ namespace BarcodeConfigurator
 					valueHandler.SetValues(httActualValue);
 				}
 			}
+			if (blankingCode != null)
+				bpDummyBarcode.Code = blankingCode;
 		}
 
 		/// <summary>

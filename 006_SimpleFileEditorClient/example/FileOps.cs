@@ -25,7 +25,7 @@ namespace FileEditorClientExample
 
         private static int RunOperation(FileClient client, string[] args)
         {
-            var a = args.Skip(2).Select(x => x.Contains("/") || x.Contains(".") ? Path.GetFullPath(x) : x).ToArray();
+            var a = args.Skip(2).Select(x => (x.Contains("/") || x.Contains(".")) && x.IndexOfAny(new[] { '*', '?' }) < 0 ? Path.GetFullPath(x) : x).ToArray();
             Func<int, string[]> rest = from => a.Skip(from).ToArray();
             bool ok;
             switch (args[1])

@@ -20,7 +20,8 @@ namespace FileEditorClientExample
     ///   JOB matchzone FILE PAGE X Y W H   MatchZoneToText
     ///   JOB passwordbox PROMPT            PasswordBox
     ///   JOB pdfpassword FILE PASSWORD OUT [OP ARGS...] PdfPassword, then GetPageCount, ConvertTiffFile to OUT and GetPDFText;
-    ///                                     with OP the file operation OP ARGS (FileOps.cs: split, merge, savepage...) after them
+    ///                                     with OP the file or capture operation OP ARGS (FileOps.cs: split, merge, savepage...;
+    ///                                     Capture.cs: barcodes...) after them
     ///   JOB viewpdf FILE PASSWORD         an AnnoViewer with PDFPassword on FILE for 5 seconds
     /// </summary>
     internal static class PageAnalysis
@@ -28,10 +29,11 @@ namespace FileEditorClientExample
         public static int Run(FileClient client, string[] args)
         {
             int N(int i) { return int.Parse(args[i]); }
-            var file = args.Length > 2 ? Path.GetFullPath(args[2]) : "";
+            var file = args.Length > 2 && args[2].Length > 0 ? Path.GetFullPath(args[2]) : "";
             switch (args[1])
             {
                 case "tags":
+                    if (args.Length < 3) { Console.WriteLine("usage: JOB tags VALUE"); return 2; }
                     Console.WriteLine("ReplaceTags: \"" + client.ReplaceTags(args[2], client.ConfigFile) + "\"");
                     return 0;
                 case "autorotate":
@@ -63,7 +65,8 @@ namespace FileEditorClientExample
                 case "pdfpassword":
                     client.PdfPassword = args[3];
                     Console.WriteLine("GetPageCount: " + client.GetPageCount(file) + "; ConvertTiffFile: " + client.ConvertTiffFile(file, Path.GetFullPath(args[4])) + "; GetPDFText: \"" + client.GetPDFText(file).Trim() + "\"");
-                    return args.Length > 5 ? FileOps.Run(client, new[] { args[0] }.Concat(args.Skip(5)).ToArray()) : 0;
+                    var opArgs = new[] { args[0] }.Concat(args.Skip(5)).ToArray();
+                    return args.Length <= 5 ? 0 : new[] { "scan", "ocr", "barcodes", "match" }.Contains(args[5]) ? Capture.Run(client, opArgs) : FileOps.Run(client, opArgs);
                 case "viewpdf":
                     using (var form = new Form { Text = "AnnoViewer - " + Path.GetFileName(file), Width = 900, Height = 700 })
                     {

@@ -2369,6 +2369,7 @@ namespace Simple.FileEditor.Client
                     else { fc.SetPDFResolution(400, 400); }
                 }
                 bcEdit.Image = SourceFile;
+                bcEdit.PdfPassword = fc.PdfPassword;
                 bcEdit.EnhancedAnalysis = (EnhancedAnalysis | TestMode);
 
                 // Fields on a page other than the one the caller is reading can still be filled from that page,

@@ -1526,14 +1526,14 @@ namespace JalnoNixServiceConfig
                         dropIndex += 1;
                     }
 
-                    // Insert the item into the list.
-                    listView.Items.Insert(dropIndex, (ListViewItem)itemWork.Clone());
+                    // Move the item itself, not a copy: the list keeps it as the item the drag
+                    // clicked, and a removed one breaks the next click on the list.
+                    if (dropIndex > itemWork.Index) dropIndex -= 1;
+                    listView.Items.Remove(itemWork);
+                    listView.Items.Insert(dropIndex, itemWork);
 
                     // Highlight the Item
-                    listView.Items[dropIndex].Selected = true;
-
-                    // Remove original entry
-                    listView.Items.Remove(itemWork);
+                    itemWork.Selected = true;
 
                     // This flag is what makes FormMain_FormClosing rewrite the Jobs key in the new
                     // order.
@@ -2312,8 +2312,9 @@ namespace JalnoNixServiceConfig
                         try
                         {
                             // GetProcessById throws when no process has that id. That exception is
-                            // the only test of whether the recorded PID is still alive.
-                            Process.GetProcessById(Conversions.ToInteger(jobPID));
+                            // the only test of whether the recorded PID is still alive. Disposed at
+                            // once: under Mono an undisposed one keeps finding the ended process.
+                            Process.GetProcessById(Conversions.ToInteger(jobPID)).Dispose();
                             processAlive = true;
                         }
                         catch

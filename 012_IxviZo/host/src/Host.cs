@@ -25,7 +25,7 @@ namespace IxviZo.Host
             foreach (string assembly in new[] { typeof(IxviZo.WebJob).Assembly.Location, typeof(Program).Assembly.Location })
                 File.Copy(assembly, Path.Combine(site, "bin", Path.GetFileName(assembly)), true);
 
-            // ASP.NET unloads the site's domain on a change to the site folder: a new domain serves on, as IIS recycles
+            // ASP.NET unloads the site's domain on a change to its web.config, Global.asax or a .dll in bin/: a new domain serves on, as IIS recycles
             while (true)
             {
                 try { ((SiteHost)ApplicationHost.CreateApplicationHost(typeof(SiteHost), "/", site)).Listen(port); }
@@ -52,7 +52,9 @@ namespace IxviZo.Host
                 while (true)
                 {
                     HttpListenerContext context = listener.GetContext();
-                    ThreadPool.QueueUserWorkItem(_ => HttpRuntime.ProcessRequest(new ListenerWorkerRequest(context)));
+                    // Mono's listener answers a request it refuses itself (411 for a POST without length) and still hands it on
+                    if (context.Response.StatusCode == 200)
+                        ThreadPool.QueueUserWorkItem(_ => HttpRuntime.ProcessRequest(new ListenerWorkerRequest(context)));
                 }
             }
             finally { listener.Close(); }   // the port is free for the next domain

@@ -1,7 +1,7 @@
 // Stands in for the OCR engine's document translators other than PDF, hOCR and ALTO: the recognised text of each
 // page in the plainest file of each type. Debian's pandoc writes docx, odt, epub, rtf, fb2 and pptx from HTML
 // (one paragraph per text line, a rule between pages); MiniExcel writes xlsx (one row per text line); XPS (each
-// line as glyphs at its place on the page, in DejaVu Sans) and XML (pages of lines) are written here.
+// line as glyphs at its place on the page, in DejaVu Sans) is written here.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -20,7 +20,6 @@ namespace Atalasoft.Ocr
     {
         private const string Xlsx = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet";
         private const string Xps = "application/vnd.ms-xpsdocument";
-        private const string Xml = "text/xml";
         private const string XpsFont = "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf";
 
         private static readonly Dictionary<string, string> Pandoc = new Dictionary<string, string>
@@ -35,7 +34,7 @@ namespace Atalasoft.Ocr
 
         public static bool Writes(string mimeType)
         {
-            return Pandoc.ContainsKey(mimeType) || mimeType == Xlsx || mimeType == Xps || mimeType == Xml;
+            return Pandoc.ContainsKey(mimeType) || mimeType == Xlsx || mimeType == Xps;
         }
 
         /// <summary>Writes the pages (recognised at the given resolutions) to output; folder is for work files.</summary>
@@ -51,17 +50,15 @@ namespace Atalasoft.Ocr
             else if (mimeType == Xps) WriteXps(pages, dpis, output);
             else
             {
-                var doc = new StringBuilder(mimeType == Xml ? "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<document>\n" : "<html><head><meta charset=\"utf-8\"/></head><body>\n");
+                var doc = new StringBuilder("<html><head><meta charset=\"utf-8\"/></head><body>\n");
                 for (int i = 0; i < pages.Count; i++)
                 {
-                    doc.Append(mimeType == Xml ? "<page>\n" : i > 0 ? "<hr/>\n" : "");
+                    doc.Append(i > 0 ? "<hr/>\n" : "");
                     foreach (OcrLine line in Lines(pages[i]))
-                        doc.Append(mimeType == Xml ? "<line>" : "<p>").Append(SecurityElement.Escape(line.Text)).Append(mimeType == Xml ? "</line>\n" : "</p>\n");
-                    if (mimeType == Xml) doc.Append("</page>\n");
+                        doc.Append("<p>").Append(SecurityElement.Escape(line.Text)).Append("</p>\n");
                 }
-                doc.Append(mimeType == Xml ? "</document>\n" : "</body></html>\n");
-                byte[] bytes = new UTF8Encoding(false).GetBytes(doc.ToString());
-                if (mimeType != Xml) bytes = RunPandoc(bytes, Pandoc[mimeType], folder);
+                doc.Append("</body></html>\n");
+                byte[] bytes = RunPandoc(new UTF8Encoding(false).GetBytes(doc.ToString()), Pandoc[mimeType], folder);
                 output.Write(bytes, 0, bytes.Length);
             }
         }

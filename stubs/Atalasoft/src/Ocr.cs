@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
+using System.Text.RegularExpressions;
 using Atalasoft.Imaging;
 using Atalasoft.Imaging.Codec;
 using Atalasoft.Imaging.ImageProcessing.Document;
@@ -416,16 +417,17 @@ namespace Atalasoft.Ocr
                     if (image == null) continue;
                     AtalaImage prepared = Prepare(image);
                     string png = Path.Combine(folder, pages.Count + ".png");
+                    dpis.Add((float)prepared.Resolution.X);
                     if (format == null)
                     {
                         recognized.Add(RecognizePrepared(prepared, null));
-                        dpis.Add((float)prepared.Resolution.X);
                         pages.Add(png); // counted only: the page is read from memory
                     }
                     else
                     {
                         File.WriteAllBytes(png, Gdi.Png(prepared));
-                        pages.Add(FREngine.Tesseract.Render(png, Path.Combine(folder, pages.Count.ToString()), LanguageCodes(), (int)prepared.Resolution.X, format));
+                        // hOCR and ALTO: the pages are read together below, into one document
+                        pages.Add(format != "pdf" ? png : FREngine.Tesseract.Render(png, Path.Combine(folder, pages.Count.ToString()), LanguageCodes(), (int)prepared.Resolution.X, format));
                     }
                     if (!ReferenceEquals(prepared, image)) prepared.Dispose();
                     images.Release(image);
@@ -440,11 +442,17 @@ namespace Atalasoft.Ocr
                 if (format == null) OcrWriters.Write(mimeType, recognized, dpis, output, folder);
                 else if (format == "pdf") WritePdf(pages, output, Translators.FindLast(t => t is PdfTranslator) as PdfTranslator);
                 else
-                    foreach (string page in pages)
-                    {
-                        byte[] bytes = File.ReadAllBytes(page);
-                        output.Write(bytes, 0, bytes.Length);
-                    }
+                {
+                    // tesseract reads the list of page images, at the first page's resolution; the images are named
+                    // without the work folder, which goes away
+                    string list = Path.Combine(folder, "pages.txt");
+                    File.WriteAllLines(list, pages);
+                    string doc = File.ReadAllText(FREngine.Tesseract.Render(list, Path.Combine(folder, "pages"), LanguageCodes(), (int)dpis[0], format)).Replace(folder + Path.DirectorySeparatorChar, "");
+                    // ALTO counts its pages from 1
+                    if (format == "alto") doc = Regex.Replace(doc, "PHYSICAL_IMG_NR=\"(\\d+)\" ID=\"page_\\d+\"", m => string.Format("PHYSICAL_IMG_NR=\"{0}\" ID=\"page_{0}\"", int.Parse(m.Groups[1].Value) + 1));
+                    byte[] bytes = System.Text.Encoding.UTF8.GetBytes(doc);
+                    output.Write(bytes, 0, bytes.Length);
+                }
             }
             finally
             {

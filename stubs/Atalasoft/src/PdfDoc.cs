@@ -1,9 +1,11 @@
 // Stands in for Atalasoft's PDF document library (namespace Atalasoft.PdfDoc): opens a PDF (a protected one with its
 // password), reads and sets each
 // page's rotation, composes documents from the pages of others, reads and sets form fields and saves, handing on
-// to PDFsharp; a page's text is read by PdfPig. The page content is left as it is.
+// to PDFsharp; a page's text is read by PdfPig. The page content is left as it is. A protected PDF is decrypted
+// and encrypted again on save by Debian's qpdf (PDFsharp modifies one only with its owner password).
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using PdfSharp.Pdf.IO;
 
@@ -37,7 +39,7 @@ namespace Atalasoft.PdfDoc
             set { _page.Rotate = (int)value; }
         }
 
-        /// <summary>The stream of the whole document as it was opened, which all its pages share.</summary>
+        /// <summary>The stream of the whole document as it was opened (a protected one decrypted), which all its pages share.</summary>
         public Stream Stream { get { return _stream; } }
 
         /// <summary>The words of the page in content order, read by PdfPig; lines end with a line break.</summary>
@@ -64,6 +66,8 @@ namespace Atalasoft.PdfDoc
         private PdfSharp.Pdf.PdfDocument _doc;
         private readonly MemoryStream _source;
         private PdfSharp.Pdf.PdfDocument _import;
+        private byte[] _protected;
+        private string _password;
 
         static PdfDocument() { SystemFontResolver.Install(); }
 
@@ -79,8 +83,8 @@ namespace Atalasoft.PdfDoc
         public PdfDocument(string fileName, string password) : this(new MemoryStream(File.ReadAllBytes(fileName)), password) { }
 
         /// <summary>
-        /// A PDF opened with its user or owner password (PDFsharp refuses a wrong one). A protected document's pages
-        /// are taken into a copy without the protection, which is what is read and saved.
+        /// A PDF opened with its user or owner password (qpdf refuses a wrong one). A protected document is read
+        /// decrypted, with its form and outline, and saved protected as it was.
         /// </summary>
         public PdfDocument(Stream stream, string password)
         {
@@ -88,29 +92,61 @@ namespace Atalasoft.PdfDoc
             stream.Position = 0;
             stream.CopyTo(_source);
             stream.Position = 0;
-            if (!string.IsNullOrEmpty(password)) _source = Unprotected(_source, password);
+            if (!string.IsNullOrEmpty(password) && IsProtected(_source))
+            {
+                _protected = _source.ToArray();
+                _password = password;
+                _source = Qpdf(_protected, null, password);
+            }
             _doc = PdfReader.Open(new MemoryStream(_source.ToArray()), PdfDocumentOpenMode.Modify);
             Pages = new List<PdfPage>();
             for (int i = 0; i < _doc.PageCount; i++) Pages.Add(new PdfPage(_doc.Pages[i], _source, this, i));
         }
 
-        private static MemoryStream Unprotected(MemoryStream source, string password)
+        private static bool IsProtected(MemoryStream source)
         {
             try
             {
-                using (PdfReader.Open(new MemoryStream(source.ToArray()), PdfDocumentOpenMode.Import)) return source;
+                using (PdfReader.Open(new MemoryStream(source.ToArray()), PdfDocumentOpenMode.Import)) return false;
             }
-            catch (PdfReaderException) { }
-            using (var doc = PdfReader.Open(new MemoryStream(source.ToArray()), password, PdfDocumentOpenMode.Import))
+            catch (PdfReaderException) { return true; }
+        }
+
+        /// <summary>
+        /// Debian's qpdf: the PDF decrypted with the password, or, given the protected original, encrypted as that
+        /// is (its passwords, permissions and kind of encryption). The password goes in an argument file.
+        /// </summary>
+        private static MemoryStream Qpdf(byte[] pdf, byte[] original, string password)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "qpdf-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
             {
-                using (var copy = new PdfSharp.Pdf.PdfDocument())
+                File.WriteAllBytes(Path.Combine(folder, "in.pdf"), pdf);
+                if (original != null) File.WriteAllBytes(Path.Combine(folder, "original.pdf"), original);
+                File.WriteAllLines(Path.Combine(folder, "args"), original == null
+                    ? new[] { "--password=" + password, "--decrypt", "in.pdf", "out.pdf" }
+                    : new[] { "--copy-encryption=original.pdf", "--encryption-file-password=" + password, "in.pdf", "out.pdf" });
+                var psi = new ProcessStartInfo("qpdf", "@args") { WorkingDirectory = folder, UseShellExecute = false, RedirectStandardError = true, CreateNoWindow = true };
+                using (Process p = Process.Start(psi))
                 {
-                    foreach (PdfSharp.Pdf.PdfPage page in doc.Pages) copy.AddPage(page);
-                    var result = new MemoryStream();
-                    copy.Save(result, false);
-                    return result;
+                    string err = p.StandardError.ReadToEnd();
+                    p.WaitForExit();
+                    if (p.ExitCode == 2) throw new InvalidOperationException("qpdf: " + err.Trim()); // 3: written, with warnings
                 }
+                return new MemoryStream(File.ReadAllBytes(Path.Combine(folder, "out.pdf")));
             }
+            finally
+            {
+                try { Directory.Delete(folder, true); } catch (Exception) { }
+            }
+        }
+
+        /// <summary>Save writes the document protected as the other one is (as it is, when that one is not protected).</summary>
+        public void ProtectLike(PdfDocument other)
+        {
+            _protected = other._protected;
+            _password = other._password;
         }
 
         public List<PdfPage> Pages { get; private set; }
@@ -137,17 +173,23 @@ namespace Atalasoft.PdfDoc
             if (_doc == null) throw new ObjectDisposedException("PdfDocument");
             bool unchanged = Pages.Count == _doc.PageCount;
             for (int i = 0; unchanged && i < Pages.Count; i++) unchanged = Pages[i].Owner == this && Pages[i].Index == i;
-            if (unchanged && _doc.PageCount > 0) { _doc.Save(stream, false); return; }
-            if (Pages.Count == 0) throw new InvalidOperationException("A PDF needs at least one page.");
-            using (var output = new PdfSharp.Pdf.PdfDocument())
+            var written = new MemoryStream();
+            if (unchanged && _doc.PageCount > 0) _doc.Save(written, false);
+            else
             {
-                foreach (PdfPage page in Pages)
+                if (Pages.Count == 0) throw new InvalidOperationException("A PDF needs at least one page.");
+                using (var output = new PdfSharp.Pdf.PdfDocument())
                 {
-                    PdfSharp.Pdf.PdfPage added = output.AddPage(page.Owner.ImportPage(page.Index));
-                    added.Rotate = (int)page.Rotation;
+                    foreach (PdfPage page in Pages)
+                    {
+                        PdfSharp.Pdf.PdfPage added = output.AddPage(page.Owner.ImportPage(page.Index));
+                        added.Rotate = (int)page.Rotation;
+                    }
+                    output.Save(written, false);
                 }
-                output.Save(stream, false);
             }
+            if (_protected != null) written = Qpdf(written.ToArray(), _protected, _password);
+            written.WriteTo(stream);
         }
 
         private PdfSharp.Pdf.PdfPage ImportPage(int index)

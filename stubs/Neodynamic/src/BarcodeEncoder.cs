@@ -17,7 +17,8 @@ namespace Neodynamic.WinControls.BarcodeProfessional
         public float Width;
         public float Height;
         /// <summary>The code as the symbol holds it, where the human-readable text shows more
-        /// than Code: EAN/UPC padded and with their check digit, Code 39 with its check character.</summary>
+        /// than Code: EAN/UPC padded and with their check digit, Code 39 and Interleaved 2 of 5
+        /// with their check character.</summary>
         public string Text;
         public readonly List<RectangleF> Bars = new List<RectangleF>();
     }
@@ -119,6 +120,12 @@ namespace Neodynamic.WinControls.BarcodeProfessional
                 case Symbology.Interleaved2of5:
                     format = BarcodeFormat.ITF;
                     string itf = Digits(code, code.Length);
+                    if (b.AddChecksum)
+                    {
+                        // The mod 10 check digit: the digits weighted 3, 1, 3, ... from the right.
+                        itf += (char)('0' + (10 - itf.Reverse().Select((c, i) => (c - '0') * (i % 2 == 0 ? 3 : 1)).Sum() % 10) % 10);
+                        text = b.DisplayChecksum ? itf : null;
+                    }
                     return itf.Length % 2 == 1 ? "0" + itf : itf;
                 case Symbology.QRCode:
                     format = BarcodeFormat.QR_CODE;
@@ -244,12 +251,14 @@ namespace Neodynamic.WinControls.BarcodeProfessional
                 if (b.BarHeight <= 0)
                     throw new ArgumentOutOfRangeException(nameof(b.BarHeight), "The bar height must be greater than 0.");
                 bool guards = !standIn && b.GuardBar && b.GuardBarHeight > b.BarHeight;
+                bool ratio = format == BarcodeFormat.CODE_39 || format == BarcodeFormat.CODABAR || format == BarcodeFormat.ITF;
                 float left = 0;
-                for (int x = 0; x < m.Width; x++)
+                for (int x = 0, run = 1; x < m.Width; x += run)
                 {
-                    // Code 39's wide elements (two modules) are BarRatio narrow ones wide.
-                    bool wide = format == BarcodeFormat.CODE_39 && ((x > 0 && m[x - 1, 0] == m[x, 0]) || (x + 1 < m.Width && m[x + 1, 0] == m[x, 0]));
-                    float width = wide ? module * b.BarRatio / 2f : module;
+                    // The wide elements of Code 39, Codabar (two modules) and Interleaved 2 of 5
+                    // (three) are BarRatio narrow ones wide.
+                    for (run = 1; ratio && x + run < m.Width && m[x + run, 0] == m[x, 0]; run++) { }
+                    float width = run > 1 ? module * b.BarRatio : module;
                     if (m[x, 0])
                         s.Bars.Add(new RectangleF(left, 0, width,
                             guards && IsGuard(format, x, m.Width) ? b.GuardBarHeight : b.BarHeight));

@@ -59,12 +59,17 @@ namespace FrontEnd.Tests.Part003
             }
         }
 
-        [Fact]
-        public void AValueThePreviewCannotDrawIsRolledBack()
+        [Theory]
+        [InlineData(Symbology.Code128, null)]
+        [InlineData(Symbology.Code39, "ab")]
+        public void AValueThePreviewCannotDrawIsRolledBack(Symbology symbology, string blankingSample)
         {
-            using (DialogDriver d = new DialogDriver(Barcode(Symbology.Code128)))
+            using (DialogDriver d = new DialogDriver(Barcode(symbology)))
             {
                 d.Show();
+                // A sample the type can't draw blanks the preview; the value is refused all the same.
+                if (blankingSample != null)
+                    d.Get<TextBox>("txtDummyValue").Text = blankingSample;
                 CBaseValueboxControl barWidth = (CBaseValueboxControl)d.Editor("BarWidth");
                 float before = d.Preview.BarWidth;
 
@@ -75,7 +80,26 @@ namespace FrontEnd.Tests.Part003
                 // The box shows millimetres to one decimal, so the value comes back as 0.5 mm.
                 Assert.Equal(before, d.Preview.BarWidth, 3);
                 Assert.Equal(before, barWidth.Value, 3);
-                Assert.False(d.Preview.ErrorOccured);
+                Assert.Equal(blankingSample != null, d.Preview.ErrorOccured);
+            }
+        }
+
+        [Fact]
+        public void Interleaved2of5PreviewDrawsItsBarRatioAndCheckDigit()
+        {
+            using (DialogDriver d = new DialogDriver(Barcode(Symbology.Interleaved2of5)))
+            {
+                d.Show();
+                int width = d.Preview.Width;
+                d.Editor("BarRatio").Controls.OfType<NumericUpDown>().Single().Value = 3;
+                Assert.True(d.Preview.Width > width);
+
+                // 1234567890 with its mod 10 check digit 5, and a leading 0 for an even count.
+                using (Bitmap preview = new Bitmap(d.Preview.Width, d.Preview.Height))
+                {
+                    d.Preview.DrawToBitmap(preview, new Rectangle(Point.Empty, preview.Size));
+                    Assert.Equal("012345678905", new ZXing.BarcodeReader().Decode(preview).Text);
+                }
             }
         }
 

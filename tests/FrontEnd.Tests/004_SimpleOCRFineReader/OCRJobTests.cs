@@ -5,6 +5,7 @@ using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using System.Xml;
 using Atalasoft.Imaging;
 using Atalasoft.Imaging.Codec.Pdf;
 using Simple.FileFunctions;
@@ -125,6 +126,33 @@ namespace FrontEnd.Tests.OCRFineReader
             Assert.Contains("apples", parts[0]);
             Assert.Contains("rivers", parts[1]);
             Assert.DoesNotContain("rivers", parts[0]);
+        }
+
+        [Fact]
+        public void HocrAndAltoHoldBothPagesInOneDocumentEachUnderItsNumber()
+        {
+            string tif = pages.PathOf("two.tif");
+            Run("convert", "\"" + pages.Text("p1.png", new[] { "First page about apples" }) + "\" \"" + pages.Text("p2.png", new[] { "Second page about rivers" }) + "\" \"" + tif + "\"");
+            foreach (string type in new[] { "html", "alto" })
+            {
+                string output = pages.PathOf("two." + type);
+
+                Editor("-m").OCRImage(tif, output, "English");
+
+                var doc = new XmlDocument();
+                using (var reader = XmlReader.Create(output, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore })) doc.Load(reader);
+                var words = new Dictionary<string, string>();
+                foreach (XmlElement page in doc.SelectNodes("//*[@class='ocr_page' or local-name()='Page']"))
+                {
+                    // hOCR: the page's id and its text; ALTO: the Page's ID and its words' CONTENT
+                    string id = page.GetAttribute("id") + page.GetAttribute("ID");
+                    words[id] = page.InnerText;
+                    foreach (XmlNode word in page.SelectNodes(".//@CONTENT")) words[id] += " " + word.Value;
+                }
+                Assert.Equal(new[] { "page_1", "page_2" }, words.Keys);
+                Assert.Contains("apples", words["page_1"]);
+                Assert.Contains("rivers", words["page_2"]);
+            }
         }
 
         [Fact]

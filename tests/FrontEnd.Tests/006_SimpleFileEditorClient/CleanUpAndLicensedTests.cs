@@ -70,7 +70,7 @@ namespace FrontEnd.Tests.FileEditorClientTests
                 using (var g = Graphics.FromImage(bitmap))
                 {
                     g.Clear(Color.White);
-                    g.DrawString("The house is red", new Font("DejaVu Sans", 28, GraphicsUnit.Pixel), Brushes.Black, 100, 100);
+                    g.DrawString("My house is very big\nOrder N", new Font("DejaVu Sans", 28, GraphicsUnit.Pixel), Brushes.Black, 100, 100);
                 }
                 bitmap.Save(F("letter.png"), System.Drawing.Imaging.ImageFormat.Png);
             }
@@ -80,7 +80,8 @@ namespace FrontEnd.Tests.FileEditorClientTests
             Assert.Equal(F("letter_Spanish.pdf"), client.TranslateDocument(scan));
             Assert.Equal(string.Empty, client.LastTranslationMessage);
             var text = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pdftotext", "\"" + F("letter_Spanish.pdf") + "\" -") { UseShellExecute = false, RedirectStandardOutput = true }).StandardOutput.ReadToEnd();
-            Assert.Equal("La casa es roja", text.Trim());
+            // each line's own translation, over its own line
+            Assert.Equal(new[] { "Mi casa es muy grande", "Orden N" }, text.Split(new[] { '\n', '\f' }, StringSplitOptions.RemoveEmptyEntries));
 
             // no translator from English to German is installed: nothing is written, and the client says why
             client = Client("<OCR><LLM_TRANSLATE_TO>German</LLM_TRANSLATE_TO></OCR>");

@@ -85,10 +85,12 @@ namespace FrontEnd.Tests.FileEditorClientTests
         }
 
         [Fact]
-        public void BarcodesOfAPdfPageAreRead()
+        public void BarcodesOfAProtectedPdfPageAreRead()
         {
             Assert.True(_client.ConvertTiffFile(EdgePage(), F("edge.pdf")));
-            Assert.Equal("EDGE-150", _client.ReadBarcodes(F("edge.pdf"), "Unknown or all", false, 1));
+            using (var doc = PdfSharp.Pdf.IO.PdfReader.Open(F("edge.pdf"))) { doc.SecuritySettings.UserPassword = "s3cret"; doc.Save(F("locked.pdf")); }
+            _client.PdfPassword = "s3cret"; // a protected PDF's page is read with it
+            Assert.Equal("EDGE-150", _client.ReadBarcodes(F("locked.pdf"), "Unknown or all", false, 1));
         }
 
         [Fact]

@@ -252,6 +252,9 @@ namespace FrontEnd.Tests.FileEditorClientTests
             Assert.Equal("No such form field: Nope", _client.SetPDFFormField(F("form.pdf"), ref names, ref values));
             Assert.Equal("B-200", _client.GetPDFFormField(F("form.pdf"), "Invoice"));
             Assert.Equal("", _client.GetPDFFormField(F("form.pdf"), "Nope"));
+            using (var doc = PdfSharp.Pdf.IO.PdfReader.Open(F("form.pdf"))) { doc.SecuritySettings.UserPassword = "s3cret"; doc.Save(F("locked.pdf")); }
+            _client.PdfPassword = "s3cret";
+            Assert.Equal("B-200", _client.GetPDFFormField(F("locked.pdf"), "Invoice"));
         }
 
         [Fact]

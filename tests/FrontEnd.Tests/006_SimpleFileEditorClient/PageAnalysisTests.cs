@@ -225,6 +225,9 @@ namespace FrontEnd.Tests.FileEditorClientTests
             Assert.True(_client.SaveTiffPage(pdf, F("page2.tif"), 2));
             Assert.Equal(200 * 50, _client.CountPixels(F("page2.tif"), 0, 0, 0, 612, 300));
             Assert.Equal("Page 2", _client.GetPDFText(pdf, "", true, 2).Trim());
+            Assert.True(_client.DeletePages(pdf, new[] { 1 })); // written over itself, it keeps its password
+            _client.PdfPassword = "wrong";
+            Assert.Equal(0, _client.GetPageCount(pdf));
         }
 
         [Fact]

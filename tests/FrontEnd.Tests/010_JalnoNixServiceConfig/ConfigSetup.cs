@@ -137,6 +137,8 @@ namespace FrontEnd.Tests.JalnoNixServiceConfigTests
                 form.Close();
                 form.Dispose();
             }
+            // a drop's flag is the process's: the next test's window starts, as a new program does, without it
+            ModuleMain.GetField("IsJobListSorted").SetValue(null, false);
             Dialogs.Dispose();
             Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\JalnoNix", false);
             base.Dispose();

@@ -1,8 +1,11 @@
 using System;
 using System.ComponentModel;
+using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Simple.FileFunctions;
@@ -178,6 +181,48 @@ namespace FrontEnd.Tests.JalnoNixServiceConfigTests
             {
                 ServiceSetup.EndService();
             }
+        }
+
+        [Fact]
+        public void LiveStatus_AJobWhoseProcessEnded_RecordsCompletion()
+        {
+            string job = setup.JobFile("ended");
+            setup.AddJob(job, "Daily", DateTime.Now.AddHours(1));
+            // the job's process as the service starts it: another process's child, which that one reaps
+            var parent = Process.Start(new ProcessStartInfo("sh", "-c 'sleep 2 >/dev/null & echo $!; wait'") { UseShellExecute = false, RedirectStandardOutput = true });
+            string pid = parent.StandardOutput.ReadLine();
+            Registry.SetValue(Service + @"\ended", "JobRun", DateTime.Now.ToString());
+            Registry.SetValue(Service + @"\ended", "JobPID", pid);
+            setup.Invoke("ServiceStatusUpdate");
+            Assert.Equal("Running", setup.Row(job).SubItems[0].Text);
+
+            parent.WaitForExit();
+            setup.Invoke("ServiceStatusUpdate");
+
+            Assert.Equal("Pending", setup.Row(job).SubItems[0].Text);
+            Assert.Equal("", Registry.GetValue(Service + @"\ended", "JobPID", null));
+            Assert.NotNull(Registry.GetValue(Service + @"\ended", "JobRunCompleted", null));
+        }
+
+        [Fact]
+        public void Reorder_AfterTheDropAClickOnTheListGoesOn()
+        {
+            string first = setup.JobFile("first"), second = setup.JobFile("second");
+            setup.AddJob(first, "Daily", DateTime.Now.AddHours(1));
+            setup.AddJob(second, "Daily", DateTime.Now.AddHours(1));
+            var list = ServiceSetup.Field<ListView>(setup.Form, "ListViewJobFiles");
+            string moved = list.Items[1].SubItems[1].Text;
+            var rows = (Control)typeof(ListView).GetField("item_control", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list);
+            Action<Point> press = at => ServiceSetup.Call(typeof(Control), rows, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0));
+
+            // the last row is pressed (on Mono's control of the rows), dragged and dropped before the first
+            press(new Point(list.Items[1].Bounds.X + 5, list.Items[1].Bounds.Y + 3));
+            list.InsertionMark.Index = 0;
+            setup.Invoke("ListViewJobFiles_DragDrop", list, new DragEventArgs(new DataObject(list.SelectedItems), 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move));
+            // then the empty part of the list below the rows is clicked
+            press(new Point(5, rows.ClientSize.Height - 5));
+
+            Assert.Equal(moved, list.Items[0].SubItems[1].Text);
         }
 
         [Fact]

@@ -121,11 +121,26 @@ namespace FrontEnd.Tests.IxviZoTests
         }
 
         [Fact]
+        public void A_post_without_length_is_refused_and_the_host_serves_on()
+        {
+            WebJob client = Client();
+            client.AddJob(Guid.NewGuid(), "kept.sic");
+            using (var tcp = new System.Net.Sockets.TcpClient("127.0.0.1", new Uri(host.Url).Port))
+            {
+                byte[] post = System.Text.Encoding.ASCII.GetBytes("POST /WebJob.asmx/GetJob HTTP/1.1\r\nHost: 127.0.0.1\r\n\r\n");
+                tcp.GetStream().Write(post, 0, post.Length);
+                Assert.Equal("HTTP/1.1 411 Length Required", new System.IO.StreamReader(tcp.GetStream()).ReadLine());
+            }
+
+            Assert.Equal("kept.sic", client.GetJob());
+        }
+
+        [Fact]
         public void The_host_serves_again_after_ASPNET_unloads_the_site()
         {
             WebJob client = Client();
             client.AddJob(Guid.NewGuid(), "before.sic");
-            // a change to the site folder makes ASP.NET unload the site's domain, as IIS recycles it
+            // a change to a .dll in the site's bin/ makes ASP.NET unload the site's domain, as IIS recycles it
             System.IO.File.Copy(typeof(IxviZo.WebJob).Assembly.Location, System.IO.Path.Combine(host.site, "bin", "IxviZo.dll"), true);
 
             string[] jobs = null;

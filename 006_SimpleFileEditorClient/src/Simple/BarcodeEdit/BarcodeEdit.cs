@@ -42,6 +42,8 @@ namespace Simple.BarcodeEdit
         public string BarcodeTypes { get; set; }
         public bool EnhancedAnalysis { get; set; }
         public int PageNumber { get; set; } = 1;
+        /// <summary>The password a protected PDF is read with.</summary>
+        public string PdfPassword { get; set; } = string.Empty;
         public int TBR { get; set; }
         public string Engine { get { return GetType().Name; } }
         /// <summary>The barcodes of the wanted types, each value once, top to bottom.</summary>
@@ -63,7 +65,7 @@ namespace Simple.BarcodeEdit
             var reader = new BarcodeReader { AutoRotate = true, Options = new DecodingOptions { TryHarder = true, TryInverted = EnhancedAnalysis } };
             Result[] found;
             // A PDF page is drawn by the PDF decoder at the job's PDF resolution, as the file operations read it.
-            using (var page = new ImageEdit.FileClient().ReadImage(Image, PageNumber - 1, Settings == null ? 0 : Settings.ConfigFile.Job.Advanced.PdfX))
+            using (var page = new ImageEdit.FileClient { PdfPassword = PdfPassword }.ReadImage(Image, PageNumber - 1, Settings == null ? 0 : Settings.ConfigFile.Job.Advanced.PdfX))
             using (var bitmap = page.ToBitmap())
             {
                 found = reader.DecodeMultiple(bitmap) ?? new Result[0];

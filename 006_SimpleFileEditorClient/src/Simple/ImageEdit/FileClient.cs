@@ -138,9 +138,10 @@ namespace Simple.ImageEdit
         /// <summary>
         /// Writes the pages to DestFile, whose type decides the format: a PDF takes PDF pages as they are and
         /// images as new pages; a TIFF takes every page as an image; other image types take the first page.
-        /// The file is written beside DestFile first, so DestFile may be one of the sources.
+        /// The file is written beside DestFile first, so DestFile may be one of the sources (or, with over, was read):
+        /// a protected PDF written over itself stays protected as it was.
         /// </summary>
-        private void WritePages(IList<FileFramePair> pages, string DestFile, Func<AtalaImage, AtalaImage> change = null)
+        private void WritePages(IList<FileFramePair> pages, string DestFile, Func<AtalaImage, AtalaImage> change = null, bool over = false)
         {
             if (pages.Count == 0) { throw new Exception("No pages to write to " + DestFile); }
             var folder = Path.GetDirectoryName(Path.GetFullPath(DestFile));
@@ -148,7 +149,8 @@ namespace Simple.ImageEdit
             var temp = Path.Combine(folder, "~" + Guid.NewGuid().ToString("N") + Path.GetExtension(DestFile));
             try
             {
-                if (IsPdf(DestFile)) { WritePdf(pages, temp, change); }
+                over = over || pages.Any(p => string.Equals(p.FileName, DestFile, StringComparison.OrdinalIgnoreCase));
+                if (IsPdf(DestFile)) { WritePdf(pages, temp, change, over ? DestFile : null); }
                 else
                 {
                     var images = new List<AtalaImage>();
@@ -173,7 +175,7 @@ namespace Simple.ImageEdit
             finally { if (File.Exists(temp)) { File.Delete(temp); } }
         }
 
-        private void WritePdf(IList<FileFramePair> pages, string dest, Func<AtalaImage, AtalaImage> change)
+        private void WritePdf(IList<FileFramePair> pages, string dest, Func<AtalaImage, AtalaImage> change, string protectedLike)
         {
             var opened = new Dictionary<string, PdfDocument>(StringComparer.OrdinalIgnoreCase);
             var temps = new List<string>();
@@ -204,6 +206,11 @@ namespace Simple.ImageEdit
                     }
                     opened[single] = new PdfDocument(single);
                     output.Pages.Add(opened[single].Pages[0]);
+                }
+                if (protectedLike != null)
+                {
+                    if (!opened.ContainsKey(protectedLike)) { opened[protectedLike] = new PdfDocument(protectedLike, PdfPassword); }
+                    output.ProtectLike(opened[protectedLike]);
                 }
                 output.Save(dest);
             }
@@ -498,7 +505,7 @@ namespace Simple.ImageEdit
                 var at = Math.Min(InsertBeforePage - 1, pages.Count);
                 if (ReplacePage) { pages.RemoveRange(at, Math.Min(inserted.Count, pages.Count - at)); }
                 pages.InsertRange(at, inserted);
-                WritePages(pages, DestFile);
+                WritePages(pages, DestFile, null, File.Exists(DestFile));
                 return true;
             }
             catch (Exception ex) { HandleErr(ex); return false; }

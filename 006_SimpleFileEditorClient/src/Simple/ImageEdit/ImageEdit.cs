@@ -30,12 +30,7 @@ namespace Simple.ImageEdit
         {
             if (string.IsNullOrEmpty(Password)) { return stream; }
             var doc = new Atalasoft.PdfDoc.PdfDocument(stream, Password);
-            try
-            {
-                var opened = new MemoryStream();
-                doc.Save(opened);
-                return opened;
-            }
+            try { return doc.Pages[0].Stream; } // the document decrypted
             finally { doc.Close(); }
         }
     }

@@ -69,7 +69,8 @@ namespace Simple.OCRLlm
                     {
                         var lines = engine.Recognize(image).Regions.SelectMany(r => r.Lines).Where(l => l.Words.Count > 0).ToList();
                         if (lines.Count == 0) { continue; }
-                        var texts = Apertium("-u " + pair, string.Join("\n", lines.Select(l => l.Text))).Split('\n');
+                        // a blank line between the lines keeps Apertium from moving words from one line to the next
+                        var texts = Apertium("-u " + pair, string.Join("\n\n", lines.Select(l => l.Text))).Split(new[] { "\n\n" }, StringSplitOptions.None);
                         pages.Add(new
                         {
                             page = frame + 1, width = image.Width, height = image.Height,
