@@ -83,8 +83,9 @@ namespace Atalasoft.PdfDoc
         public PdfDocument(string fileName, string password) : this(new MemoryStream(File.ReadAllBytes(fileName)), password) { }
 
         /// <summary>
-        /// A PDF opened with its user or owner password (qpdf refuses a wrong one). A protected document is read
-        /// decrypted, with its form and outline, and saved protected as it was.
+        /// A PDF opened with its user or owner password (qpdf refuses a wrong one); one restricted by an owner password
+        /// only opens without one too. A protected document is read decrypted, with its form and outline, and saved
+        /// protected as it was.
         /// </summary>
         public PdfDocument(Stream stream, string password)
         {
@@ -92,22 +93,23 @@ namespace Atalasoft.PdfDoc
             stream.Position = 0;
             stream.CopyTo(_source);
             stream.Position = 0;
-            if (!string.IsNullOrEmpty(password) && IsProtected(_source))
+            if (IsProtected(_source))
             {
                 _protected = _source.ToArray();
-                _password = password;
-                _source = Qpdf(_protected, null, password);
+                _password = password ?? string.Empty;
+                _source = Qpdf(_protected, null, _password);
             }
             _doc = PdfReader.Open(new MemoryStream(_source.ToArray()), PdfDocumentOpenMode.Modify);
             Pages = new List<PdfPage>();
             for (int i = 0; i < _doc.PageCount; i++) Pages.Add(new PdfPage(_doc.Pages[i], _source, this, i));
         }
 
+        /// <summary>Whether PDFsharp needs a password to change the PDF: its user or its owner password.</summary>
         private static bool IsProtected(MemoryStream source)
         {
             try
             {
-                using (PdfReader.Open(new MemoryStream(source.ToArray()), PdfDocumentOpenMode.Import)) return false;
+                using (PdfReader.Open(new MemoryStream(source.ToArray()), PdfDocumentOpenMode.Modify)) return false;
             }
             catch (PdfReaderException) { return true; }
         }

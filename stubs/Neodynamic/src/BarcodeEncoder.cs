@@ -17,8 +17,8 @@ namespace Neodynamic.WinControls.BarcodeProfessional
         public float Width;
         public float Height;
         /// <summary>The code as the symbol holds it, where the human-readable text shows more
-        /// than Code: EAN/UPC padded and with their check digit, Code 39 and Interleaved 2 of 5
-        /// with their check character.</summary>
+        /// than Code: EAN/UPC padded and with their check digit, Code 39, Codabar and Interleaved
+        /// 2 of 5 with their check character.</summary>
         public string Text;
         public readonly List<RectangleF> Bars = new List<RectangleF>();
     }
@@ -26,6 +26,7 @@ namespace Neodynamic.WinControls.BarcodeProfessional
     internal static class BarcodeEncoder
     {
         private const string Code39Basic = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ-. $/+%";
+        private const string CodabarValues = "0123456789-$:/.+ABCD";
 
         /// <summary>Encodes b.Code as b.Symbology; throws ArgumentException for a code or
         /// setting the symbology can't hold. An empty code gives an empty symbol.</summary>
@@ -98,7 +99,14 @@ namespace Neodynamic.WinControls.BarcodeProfessional
                     return code;
                 case Symbology.Codabar:
                     format = BarcodeFormat.CODABAR;
-                    return b.CodabarStartChar.ToString() + code + b.CodabarStopChar.ToString();
+                    string codabar = b.CodabarStartChar.ToString() + code + b.CodabarStopChar.ToString();
+                    if (!b.AddChecksum)
+                        return codabar;
+                    // The mod 16 check character of all the symbol's characters, start and stop
+                    // included, put before the stop character; shown in the text with DisplayChecksum.
+                    char mod16 = CodabarValues[(16 - codabar.Sum(c => CodabarValues.IndexOf(c)) % 16) % 16];
+                    text = b.DisplayChecksum ? code + mod16 : null;
+                    return codabar.Insert(codabar.Length - 1, mod16.ToString());
                 case Symbology.EAN13:
                     format = BarcodeFormat.EAN_13;
                     return Digits(code, 12);

@@ -175,14 +175,14 @@ namespace Neodynamic.WinControls.BarcodeProfessional
         }
 
         /// <summary>The code as printed: as the symbol holds it (EAN/UPC with their check digit,
-        /// Code 39 with its check character when DisplayChecksum is set), Code 39 and Codabar with
-        /// their start and stop characters when DisplayStartStopChar is set.</summary>
+        /// Code 39 and Codabar with their check character when DisplayChecksum is set), Code 39 and
+        /// Codabar with their start and stop characters when DisplayStartStopChar is set.</summary>
         private string HumanReadableCode(BarcodeSymbol symbol)
         {
             string code = symbol.Text ?? Code;
             if (!DisplayStartStopChar) return code;
             if (Symbology == Symbology.Code39) return "*" + code + "*";
-            if (Symbology == Symbology.Codabar) return CodabarStartChar + Code + CodabarStopChar;
+            if (Symbology == Symbology.Codabar) return CodabarStartChar + code + CodabarStopChar;
             return code;
         }
 

@@ -95,11 +95,30 @@ namespace FrontEnd.Tests.Part003
                 Assert.True(d.Preview.Width > width);
 
                 // 1234567890 with its mod 10 check digit 5, and a leading 0 for an even count.
-                using (Bitmap preview = new Bitmap(d.Preview.Width, d.Preview.Height))
-                {
-                    d.Preview.DrawToBitmap(preview, new Rectangle(Point.Empty, preview.Size));
-                    Assert.Equal("012345678905", new ZXing.BarcodeReader().Decode(preview).Text);
-                }
+                Assert.Equal("012345678905", Decoded(d.Preview));
+            }
+        }
+
+        [Fact]
+        public void CodabarPreviewCarriesItsCheckCharacterOnlyWhenAdded()
+        {
+            using (DialogDriver d = new DialogDriver(Barcode(Symbology.Codabar)))
+            {
+                d.Show();
+                d.Editor("BarRatio").Controls.OfType<NumericUpDown>().Single().Value = 3;
+                // A + 1234567890 + B: 16 + 45 + 17 = 78, and 78 + 2 is a multiple of 16.
+                Assert.Equal("A12345678902B", Decoded(d.Preview));
+                ((CheckBox)d.Editor("AddChecksum")).Checked = false;
+                Assert.Equal("A1234567890B", Decoded(d.Preview));
+            }
+        }
+
+        private static string Decoded(Control preview)
+        {
+            using (Bitmap bitmap = new Bitmap(preview.Width, preview.Height))
+            {
+                preview.DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
+                return new ZXing.BarcodeReader { Options = { ReturnCodabarStartEnd = true } }.Decode(bitmap).Text;
             }
         }
 

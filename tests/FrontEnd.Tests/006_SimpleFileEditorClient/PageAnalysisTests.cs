@@ -192,7 +192,7 @@ namespace FrontEnd.Tests.FileEditorClientTests
         }
 
         /// <summary>A two-page PDF opened only with the user password "s3cret"; page i has a box 100 * i by 50 points and the text "Page i".</summary>
-        private string ProtectedPdf()
+        private string ProtectedPdf(string userPassword = "s3cret")
         {
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Atalasoft.PdfDoc.PdfDocument).TypeHandle); // PDFsharp gets the system's fonts
             using (var doc = new PdfSharp.Pdf.PdfDocument())
@@ -206,8 +206,9 @@ namespace FrontEnd.Tests.FileEditorClientTests
                         g.DrawString("Page " + i, new PdfSharp.Drawing.XFont("DejaVu Sans", 20), PdfSharp.Drawing.XBrushes.Black, 72, 400);
                     }
                 }
-                doc.SecuritySettings.UserPassword = "s3cret";
+                doc.SecuritySettings.UserPassword = userPassword;
                 doc.SecuritySettings.OwnerPassword = "owner";
+                doc.SecuritySettings.PermitModifyDocument = false;
                 doc.Save(F("protected.pdf"));
             }
             return F("protected.pdf");
@@ -228,6 +229,18 @@ namespace FrontEnd.Tests.FileEditorClientTests
             Assert.True(_client.DeletePages(pdf, new[] { 1 })); // written over itself, it keeps its password
             _client.PdfPassword = "wrong";
             Assert.Equal(0, _client.GetPageCount(pdf));
+        }
+
+        [Fact]
+        public void PdfRestrictedByAnOwnerPasswordOnly_OpensWithoutOneAndStaysRestricted()
+        {
+            var pdf = ProtectedPdf("");
+            Assert.Equal(2, _client.GetPageCount(pdf));
+            Assert.Equal("Page 2", _client.GetPDFText(pdf, "", true, 2).Trim());
+            _client.PdfPassword = "owner";
+            _client.RotateEvenOdd(pdf, true, true, 90); // written over itself
+            Assert.Throws<PdfSharp.Pdf.IO.PdfReaderException>(() => PdfSharp.Pdf.IO.PdfReader.Open(pdf).Dispose());
+            using (var doc = PdfSharp.Pdf.IO.PdfReader.Open(pdf, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import)) { Assert.Equal(90, doc.Pages[1].Rotate); }
         }
 
         [Fact]
