@@ -93,25 +93,17 @@ namespace Atalasoft.PdfDoc
             stream.Position = 0;
             stream.CopyTo(_source);
             stream.Position = 0;
-            if (IsProtected(_source))
+            try { _doc = PdfReader.Open(new MemoryStream(_source.ToArray()), PdfDocumentOpenMode.Modify); }
+            catch (PdfReaderException)
             {
+                // PDFsharp needs a password to change it: its user or its owner password.
                 _protected = _source.ToArray();
                 _password = password ?? string.Empty;
                 _source = Qpdf(_protected, null, _password);
+                _doc = PdfReader.Open(new MemoryStream(_source.ToArray()), PdfDocumentOpenMode.Modify);
             }
-            _doc = PdfReader.Open(new MemoryStream(_source.ToArray()), PdfDocumentOpenMode.Modify);
             Pages = new List<PdfPage>();
             for (int i = 0; i < _doc.PageCount; i++) Pages.Add(new PdfPage(_doc.Pages[i], _source, this, i));
-        }
-
-        /// <summary>Whether PDFsharp needs a password to change the PDF: its user or its owner password.</summary>
-        private static bool IsProtected(MemoryStream source)
-        {
-            try
-            {
-                using (PdfReader.Open(new MemoryStream(source.ToArray()), PdfDocumentOpenMode.Modify)) return false;
-            }
-            catch (PdfReaderException) { return true; }
         }
 
         /// <summary>
