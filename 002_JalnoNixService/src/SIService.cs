@@ -191,7 +191,7 @@ namespace JalnoNixService
             // to shut down
             long HowManyLoops = 0L;
             int SleepMS = 5000;
-            var local_ServiceBase = new ServiceBase();
+            var local_ServiceBase = this;
 
             // Loop until the jobs are finished
             foreach (ServiceJob WorkingJob in SiModule.myJobsCollection)
