@@ -38,7 +38,7 @@ namespace JalnoNixService
             try
             {
                 HttpWebRequest req = (HttpWebRequest)WebRequest.Create(ServiceURL);
-                HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
+                using HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
                 rtn = true;
             }
             catch (Exception)
