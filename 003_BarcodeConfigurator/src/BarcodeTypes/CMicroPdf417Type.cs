@@ -36,10 +36,10 @@ namespace BarcodeConfigurator.BarcodeTypes
             // The only free-text field, so it carries a validator, ValidateFileIDText. The other
             // inputs are bounded by ranges or enums.
             m_mdMainDimensions.AddTextboxControl("Pdf417FileId", CBarcodeConfigurationLocalizer.ControlCaptionPdf417FileId, new Size(88, 44), dummyBarcode.Pdf417FileId, ValidateFileIDText);
-            // Count runs from 1 to 99999 and index from 1 to 99998, so the index's upper bound
+            // Count runs from 1 to 99999 and index from 0 to 99998, so the index's upper bound
             // stays one below the count's.
             m_mdMainDimensions.AddNumericUpDownControl<int>("Pdf417SegmentCount", CBarcodeConfigurationLocalizer.ControlCaptionPdf417SegmentCount, new Size(70, 44), dummyBarcode.Pdf417SegmentCount, 0, 1, 1, 99999);
-            m_mdMainDimensions.AddNumericUpDownControl<int>("Pdf417SegmentIndex", CBarcodeConfigurationLocalizer.ControlCaptionPdf417SegmentIndex, new Size(70, 44), dummyBarcode.Pdf417SegmentIndex, 0, 1, 1, 99998);
+            m_mdMainDimensions.AddNumericUpDownControl<int>("Pdf417SegmentIndex", CBarcodeConfigurationLocalizer.ControlCaptionPdf417SegmentIndex, new Size(70, 44), dummyBarcode.Pdf417SegmentIndex, 0, 1, 0, 99998);
             m_mdMainDimensions.Anchor = AnchorStyles.Left | AnchorStyles.Right;
             Controls.Add(m_mdMainDimensions);
 
