@@ -43,6 +43,7 @@ namespace BarcodeConfigurator
                 {
                     graphics.Clear(this.BackColor);
                 }
+                graphics.Dispose();
             }
         }
     }
