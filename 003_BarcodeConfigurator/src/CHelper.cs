@@ -91,7 +91,7 @@ namespace BarcodeConfigurator
                             multBy = dpi;
                             break;
                         case GraphicsUnit.Point:
-                            multBy = dpi;
+                            multBy = 72F;
                             break;
                         default:
                             throw new NotSupportedException(CBarcodeConfigurationLocalizer.Error_ConversionNotSupported);
@@ -110,7 +110,7 @@ namespace BarcodeConfigurator
                             multBy = (float)(1.0 / 25.4) * dpi;
                             break;
                         case GraphicsUnit.Point:
-                            multBy = (float)(1.0 / 25.4) * dpi;
+                            multBy = (float)(1.0 / 25.4) * 72F;
                             break;
                         default:
                             throw new NotSupportedException(CBarcodeConfigurationLocalizer.Error_ConversionNotSupported);
@@ -131,7 +131,7 @@ namespace BarcodeConfigurator
                             multBy = 1F / dpi * 25.4F;
                             break;
                         case GraphicsUnit.Point:
-                            multBy = 1;
+                            multBy = 72F / dpi;
                             break;
                         default:
                             throw new NotSupportedException(CBarcodeConfigurationLocalizer.Error_ConversionNotSupported);
@@ -143,13 +143,13 @@ namespace BarcodeConfigurator
                         case GraphicsUnit.Point:
                             break;
                         case GraphicsUnit.Inch:
-                            multBy = 1F / dpi;
+                            multBy = 1F / 72F;
                             break;
                         case GraphicsUnit.Millimeter:
-                            multBy = 1F / dpi * 25.4F;
+                            multBy = 1F / 72F * 25.4F;
                             break;
                         case GraphicsUnit.Pixel:
-                            multBy = 1;
+                            multBy = dpi / 72F;
                             break;
                         default:
                             throw new NotSupportedException(CBarcodeConfigurationLocalizer.Error_ConversionNotSupported);
