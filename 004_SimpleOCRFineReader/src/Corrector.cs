@@ -163,7 +163,7 @@ namespace Simple.OCR.FineReader
                         if (DecimalPlaces == 0) DecimalPlaces = 2;
                         if (!hadDecimals)
                         {
-                            if (s.LastIndexOf(',') != s.Length - 4)
+                            if (s.Length < 4 || s.LastIndexOf(',') != s.Length - 4)
                             {
                                 if (s.Length > DecimalPlaces)
                                     s = s.Substring(0, s.Length - DecimalPlaces) + "." + s.Substring(s.Length - DecimalPlaces);
