@@ -93,7 +93,20 @@ namespace Simple.FileFunctions
         
         public byte[] Decrypt(byte[] encryptedData)
         {
-            return m_encoding.GetBytes(DecryptInternal(encryptedData));
+            using (ICryptoTransform decryptor = (new RijndaelManaged()).CreateDecryptor(m_key, m_IV))
+            {
+                using (MemoryStream m = new MemoryStream(encryptedData))
+                {
+                    using (CryptoStream c = new CryptoStream(m, decryptor, CryptoStreamMode.Read))
+                    {
+                        using (MemoryStream output = new MemoryStream())
+                        {
+                            c.CopyTo(output);
+                            return output.ToArray();
+                        }
+                    }
+                }
+            }
         }
 
         private string DecryptInternal(byte[] encrypedData)
