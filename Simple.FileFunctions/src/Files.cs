@@ -164,7 +164,15 @@ namespace Simple.FileFunctions
                         // is deleted, then it is renamed into place. If Dest + ".tmp" already
                         // exists, the first move throws before anything is deleted.
                         File.Move(Source, Dest + ".tmp");
-                        File.Delete(Dest);
+                        try
+                        {
+                            File.Delete(Dest);
+                        }
+                        catch
+                        {
+                            File.Move(Dest + ".tmp", Source);
+                            throw;
+                        }
                         File.Move(Dest + ".tmp", Dest);
                     }
                     else
@@ -646,7 +654,7 @@ namespace Simple.FileFunctions
             FO_RENAME = 0x0004,
         }
         /// <summary>
-        /// Pack = 1 with Auto charset follows the layout the shell expects for this struct.
+        /// Pack = 1 with Auto charset follows the layout the shell expects for this struct in a 32-bit process.
         /// Changing the field order or packing breaks the call.
         /// </summary>
         [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Auto)]
@@ -667,6 +675,43 @@ namespace Simple.FileFunctions
         [DllImport("shell32.dll", CharSet = CharSet.Auto)]
         private static extern int SHFileOperation(ref SHFILEOPSTRUCT FileOp);
 
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
+        private struct SHFILEOPSTRUCT64
+        {
+            public IntPtr hwnd;
+            [MarshalAs(UnmanagedType.U4)]
+            public FileOperationType wFunc;
+            public string pFrom;
+            public string pTo;
+            public FileOperationFlags fFlags;
+            [MarshalAs(UnmanagedType.Bool)]
+            public bool fAnyOperationsAborted;
+            public IntPtr hNameMappings;
+            public string lpszProgressTitle;
+        }
+
+        [DllImport("shell32.dll", CharSet = CharSet.Auto, EntryPoint = "SHFileOperation")]
+        private static extern int SHFileOperation64(ref SHFILEOPSTRUCT64 FileOp);
+
+        private static int ShellFileOperation(ref SHFILEOPSTRUCT fileop)
+        {
+            if (IntPtr.Size != 8) return SHFileOperation(ref fileop);
+            var op64 = new SHFILEOPSTRUCT64
+            {
+                hwnd = fileop.hwnd,
+                wFunc = fileop.wFunc,
+                pFrom = fileop.pFrom,
+                pTo = fileop.pTo,
+                fFlags = fileop.fFlags,
+                hNameMappings = fileop.hNameMappings,
+                lpszProgressTitle = fileop.lpszProgressTitle
+            };
+            int result = SHFileOperation64(ref op64);
+            fileop.fAnyOperationsAborted = op64.fAnyOperationsAborted;
+            fileop.hNameMappings = op64.hNameMappings;
+            return result;
+        }
+
         private static bool Send(string path, FileOperationFlags flags)
         {
             SHFILEOPSTRUCT fileop = new SHFILEOPSTRUCT();
@@ -677,7 +722,7 @@ namespace Simple.FileFunctions
             fileop.fFlags = FileOperationFlags.FOF_ALLOWUNDO | flags;
 
             // The result code is ignored, so true is returned even when nothing was deleted.
-            SHFileOperation(ref fileop);
+            ShellFileOperation(ref fileop);
             return (true);
         }
 
@@ -709,7 +754,7 @@ namespace Simple.FileFunctions
                 fileop.pFrom = path + '\0' + '\0';
                 fileop.fFlags = flags;
 
-                SHFileOperation(ref fileop);
+                ShellFileOperation(ref fileop);
                 return (true);
             }
             catch (Exception)
