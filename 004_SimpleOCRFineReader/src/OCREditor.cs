@@ -743,7 +743,7 @@ namespace Simple.OCR.FineReader
                     }
                     else
                     {
-                        comp.Compression = TiffCompression.CcittRle;
+                        comp.Compression = TiffCompression.NoCompression;
                     }
 
                 }
@@ -1157,7 +1157,7 @@ namespace Simple.OCR.FineReader
 
                     if (this.PDFA)
                     {
-                        pdfTrans.DocumentType = Atalasoft.PdfDoc.PdfDocumentType.PdfX; // PDF/A
+                        pdfTrans.DocumentType = Atalasoft.PdfDoc.PdfDocumentType.PdfA1b; // PDF/A
                         pdfTrans.UseCompressedObjectStreams = false;
                     }
                     else

@@ -463,7 +463,7 @@ namespace Atalasoft.Ocr
         /// <summary>The pages as one PDF; PDF/A (with its identification and an sRGB output intent) when the settings ask for it.</summary>
         private static void WritePdf(List<string> pages, Stream output, PdfTranslator settings)
         {
-            bool pdfA = settings != null && settings.DocumentType == Atalasoft.PdfDoc.PdfDocumentType.PdfX;
+            bool pdfA = settings != null && settings.DocumentType == Atalasoft.PdfDoc.PdfDocumentType.PdfA1b;
             if (pages.Count == 1 && !pdfA)
             {
                 byte[] bytes = File.ReadAllBytes(pages[0]);

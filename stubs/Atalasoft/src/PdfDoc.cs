@@ -14,7 +14,7 @@ namespace Atalasoft.PdfDoc
     /// <summary>A page's turn clockwise, in degrees.</summary>
     public enum PdfPageRotation { None = 0, Rotate90 = 90, Rotate180 = 180, Rotate270 = 270 }
 
-    public enum PdfDocumentType { Pdf, PdfX }
+    public enum PdfDocumentType { Pdf, PdfA1b }
 
     public class PdfPage
     {
