@@ -528,6 +528,7 @@ namespace Simple.OCR.FineReader
                                             // is per job.
                                             if (_elapsed >= _timeout)
                                             {
+                                                WriteDoneSignal(_out);
                                                 break;
                                             }
                                             else
