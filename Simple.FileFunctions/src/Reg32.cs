@@ -204,10 +204,10 @@ namespace Simple.FileFunctions
                 {
                     RegKey += "\\" + JobName;
                 }
-                // Registry.GetValue returns null when the key is missing. With a null default,
-                // ToString then throws and the result is empty, so any missing setting reads as
-                // empty or as the given default.
-                return Registry.GetValue(RegKey, SettingName, DefaultValue).ToString();
+                // Registry.GetValue returns null when the key is missing, and the default is used
+                // then. With a null default, ToString throws and the result is empty, so any
+                // missing setting reads as empty or as the given default.
+                return (Registry.GetValue(RegKey, SettingName, DefaultValue) ?? DefaultValue).ToString();
 
             }
             catch
