@@ -185,6 +185,7 @@ namespace Simple.OCR.FineReader
                         // size and resolution.
                         ImageResults results = new ResampleCommand(newsize).Apply(newimage);
                         results.Image.Resolution = dpi;
+                        if (newimage != image) newimage.Dispose();
                         newimage = results.Image;
                     }
                 }
@@ -582,11 +583,13 @@ namespace Simple.OCR.FineReader
                         }
                         else //We are NOT to process this page, get out.
                         {
+                            node.Image.Dispose();
                             return null;
                         }
                     }
                     else
                     {
+                        node.Image.Dispose();
                         return null;
                     }
                 }
@@ -699,11 +702,13 @@ namespace Simple.OCR.FineReader
                         }
                         else //We are NOT to process this page, get out.
                         {
+                            node.Image.Dispose();
                             return null;
                         }
                     }
                     else
                     {
+                        node.Image.Dispose();
                         return null;
                     }
                 }
@@ -789,9 +794,9 @@ namespace Simple.OCR.FineReader
             {
                 if (index < LowLevelTotalImages())
                 {
-                    // The stream position is set to the frame index here, while the decoder below
-                    // is also given the frame index.
-                    fs.Seek(index, SeekOrigin.Begin);
+                    // The stream is rewound to the start here, and the decoder below is given the
+                    // frame index.
+                    fs.Seek(0, SeekOrigin.Begin);
                     ImageSourceNode node = new ImageSourceNode(new AtalaImage(fs, index, null), null);
                     if (PagesToProcess == null)
                     {
@@ -1064,7 +1069,7 @@ namespace Simple.OCR.FineReader
         } //Do nothing very simple command
 
 
-        private static PixelFormat[] _allFormats;
+        private static PixelFormat[] _allFormats = (PixelFormat[])Enum.GetValues(typeof(PixelFormat));
         /// <summary>
         /// Get's the pixel formats that this command supports.
         /// </summary>
@@ -1072,7 +1077,7 @@ namespace Simple.OCR.FineReader
         {
             get
             {
-                // _allFormats is never assigned here, so this returns null.
+                // _allFormats holds every pixel format.
                 return _allFormats;
             }
         }
