@@ -435,11 +435,13 @@ public static partial class Strings
                         start += before.Length;
                         val = src.Substring(start, end - start);
                     }
+                    else
+                        break;
                 }
             }
             else
             {
-                if (end == 0 & keepEnds)
+                if (end <= 0 & keepEnds)
                     return string.Empty;
 
                 if (start >= 0)
@@ -1068,7 +1070,7 @@ public static partial class Strings
                 // so a 0 is inserted before it. Example: "07-3-2024" becomes "07-03-2024".
                 if (Strings.separatorChars.Contains(ret[4].ToString()) && ret[4] != '1')
                 {
-                    ret = ret.Substring(0, 3) + "0" + ret.Substring(4);
+                    ret = ret.Substring(0, 3) + "0" + ret.Substring(3);
                 }
             }
         }
@@ -1078,7 +1080,7 @@ public static partial class Strings
             if (separatorChars.Contains(ret[2].ToString()))
                 ret = ret.Substring(0, 2) + "-" + ret.Substring(3, 2);
             else
-                ret = ret.Substring(0, 3);
+                ret = ret.Substring(0, 5);
             // Uses d, which holds the padded value here, because ret has already been shortened
             // above.
             if (separatorChars.Contains(d[5].ToString()))
@@ -1393,7 +1395,7 @@ public static partial class Strings
             {
                 // ind is computed before the truncation above, and truncation only removes text
                 // after ind+4, so ind still points at the year.
-                if (d.Substring(ind - 1, 1) == "1")
+                if (ind > 0 && d.Substring(ind - 1, 1) == "1")
                     d = d.Substring(0, ind - 1) + d.Substring(ind);
             }
         }
@@ -1898,6 +1900,8 @@ public static partial class Strings
         if (!text.ToLower().Contains(val))
             return text;
         var start = StringBetween(text, val, endChar, true, 0, true);
+        if (string.IsNullOrWhiteSpace(start))
+            start = StringBetween(text, val, "", true, 0, true);
         if (!string.IsNullOrWhiteSpace(start))
             return Replace(text, start, "");
         return text;
@@ -2072,7 +2076,7 @@ public static partial class Strings
         while ((val.EndsWith(".") || val.EndsWith(",")))
         {
             if (val.LastIndexOf(".") == val.IndexOf("."))
-                val = val = val.Substring(0, val.Length - 1) + "00";
+                val = val + "00";
             else
                 val = val.Substring(0, val.Length - 1);
         }
