@@ -191,8 +191,8 @@ namespace ImportContentverse
                 JVWDocType type = new JVWDocType(Int32.Parse((string)listOfValues[SelectedType]), DocTypes[SelectedType].TypeName);
                 int hresult = client.getDocTypeIndices(nSessionId, type);
                 // A zero result means the indices were read into type. On any other value
-                // ServerSettings is left as it was and FieldList stays empty, yet the method still
-                // returns true.
+                // ServerSettings is left as it was, FieldList stays empty and the method returns
+                // false.
                 if (hresult == 0)
                 {
                     {
@@ -220,7 +220,7 @@ namespace ImportContentverse
                 }
                 client.logout(nSessionId);
                 nSessionId = 0;
-                return true;
+                return hresult == 0;
             }
             catch (VWCException e)
             {
