@@ -463,8 +463,12 @@ namespace Simple.FileEditor.Client
 
     private int ScaleToView(int coordinate)
     {
-      // Inverse of the scaling in the raise methods, but applied for every file type: with
+      // Inverse of the scaling in the raise methods, applied only to PDF files as there: with
       // RenderResolution 150 and SaveResolution 300, 200 becomes 100.
+      if (!FileTypes.IsPDF(imgEdit.bd.DisplayFile))
+      {
+        return coordinate;
+      }
       return (int)(coordinate * ((double)imgEdit.bd.RenderResolution / (double)imgEdit.bd.SaveResolution));
     }
 
@@ -804,17 +808,13 @@ namespace Simple.FileEditor.Client
         List<PdfRedactor.Area> areas;
 
         // A single bracket zone "[l,t,r,b]" redacts that page region directly - no OCR pass required.
-        if (RedactPatterns.Length <= 2 && RedactPatterns[0].StartsWith("[") && RedactPatterns[0].EndsWith("]"))
+        // A bracketed entry with fewer than four values is a pattern, such as a character class.
+        if (RedactPatterns.Length <= 2 && RedactPatterns[0].StartsWith("[") && RedactPatterns[0].EndsWith("]") && RedactPatterns[0].Split(',').Length >= 4)
         {
           // Brackets are removed and the rest split on commas; any second entry is ignored in this
           // branch.
           string[] zone = RedactPatterns[0].Replace("[", "").Replace("]", "").Split(new Char[] { ',' });
-          // Fewer than four values returns without redacting or logging; values after the fourth
-          // are ignored.
-          if (zone.Length < 4)
-          {
-            return;
-          }
+          // Values after the fourth are ignored.
           areas = new List<PdfRedactor.Area> { PdfRedactor.ZoneArea(0,
             Strings.CInt(zone[0], 0), Strings.CInt(zone[1], 0), Strings.CInt(zone[2], 0), Strings.CInt(zone[3], 0), imgEdit.bd.SaveResolution) };
         }
