@@ -181,6 +181,7 @@ namespace Simple.FileEditor.Client
             List<IList<string>> rows = new List<IList<string>>();
             // The flag starts true when the template marks no header, so nothing is dropped.
             bool skippedHeader = !HasRetainedHeaderRow(field);
+            int mappedCount = new List<string>(field.TableColumns).Count;
             foreach (string line in lines)
             {
                 if (string.IsNullOrWhiteSpace(line))
@@ -196,11 +197,17 @@ namespace Simple.FileEditor.Client
                 }
 
                 // StringSplitOptions.None keeps empty cells so positions stay aligned: "a||b"
-                // gives "a", "", "b". The cell count is not checked against the mapped columns
-                // here.
+                // gives "a", "", "b". When a foreign key is appended, the cells are first padded or
+                // cut to the mapped column count so the key lands in its own column.
                 List<string> columns = new List<string>(line.Split(new string[] { dictSeparator }, StringSplitOptions.None));
                 if (foreignKey != null)
+                {
+                    while (columns.Count < mappedCount)
+                        columns.Add(null);
+                    if (columns.Count > mappedCount)
+                        columns.RemoveRange(mappedCount, columns.Count - mappedCount);
                     columns.Add(foreignKey);
+                }
 
                 rows.Add(columns);
             }
