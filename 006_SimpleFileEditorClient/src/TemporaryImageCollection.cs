@@ -17,7 +17,7 @@ namespace Simple.FileEditor.Client
         public void Add(TemporaryImageHolder item)
         {
             // Removing first keeps each holder in the list at most once, placed at the end.
-            Remove(item);
+            _items.Remove(item);
             _items.Add(item);
         }
         public void Clear()
