@@ -210,7 +210,7 @@ namespace SimpleCoversheet
                 , new CPaperSize("SRA2", 1772, 2520, measureUnits)
                 , new CPaperSize("SRA3", 1259, 1772, measureUnits)
                 , new CPaperSize("SRA4", 886, 1259, measureUnits)
-                , new CPaperSize("RA0", 3386, 5039, measureUnits)
+                , new CPaperSize("RA0", 3386, 4803, measureUnits)
                 , new CPaperSize("RA1", 2402, 3386, measureUnits)
                 , new CPaperSize("RA2", 1693, 2402, measureUnits)
                 , new CPaperSize("RA3", 1201, 1693, measureUnits)
