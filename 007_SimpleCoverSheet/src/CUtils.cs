@@ -242,12 +242,15 @@ namespace SimpleCoversheet
             // height. For example, "abc" at 16 px gives 3 * 16 + 10 = 58 by 32. It must be 24bpp
             // for GetNonWhitePixelRectangle.
             Size bitmapSize = new Size(text.Length * fontSizeInPixels + 10, fontSizeInPixels * 2);
-            Bitmap b = new Bitmap(bitmapSize.Width, bitmapSize.Height, PixelFormat.Format24bppRgb);
-            Graphics g = Graphics.FromImage(b);
-            g.Clear(Color.White);
-            g.DrawString(text, font, Brushes.Black, PointF.Empty);
+            Rectangle rect;
+            using (Bitmap b = new Bitmap(bitmapSize.Width, bitmapSize.Height, PixelFormat.Format24bppRgb))
+            using (Graphics g = Graphics.FromImage(b))
+            {
+                g.Clear(Color.White);
+                g.DrawString(text, font, Brushes.Black, PointF.Empty);
 
-            Rectangle rect = GetNonWhitePixelRectangle(b, new Rectangle(0, 0, b.Width, b.Height));
+                rect = GetNonWhitePixelRectangle(b, new Rectangle(0, 0, b.Width, b.Height));
+            }
 
             // An exact measure is trimmed to the inked pixels. Otherwise the height is at least
             // the font's pixel size, so short glyphs still get a full line height.
