@@ -62,7 +62,7 @@ namespace SimpleCoversheet.Controls
                 if (m_imgIcon != value)
                 {
                     m_imgIcon = value;
-                    this.CalcMainDimensions();
+                    this.FitControl();
                     this.Invalidate();
                 }
             }
@@ -211,6 +211,7 @@ namespace SimpleCoversheet.Controls
         protected override void OnResize(EventArgs e)
         {
             base.OnResize(e);
+            this.CalcMainDimensions();
             this.Invalidate();
         }
         protected virtual void OnLabelSelected(EventArgs e)
