@@ -43,6 +43,7 @@ namespace SimpleCoversheet.Controls
 		private Panel m_pnlDesignPanel;
 
 		private ISelectionService m_svcSelectionService = null;
+		private IComponentChangeService m_svcComponentChangeService = null;
 		private bool m_bShowComponentsPanel;
 
 		private IContainer components;
@@ -76,9 +77,15 @@ namespace SimpleCoversheet.Controls
 		/// </summary>
 		public void SetDesignersHost( System.ComponentModel.Design.IDesignerHost host )
 		{
+			DetachDesignersHost();
+
 			if( host != null )
 			{
+				fpnlComponents.Controls.Clear();
+				m_dicComponents.Clear();
+
 				IComponentChangeService svcComponentChangeService = host.GetService( typeof( IComponentChangeService ) ) as IComponentChangeService;
+				m_svcComponentChangeService = svcComponentChangeService;
 				svcComponentChangeService.ComponentAdded += new ComponentEventHandler( svcComponentChangeService_ComponentAdded );
 				svcComponentChangeService.ComponentRemoved += new ComponentEventHandler( svcComponentChangeService_ComponentRemoved );
 				svcComponentChangeService.ComponentRename += new ComponentRenameEventHandler( svcComponentChangeService_ComponentRename );
@@ -106,6 +113,23 @@ namespace SimpleCoversheet.Controls
 
 				fpnlComponents.Controls.Clear();
 				m_dicComponents.Clear();
+			}
+		}
+
+		private void DetachDesignersHost()
+		{
+			if( m_svcComponentChangeService != null )
+			{
+				m_svcComponentChangeService.ComponentAdded -= svcComponentChangeService_ComponentAdded;
+				m_svcComponentChangeService.ComponentRemoved -= svcComponentChangeService_ComponentRemoved;
+				m_svcComponentChangeService.ComponentRename -= svcComponentChangeService_ComponentRename;
+				m_svcComponentChangeService = null;
+			}
+
+			if( m_svcSelectionService != null )
+			{
+				m_svcSelectionService.SelectionChanged -= svcSelectionService_SelectionChanged;
+				m_svcSelectionService = null;
 			}
 		}
 
@@ -587,6 +611,9 @@ namespace SimpleCoversheet.Controls
 		/// <param name="disposing">true if disposing.</param>
 		protected override void Dispose( bool disposing )
 		{
+			if( disposing )
+				DetachDesignersHost( );
+
 			if( disposing && ( components != null ) )
 				components.Dispose( );
 
