@@ -100,7 +100,7 @@ namespace SimpleCoversheet.Controls
             }
             else
             {
-                lblText.Size = Size - this.DisplayRectangle.Size;
+                lblText.Size = this.DisplayRectangle.Size;
             }
         }
         public System.Xml.Schema.XmlSchema GetSchema()
