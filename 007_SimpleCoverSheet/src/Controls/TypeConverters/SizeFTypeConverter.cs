@@ -197,7 +197,7 @@ namespace SimpleCoversheet.Controls.TypeConverters
 		/// <returns>true if changing a property on this object requires a call to CreateInstance to create a new value; otherwise, false.</returns>
 		public override bool GetCreateInstanceSupported(ITypeDescriptorContext context) 
 		{ 
-			return false; 
+			return true; 
 		}
 
 		/// <summary>
