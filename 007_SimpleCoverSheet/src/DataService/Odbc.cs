@@ -262,7 +262,8 @@ namespace DataService
                     // Browsing with only the driver keyword asks the SQL Server driver for its
                     // next required attribute. NeedData is the expected result, and the output
                     // then carries Server={a,b,...}.
-                    sr = SQLBrowseConnect(hdbc, Odbc.MSSQLServer, (short)Odbc.MSSQLServer.Length, outConnectionString, bufferLength01, out length01);
+                    string inConnectionString = "Driver={" + Odbc.MSSQLServer + "}";
+                    sr = SQLBrowseConnect(hdbc, inConnectionString, (short)inConnectionString.Length, outConnectionString, bufferLength01, out length01);
                     if (IsSqlSuccess(sr) || sr == SqlReturn.NeedData)
                     {
                         if (length01 > 0)
