@@ -467,14 +467,14 @@ namespace ScanProcess
                             // are skipped and the loop goes on.
                             if (parts.Length == 3)
                             {
-                                ScanInsert(parts[0], Strings.CInt(parts[1], 0), Strings.CInt(parts[2], 0));
+                                ScanInsert(SaveFile, Strings.CInt(parts[1], 0), Strings.CInt(parts[2], 0));
                             }
                             break;
                         case _msgRescan:
                             this.Visible = true;
                             if (parts.Length == 3)
                             {
-                                ReScan(parts[0], Strings.CInt(parts[1], 0), Strings.CInt(parts[2], 0));
+                                ReScan(SaveFile, Strings.CInt(parts[1], 0), Strings.CInt(parts[2], 0));
                             }
                             break;
                         default:
