@@ -58,7 +58,8 @@ namespace ColumnsToRows
                         {
                             // Add throws on a repeated key, e.g. when "{...}" text in an earlier
                             // column of this group already gave that name.
-                            rowElements[number].Add(columnName.Replace(number, "").Trim(), value);
+                            var existing = rowElements[number];
+                            AddValues(columnName, value, ref existing);
                         }
                         else
                         {
