@@ -167,6 +167,7 @@ namespace LanleTor
         {
             bool bCreatedNew = false;
             Mutex AppMutex = new Mutex(true, sApplicationName, out bCreatedNew);
+            AppMutex.Close();
 
             // True when a mutex of that name existed before this call, for example one made by
             // CreateApplicationMutex in another process.
