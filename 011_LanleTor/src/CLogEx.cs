@@ -724,13 +724,14 @@ namespace LanleTor
 
 			/// <summary>
 			/// Every write is serialized on this instance. A null file means logging is off or was
-			/// stopped after a failure, and then nothing is written.
+			/// stopped after a failure, and then nothing is written; nor is anything written to the
+			/// log file after Close has closed its stream.
 			/// </summary>
 			private void WriteLogMessages(CLogMessages Messages, CIO.CFile FileName, bool bCreateNew)
 			{
 				lock (this)
 				{
-					if (FileName == null)
+					if ((FileName == null) || ((FileName == m_LogFile) && (m_LogStream == null)))
 					{
 						return;
 					}
@@ -819,10 +820,11 @@ namespace LanleTor
 							LogFile.Seek(lPosition, SeekOrigin.Begin);
 
 							// Skips the rest of the partial line, so the copied part starts at a
-							// line start. If no newline follows, ReadByte returns -1 forever and
-							// this loop never ends.
-							while (LogFile.ReadByte() != '\n')
-							{ }
+							// line start. If no newline follows, the loop stops at the end of
+							// the file.
+							int iSkip = LogFile.ReadByte();
+							while ((iSkip != '\n') && (iSkip != -1))
+							{ iSkip = LogFile.ReadByte(); }
 
 							int iVal = LogFile.ReadByte();
 
