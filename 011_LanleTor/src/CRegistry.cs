@@ -121,8 +121,7 @@ namespace LanleTor
     /// <param name="HKey">Key branch to use</param>
     public static void SetStringKeyValue(HKeyEnum HKey, string sPath, string sValue, string sData) 
     {
-      // Unlike SaveRegistryKey, only local machine and current user are handled. HKEY_CLASSES_ROOT
-      // leaves rgKey null and throws on SetValue.
+      // As in SaveRegistryKey, local machine, current user and classes root are all handled.
       RegistryKey rgKey = null;
       switch(HKey)
       {
@@ -133,6 +132,10 @@ namespace LanleTor
         case HKeyEnum.HKEY_CURRENT_USER:
           rgKey = Registry.CurrentUser.CreateSubKey(sPath);
           rgKey = Registry.CurrentUser.OpenSubKey(sPath, true);
+          break;
+        case HKeyEnum.HKEY_CLASSES_ROOT:
+          rgKey = Registry.ClassesRoot.CreateSubKey(sPath);
+          rgKey = Registry.ClassesRoot.OpenSubKey(sPath, true);
           break;
       }
       // A null sData reaches SetValue unchecked and throws, because there is no null guard here.
@@ -229,7 +232,7 @@ namespace LanleTor
     /// <param name="HKey">Key branch to use</param>
     public static void SetIntKeyValue(HKeyEnum HKey, string sPath, string sValue, Int32 iData) 
     {
-      // HKEY_CLASSES_ROOT is not handled and throws on SetValue.
+      // HKEY_CLASSES_ROOT is handled as in SaveRegistryKey.
       RegistryKey rgKey = null;
       switch(HKey)
       {
@@ -240,6 +243,10 @@ namespace LanleTor
         case HKeyEnum.HKEY_CURRENT_USER:
           rgKey = Registry.CurrentUser.CreateSubKey(sPath);
           rgKey = Registry.CurrentUser.OpenSubKey(sPath, true);
+          break;
+        case HKeyEnum.HKEY_CLASSES_ROOT:
+          rgKey = Registry.ClassesRoot.CreateSubKey(sPath);
+          rgKey = Registry.ClassesRoot.OpenSubKey(sPath, true);
           break;
       }
       // Stored as a DWORD, so GetIntKeyValue reads it back without parsing.
@@ -293,7 +300,7 @@ namespace LanleTor
     /// <param name="HKey">Key branch to use</param>
     public static void SetBoolKeyValue(HKeyEnum HKey, string sPath, string sValue, Boolean bData)
     {
-      // HKEY_CLASSES_ROOT is not handled and throws on SetValue.
+      // HKEY_CLASSES_ROOT is handled as in SaveRegistryKey.
       RegistryKey rgKey = null;
       switch(HKey)
       {
@@ -304,6 +311,10 @@ namespace LanleTor
         case HKeyEnum.HKEY_CURRENT_USER:
           rgKey = Registry.CurrentUser.CreateSubKey(sPath);
           rgKey = Registry.CurrentUser.OpenSubKey(sPath, true);
+          break;
+        case HKeyEnum.HKEY_CLASSES_ROOT:
+          rgKey = Registry.ClassesRoot.CreateSubKey(sPath);
+          rgKey = Registry.ClassesRoot.OpenSubKey(sPath, true);
           break;
       }
       // The boolean is boxed and stored as a string, so reading it back goes through the string
