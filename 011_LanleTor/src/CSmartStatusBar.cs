@@ -47,8 +47,8 @@ namespace LanleTor
 			m_StatusBar = StatusBar;
 
 			m_Timer = new System.Timers.Timer();
-			// System.Timers.Timer raises Elapsed on a thread-pool thread unless
-			// SynchronizingObject is set, so the text reset runs off the UI thread.
+			// System.Timers.Timer raises Elapsed on a thread-pool thread, so the handler passes
+			// the text reset to the control's thread.
 			m_Timer.Elapsed += new System.Timers.ElapsedEventHandler(m_Timer_Elapsed);
 		}
 		//	
@@ -160,6 +160,13 @@ namespace LanleTor
 		{
 			// Disabling makes the timer one-shot, so each SetText restores DefaultText only once.
 			StopTimer();
+
+			Control ctlOwner = (m_StatusBar != null) ? (Control)m_StatusBar : ((m_Panel != null) ? m_Panel.Parent : null);
+			if (ctlOwner != null && ctlOwner.InvokeRequired)
+			{
+				ctlOwner.BeginInvoke(new System.Timers.ElapsedEventHandler(m_Timer_Elapsed), new object[] { sender, e });
+				return;
+			}
 
 			if (m_StatusBar != null)
 			{
