@@ -1,5 +1,6 @@
 namespace LanleTor
 {
+    using System;
     using System.Diagnostics;
     using System.Threading;
     using System.Windows.Forms;
@@ -99,6 +100,9 @@ namespace LanleTor
 
             // Set through the property so the label gets the text stored by ShowWindow.
             Description = ms_sDescription;
+
+            // Creates the handle on this thread, so other threads see InvokeRequired and marshal here.
+            IntPtr hWnd = ms_Window.Handle;
             ms_bLoaded = true;
 
             Application.Run(ms_Window);
