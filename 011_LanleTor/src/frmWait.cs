@@ -49,7 +49,12 @@ namespace LanleTor
         {
             // The timer fires on a thread-pool thread, so the update is marshalled to the window's
             // thread.
-            if (this.InvokeRequired && !m_bDisposed)
+            if (m_bDisposed || this.IsDisposed)
+            {
+                return;
+            }
+
+            if (this.InvokeRequired)
             {
                 TimerUpdateHandler OnUpdate = new TimerUpdateHandler(OnTimerUpdate);
                 this.Invoke(OnUpdate);
