@@ -86,8 +86,9 @@ namespace IxviZo
         [WebMethod]
         public void AddServiceClient(Guid SessionID)
         {
-            if (!services.ContainsKey(SessionID))
-                services.Add(SessionID, new ServiceClient{ });
+            lock (services)
+                if (!services.ContainsKey(SessionID))
+                    services.Add(SessionID, new ServiceClient{ });
         }
         /// <summary>
         /// remove client session
@@ -95,6 +96,7 @@ namespace IxviZo
         [WebMethod]
         public void RemoveServiceClient(Guid SessionID)
         {
+            lock (services)
             if (services.ContainsKey(SessionID))
             {
                 services[SessionID].SessionClosing = true;
@@ -142,6 +144,7 @@ namespace IxviZo
                         if (services.ContainsKey(SessionID))
                             if (!services[SessionID].SessionClosing)
                                 lock (jobs)
+                                    if (jobs.Count > 0)
                                 {
                                     job = jobs.First().Value.ToString();
                                     jobs.RemoveAt(0);
@@ -155,8 +158,8 @@ namespace IxviZo
         public string GetJob()
         {
             string job = string.Empty;
-            if (jobs.Count > 0)
-                lock (jobs)
+            lock (jobs)
+                if (jobs.Count > 0)
                 {
                     job = jobs.First().Value.ToString();
                     jobs.RemoveAt(0);
