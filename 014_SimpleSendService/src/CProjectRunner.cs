@@ -67,8 +67,6 @@ namespace SimpleSendService
             List<ITransfer> transfers = new List<ITransfer>();
             List<CFileSet> fileSets = new List<CFileSet>();
 
-            m_lProjectSize = Project.SizeAllFileSets;
-
             //! Get everything ready to log project sending
             SimpleSendLog.ResetLog();
             SimpleSendLog.SetOptionFromProject(Project);
@@ -83,6 +81,8 @@ namespace SimpleSendService
 
             try
             {
+                m_lProjectSize = Project.SizeAllFileSets;
+
                 //Refresh fileset data
                 for (int i = 0; i < Project.FileSets.Count; i++)
                     Project.FileSets[i].RefreshFiles();
@@ -108,6 +108,10 @@ namespace SimpleSendService
             catch (Exception exc)
             {
                 SimpleSend.BLL.ExceptionProcessor.Process(exc);
+                DebugLog.AddToLog("Project preparation failed; run stopped.", Simple.FileFunctions.DiagLevel.Error);
+                DebugLog.SaveLog();
+                DebugLog.ResetLog();
+                return;
             }
 
 
