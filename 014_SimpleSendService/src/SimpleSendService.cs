@@ -43,11 +43,18 @@ namespace SimpleSendService
             try
             {
                 // The registry value holds project file paths separated by ';'; a project that
-                // fails to load stops the loading of all projects after it.
+                // fails to load is reported and the remaining projects are still loaded.
                 foreach (string strProj in
-                    RegSettings.Instance.SendServiceProject.Split(';'))
+                    RegSettings.Instance.SendServiceProject.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    lstProjTimers.Add(new CProjectTimer(strProj));
+                    try
+                    {
+                        lstProjTimers.Add(new CProjectTimer(strProj));
+                    }
+                    catch (Exception exc)
+                    {
+                        ExceptionProcessor.Process(exc);
+                    }
                 }
 
                 ExceptionProcessor.ServiceRunning = true;
@@ -108,9 +115,16 @@ namespace SimpleSendService
                     {
                         // The project file is opened again for every run, so edits made since the
                         // service started take effect.
-                        CProjectRunner projectRunner = new CProjectRunner(projTimer.FileName);
-                        ProjectRunners.Add(projectRunner);
-                        projectRunner.SpawnProject();
+                        try
+                        {
+                            CProjectRunner projectRunner = new CProjectRunner(projTimer.FileName);
+                            ProjectRunners.Add(projectRunner);
+                            projectRunner.SpawnProject();
+                        }
+                        catch (Exception exc)
+                        {
+                            ExceptionProcessor.Process(exc);
+                        }
                     }
                 }
             }
