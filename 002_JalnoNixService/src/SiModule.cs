@@ -21,9 +21,9 @@ namespace JalnoNixService
         public static string strOEM = GetOEM();
         // With OEM they have possibility to install the service in a differente folder
         public static string strPathInstall = My.MyProject.Application.Info.DirectoryPath + Path.DirectorySeparatorChar;
-        public static string strServiceAccount = My.MyProject.Computer.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\services\JalnoNixService", "ServiceAccount", "").ToString();
-        public static string strServiceStartMode = My.MyProject.Computer.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\services\JalnoNixService", "ServiceStartMode", "").ToString();
-        public static string strCulture = My.MyProject.Computer.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\services\JalnoNixService", "Culture", "").ToString();
+        public static string strServiceAccount = (My.MyProject.Computer.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\services\JalnoNixService", "ServiceAccount", "") ?? "").ToString();
+        public static string strServiceStartMode = (My.MyProject.Computer.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\services\JalnoNixService", "ServiceStartMode", "") ?? "").ToString();
+        public static string strCulture = (My.MyProject.Computer.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\services\JalnoNixService", "Culture", "") ?? "").ToString();
         public static Collection<ServiceJob> myJobsCollection = new Collection<ServiceJob>();
         public static bool boolFirstJobCheck = true;
         public static bool boolEmailEnabled = false;

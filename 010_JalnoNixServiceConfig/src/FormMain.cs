@@ -1124,7 +1124,7 @@ namespace JalnoNixServiceConfig
             try
             {
                 iStep = 1;
-                ModuleMain.strPathInstall = My.MyProject.Computer.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\JalnoNix\\DefaultFolders", "Install", Application.StartupPath).ToString();
+                ModuleMain.strPathInstall = (My.MyProject.Computer.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\JalnoNix\\DefaultFolders", "Install", Application.StartupPath) ?? Application.StartupPath).ToString();
 
 
                 if (My.MyProject.Application.CommandLineArgs.Count > 0)
