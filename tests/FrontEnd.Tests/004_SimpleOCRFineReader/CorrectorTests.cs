@@ -26,6 +26,7 @@ namespace FrontEnd.Tests.OCRFineReader
         public void DatesAreRepairedAndWrittenInTheDateFormat()
         {
             Assert.Equal("01-15-2020", Correct(Corrector.DataType.Date, "O1/15/2O20"));
+            Assert.Equal("12-03-2024", Correct(Corrector.DataType.Date, "12/3/2024"));
             // a box field that holds only its separators is empty
             Assert.Equal("", Correct(Corrector.DataType.Date, "/ /", true));
         }

@@ -86,6 +86,8 @@ namespace FrontEnd.Tests.LanleTorTests
             for (int i = 0; i < 300; i++)
                 Log.Write("line " + i + " " + new string('.', 40));
             Log.Close();
+            // a write after Close is dropped rather than asserting back into the closed log
+            Log.Write("late");
 
             string sLog = File.ReadAllText(Log.LogFile.FullPath);
             Assert.True(new FileInfo(Log.LogFile.FullPath).Length < 9 * 1024);

@@ -218,6 +218,21 @@ namespace FrontEnd.Tests.SimpleSendTests
         }
 
         [Fact]
+        public void PreparationError_StopsTheRunBeforeAnyFileIsRemoved()
+        {
+            Put(P("in", "a.pdf"));
+            Put(P("index.txt"), "a\0.pdf\n");
+            CProject project = NewProject(P("in"), bRemove: true);
+            project.FileSets.Add(new CFileSet { Name = "listed", IndexFile = P("index.txt"), Options = new CFileSetOptions { LoadFilesFromIndex = true, Prefix = P("jobs") } });
+            CProjectRunner runner = new CProjectRunner(Save(project));
+            runner.SpawnProject();
+            Wait(runner);
+
+            Assert.True(File.Exists(P("in", "a.pdf")));
+            Assert.Contains("Project preparation failed; run stopped.", File.ReadAllText(P("debug.log")));
+        }
+
+        [Fact]
         public void StopFile_InThePrefixFolderIsWrittenOnceAndRemoved()
         {
             Put(P("jobs", "a.pdf")); Put(P("jobs", "b.pdf"));

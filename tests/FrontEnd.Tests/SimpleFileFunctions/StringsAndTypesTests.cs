@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using Simple.FileFunctions;
 using Xunit;
 
@@ -30,6 +31,16 @@ namespace FrontEnd.Tests.SimpleFileFunctions
             Assert.False(Strings.CBool((object)null));
             Assert.Equal(string.Empty, Strings.CStr(null));
             Assert.Equal(new DateTime(2024, 5, 1, 13, 30, 0), Strings.CDate("2024-05-01 13:30:00"));
+        }
+
+        [Fact]
+        public void TrimChars_and_RemovePassword_take_a_marker_that_is_not_closed()
+        {
+            // 006 strips OCR text through TrimChars and logs connection strings without their password
+            var strip = Task.Run(() => Strings.TrimChars("50%", "%"));
+            Assert.True(strip.Wait(10000));
+            Assert.Equal("50", strip.Result);
+            Assert.Equal("Server=db;", Strings.RemovePassword("Server=db;Password=secret"));
         }
 
         [Fact]
