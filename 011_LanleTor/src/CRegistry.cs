@@ -193,8 +193,7 @@ namespace LanleTor
     /// <returns>Integer. Default value if value missing.</returns>
     public static Int32 GetIntKeyValue(HKeyEnum HKey, string sPath, string sValue, Int32 iDefValue)
     {
-      // Only local machine and current user are handled. HKEY_CLASSES_ROOT leaves objKey null and
-      // returns iDefValue silently.
+      // A missing key leaves objKey null and returns iDefValue silently.
       RegistryKey objKey = null;
       switch(HKey)
       {
@@ -203,6 +202,9 @@ namespace LanleTor
           break;
         case HKeyEnum.HKEY_CURRENT_USER:
           objKey = Registry.CurrentUser.OpenSubKey(sPath,false);
+          break;
+        case HKeyEnum.HKEY_CLASSES_ROOT:
+          objKey = Registry.ClassesRoot.OpenSubKey(sPath,false);
           break;
       }
       if (objKey == null)
@@ -263,7 +265,7 @@ namespace LanleTor
     /// <returns>Boolean. Default value if value missing.</returns>
     public static Boolean GetBoolKeyValue(HKeyEnum HKey, String sPath, String sValue, Boolean bDefValue)
     {
-      // HKEY_CLASSES_ROOT falls through to bDefValue, as in the integer reader.
+      // A missing key falls through to bDefValue, as in the integer reader.
       RegistryKey objKey = null;
       switch(HKey)
       {
@@ -272,6 +274,9 @@ namespace LanleTor
           break;
         case HKeyEnum.HKEY_CURRENT_USER:
           objKey = Registry.CurrentUser.OpenSubKey(sPath, false);
+          break;
+        case HKeyEnum.HKEY_CLASSES_ROOT:
+          objKey = Registry.ClassesRoot.OpenSubKey(sPath, false);
           break;
       }
       if (objKey == null)
