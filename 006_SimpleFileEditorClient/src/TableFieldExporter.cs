@@ -8,8 +8,8 @@ using Simple.Settings;
 namespace Simple.FileEditor.Client
 {
     /// <summary>
-    /// Bridges OCRLLM's multi-row output to the destination database table fields (requirement
-    /// 013-0-5). OCRLLM returns line items as one hard-return-delimited value; a field that has a
+    /// Bridges OCRLLM's multi-row output to the destination database table fields. OCRLLM
+    /// returns line items as one hard-return-delimited value; a field that has a
     /// destination table and column mapping is written to that table as one row per line item.
     ///
     /// Reuses the verification screen's own persistence layer (<see cref="TableRowWriter"/>) and
@@ -36,7 +36,7 @@ namespace Simple.FileEditor.Client
         public int RowsWritten { get; private set; }
 
         /// <summary>True when at least one field in the job is fully mapped to a table — the
-        /// condition under which the write is offered to the user (requirement 013-0-5-2).</summary>
+        /// condition under which the write is offered to the user.</summary>
         public bool HasChildTableFields
         {
             get
@@ -54,7 +54,7 @@ namespace Simple.FileEditor.Client
         /// Exports every mapped field to its destination table. Returns an empty string on
         /// success; otherwise an operator-facing failure reason. Never throws on a database
         /// failure — the caller has already created the source record, so the reason is
-        /// displayed for the operator to retry the child write (requirement 013-0-5-20).
+        /// displayed for the operator to retry the child write.
         /// </summary>
         /// <param name="connectionString">Connection string resolved from the saved index item.</param>
         /// <param name="indexValues">Zero-based values in index order — foreign key sources.</param>
@@ -119,8 +119,7 @@ namespace Simple.FileEditor.Client
             // still reported as success.
             if (index < 0 || index >= indexValues.Count)
             {
-                // No usable value for this field: skip it rather than abort the whole export
-                // (requirement 013-0-5-20).
+                // No usable value for this field: skip it rather than abort the whole export.
                 Diag.Write("Table field '" + field.Name + "' has no index value; skipping.", DiagLevel.Warning);
                 return string.Empty;
             }
@@ -169,8 +168,8 @@ namespace Simple.FileEditor.Client
         }
 
         /// <summary>
-        /// Splits a field's OCRLLM multi-row value back into per-row column lists
-        /// (requirement 013-0-5-7). The separators are settings, never fixed constants (013-0-5-17).
+        /// Splits a field's OCRLLM multi-row value back into per-row column lists. The separators
+        /// are settings, never fixed constants.
         /// </summary>
         private List<IList<string>> SplitTable(string value, IndexField field, string foreignKey)
         {
@@ -187,7 +186,7 @@ namespace Simple.FileEditor.Client
                 if (string.IsNullOrWhiteSpace(line))
                     continue;
 
-                // Requirement 013-0-5-9: only the first non-blank row is ever a header, and it is
+                // Only the first non-blank row is ever a header, and it is
                 // excluded only when the field's template carries an explicitly set, non-negative
                 // row index.
                 if (!skippedHeader)
@@ -217,7 +216,7 @@ namespace Simple.FileEditor.Client
         /// <summary>
         /// Whether the field's template marks the first OCRLLM row as a header row. It does not
         /// examine the field index or the value contents — that determination belongs solely to
-        /// the RecognitionZone template (requirement 013-0-5-9).
+        /// the RecognitionZone template.
         /// </summary>
         private static bool HasRetainedHeaderRow(IndexField field)
         {
@@ -242,7 +241,7 @@ namespace Simple.FileEditor.Client
         }
 
         /// <summary>
-        /// Resolves the approved foreign-key source token (requirement 013-0-5-12). Config-driven.
+        /// Resolves the approved foreign-key source token. Config-driven.
         /// </summary>
         private static string ResolveForeignKey(IndexField field, IList<string> indexValues,
                                                 string outputFilePath, string batchId)
@@ -287,8 +286,7 @@ namespace Simple.FileEditor.Client
         }
 
         /// <summary>Whether a field is fully mapped to a destination table — the condition
-        /// under which its value is written as multiple rows instead of the shared item
-        /// (requirement 013-0-5-7).</summary>
+        /// under which its value is written as multiple rows instead of the shared item.</summary>
         private static bool IsChildTableField(IndexField field)
         {
             // Type is stored as text and compared with the enum member's name.
