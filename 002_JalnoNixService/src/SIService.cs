@@ -191,7 +191,6 @@ namespace JalnoNixService
             // to shut down
             long HowManyLoops = 0L;
             int SleepMS = 5000;
-            var local_ServiceBase = this;
 
             // Loop until the jobs are finished
             foreach (ServiceJob WorkingJob in SiModule.myJobsCollection)
@@ -206,7 +205,7 @@ namespace JalnoNixService
                 }
 
                 // Ask servicebase to patiently wait on our behalf
-                local_ServiceBase.RequestAdditionalTime(SleepMS);
+                RequestAdditionalTime(SleepMS);
 
             }
         }
