@@ -97,13 +97,13 @@ namespace IxviZo
         public void RemoveServiceClient(Guid SessionID)
         {
             lock (services)
-            if (services.ContainsKey(SessionID))
-            {
-                services[SessionID].SessionClosing = true;
-                services[SessionID].GetJobContinue.Set();
-                Thread.Sleep(50);
-                services.Remove(SessionID);
-            }
+                if (services.ContainsKey(SessionID))
+                {
+                    services[SessionID].SessionClosing = true;
+                    services[SessionID].GetJobContinue.Set();
+                    Thread.Sleep(50);
+                    services.Remove(SessionID);
+                }
         }
         /// <summary>
         /// gets all the jobs 
@@ -145,10 +145,10 @@ namespace IxviZo
                             if (!services[SessionID].SessionClosing)
                                 lock (jobs)
                                     if (jobs.Count > 0)
-                                {
-                                    job = jobs.First().Value.ToString();
-                                    jobs.RemoveAt(0);
-                                }
+                                    {
+                                        job = jobs.First().Value.ToString();
+                                        jobs.RemoveAt(0);
+                                    }
             return job;
         }
         /// <summary>
