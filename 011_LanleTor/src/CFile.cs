@@ -159,10 +159,10 @@ namespace LanleTor
 
 			public void MoveTo(string sNewFilePath)
 			{
-                // Resolve the new path; a file already there is replaced
+                // Resolve the new path; a file already there is replaced, unless it is this file
                 sNewFilePath = Path.GetFullPath(sNewFilePath);
 
-                if (File.Exists(sNewFilePath))
+                if (File.Exists(sNewFilePath) && !string.Equals(sNewFilePath, Path.GetFullPath(m_sFullPath), StringComparison.OrdinalIgnoreCase))
                 {
                     File.Delete(sNewFilePath);
                 }
@@ -174,7 +174,7 @@ namespace LanleTor
 			public void MoveTo(CDirectory NewDirectory)
 			{
 				string sNewFilePath = Path.Combine(NewDirectory.FullPath, Name);
-				if (File.Exists(sNewFilePath))
+				if (File.Exists(sNewFilePath) && !string.Equals(Path.GetFullPath(sNewFilePath), Path.GetFullPath(m_sFullPath), StringComparison.OrdinalIgnoreCase))
 				{
 					File.Delete(sNewFilePath);
 				}

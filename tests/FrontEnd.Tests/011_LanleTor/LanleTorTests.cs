@@ -184,6 +184,8 @@ namespace FrontEnd.Tests.LanleTorTests
 
             Copy.Rename("renamed.pdf");
             Assert.Equal("renamed.pdf", Copy.Name);
+            Copy.Rename("renamed.pdf");                                 // to the name it has
+            Assert.Equal("new", File.ReadAllText(Copy.FullPath));
             Assert.True(Copies.HasFile("renamed.pdf"));
             Assert.Equal("copies", Copies.Name);
             Assert.Equal("copies", Copy.CDirectory.Name);
