@@ -84,10 +84,11 @@ namespace ImportContentverse
             sCacheFolder = Simple.FileFunctions.Folders.GetWritableAppDataPath("Contentverse");
             sLogFileName = System.IO.Path.Combine(sCacheFolder, "LogCsharp.txt");
             // The install folder is read from HKLM. The Lib, Jre and System paths are built below
-            // it, for example AppPath C:\CV gives C:\CV\Lib.
+            // it, for example AppPath C:\CV gives C:\CV\Lib. Without the key or value they are
+            // relative (Lib, Jre, System).
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\Computhink\Contentverse\GENERAL"))
             {
-                sAppPath = key.GetValue("AppPath", sAppPath).ToString();
+                sAppPath = (key?.GetValue("AppPath", sAppPath) ?? string.Empty).ToString();
             }
             SLibPath = System.IO.Path.Combine(sAppPath, "Lib");
             jrepath = System.IO.Path.Combine(sAppPath, "Jre");

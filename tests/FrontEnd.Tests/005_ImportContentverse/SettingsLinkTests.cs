@@ -56,6 +56,14 @@ namespace FrontEnd.Tests.ImportContentverse
         }
 
         [Fact]
+        public void Without_an_installed_client_the_link_is_still_made()
+        {
+            Registry.LocalMachine.DeleteSubKeyTree(Key, false);
+
+            Assert.Null(Record.Exception(() => Link("pw")));
+        }
+
+        [Fact]
         public void The_document_types_of_the_room_are_listed()
         {
             ISettingsLink link = Link("pw");
