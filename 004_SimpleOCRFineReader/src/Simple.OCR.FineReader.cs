@@ -810,6 +810,11 @@ namespace Simple.OCR.FineReader
                             node.Image = AtaFunctions.ApplyCommand(this.command, node.Image, ConvertToBW, _xres, _yres);
                             _nextPageToProcess++;
                         }
+                        else //We are NOT to process this page, get out.
+                        {
+                            node.Image.Dispose();
+                            return null;
+                        }
                     }
                     return node;
                 }

@@ -129,6 +129,21 @@ namespace FrontEnd.Tests.OCRFineReader
         }
 
         [Fact]
+        public void PageSourceWithSelectedPagesHandsOutOnlyThose()
+        {
+            string tif = pages.PathOf("three.tif"), selected = pages.PathOf("selected.tif");
+            using (var fs = File.Create(tif))
+                new Atalasoft.Imaging.Codec.TiffEncoder().Save(fs, new FileSystemImageSource(new[] { pages.Text("a.png", new[] { "one" }), pages.Text("b.png", new[] { "two" }), pages.Text("c.png", new[] { "three" }) }, true), null);
+
+            using (var fs = File.Create(selected))
+            using (var source = new ProcessImageSource(tif, null, new[] { 1 }))
+                new Atalasoft.Imaging.Codec.TiffEncoder().Save(fs, source, null);
+
+            using (var fs = File.OpenRead(selected))
+                Assert.Equal(1, Atalasoft.Imaging.Codec.RegisteredDecoders.GetImageInfo(fs).FrameCount);
+        }
+
+        [Fact]
         public void HocrAndAltoHoldBothPagesInOneDocumentEachUnderItsNumber()
         {
             string tif = pages.PathOf("two.tif");
