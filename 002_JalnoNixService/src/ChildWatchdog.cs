@@ -28,10 +28,11 @@ namespace JalnoNixService
         internal static bool WaitForExit(Process process, string jobName)
         {
             var samples = new Queue<KeyValuePair<DateTime, TimeSpan>>();
+            var seen = new Dictionary<int, TimeSpan>();
             while (!process.WaitForExit((int)PollInterval.TotalMilliseconds))
             {
                 DateTime now = DateTime.UtcNow;
-                TimeSpan cpu = TreeCpu(process.Id);
+                TimeSpan cpu = TreeCpu(process.Id, seen);
                 samples.Enqueue(new KeyValuePair<DateTime, TimeSpan>(now, cpu));
 
                 //Keep the oldest sample that is still a whole window back, so the busy-ness is read over
@@ -72,21 +73,24 @@ namespace JalnoNixService
         }
 
         /// <summary>
-        /// Only processes in the tree that are still running are counted. One that exits between
-        /// the snapshot and the read is left out of the total.
+        /// The CPU of every process of the tree seen at any sample, by id. One that has exited
+        /// keeps the CPU it had at its last sample, so the total never falls back. A child that
+        /// starts and exits between two samples is not seen.
         /// </summary>
-        static TimeSpan TreeCpu(int rootId)
+        static TimeSpan TreeCpu(int rootId, Dictionary<int, TimeSpan> seen)
         {
-            TimeSpan total = TimeSpan.Zero;
             foreach (int id in Tree(rootId))
             {
                 try
                 {
                     using (Process p = Process.GetProcessById(id))
-                        total += p.TotalProcessorTime;
+                        seen[id] = p.TotalProcessorTime;
                 }
                 catch (Exception) { }
             }
+            TimeSpan total = TimeSpan.Zero;
+            foreach (TimeSpan cpu in seen.Values)
+                total += cpu;
             return total;
         }
 

@@ -303,11 +303,11 @@ namespace JalnoNixService
                         UpdateCheckinTime();
 
                         TimeSpan diffResult;
-                        TimeSpan diffTime = DateTime.Now.TimeOfDay;
-                        diffResult = diffTime.Subtract(_dateLastCheckin.TimeOfDay);
+                        DateTime diffTime = DateTime.Now;
+                        diffResult = diffTime.Subtract(_dateLastCheckin);
                         
-                        // The comparison uses the total minutes of the time-of-day difference
-                        // since the last check-in.
+                        // The comparison uses the total minutes since the last check-in, across
+                        // midnight and whole days.
                         if (diffResult.TotalMinutes <= _lngMintuesToRecycle)
                         {
                             if (diffResult.TotalMinutes > 1)               //Check to see if job is running and fire if it's not

@@ -33,6 +33,25 @@ namespace FrontEnd.Tests.JalnoNixServiceTests
         }
 
         [Fact]
+        public void IntervalJob_LastCheckedInTheDayBefore_IsRunAgain()
+        {
+            string job = setup.JobFile("interval");
+            setup.AddJob(job, "Daily", DateTime.Now.AddHours(2));
+            string key = @"HKEY_LOCAL_MACHINE\" + ServiceSetup.ServiceKey + @"\interval";
+            Registry.SetValue(key, "FrequencyDaily", "True");                 // every 2 hours
+            Registry.SetValue(key, "FrequencyUnits", "Hours");
+            Registry.SetValue(key, "FrequencyValue", "2");
+            var loaded = setup.Load("interval");
+            ServiceSetup.StopTimers(loaded);
+            loaded.GetType().GetField("_boolJobFirstRun", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(loaded, false);
+            Registry.SetValue(@"HKEY_CURRENT_USER\Software\VB and VBA Program Settings\JalnoNix\interval", "LastCheck", DateTime.Now.AddHours(-23).ToString());
+
+            ServiceSetup.Call(loaded.GetType(), loaded, "JobTimer_Elapsed", null, null);
+
+            Assert.Single(setup.Runs(1));
+        }
+
+        [Fact]
         public void FolderJob_RunsEachUnattendedJobWithFilesInIt()
         {
             string folder = Path.Combine(setup.Folder, "jobs");
