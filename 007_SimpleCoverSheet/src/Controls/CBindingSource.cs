@@ -397,7 +397,7 @@ namespace SimpleCoversheet.Controls
         public void Refresh(bool Unique)
         {
             string sOldTableName = m_sTableName;
-            List<string> lColumns = new List<string>(this.m_saTableColumns);
+            List<string> lColumns = new List<string>(this.m_saTableColumns ?? new string[0]);
 
             m_sTableName = null;
             m_saTableColumns = null;
@@ -738,13 +738,14 @@ namespace SimpleCoversheet.Controls
         {
             get
             {
-                return (m_dtDataTable as IListSource).ContainsListCollection;
+                return m_dtDataTable != null && (m_dtDataTable as IListSource).ContainsListCollection;
             }
         }
 
         System.Collections.IList IListSource.GetList()
         {
-            return (m_dtDataTable as IListSource).GetList();
+            // Without a table (a failed load, or no connection) the list is empty.
+            return m_dtDataTable == null ? new ArrayList() : (m_dtDataTable as IListSource).GetList();
         }
 
         #endregion

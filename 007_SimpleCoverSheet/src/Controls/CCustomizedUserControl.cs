@@ -1080,6 +1080,7 @@ namespace SimpleCoversheet.Controls
         /// <param name="context">Deserialization context.</param>
         /// <exception cref="T:SerializationException">Cannot deserialize unnamed property.</exception>
         protected CCustomizedUserControl(SerializationInfo si, StreamingContext context)
+            : this()
         {
             PropertyDescriptorCollection pds = TypeDescriptor.GetProperties(this);
             // Reads the table written by GetObjectData, which maps property names to values.
@@ -1087,6 +1088,9 @@ namespace SimpleCoversheet.Controls
 
             if (ht != null)
             {
+                // The formatter fills a table only after the whole graph is read, so it is
+                // filled here before its entries are applied.
+                ht.OnDeserialization(this);
                 foreach (DictionaryEntry de in ht)
                 {
                     string name = de.Key as string;
@@ -1134,6 +1138,7 @@ namespace SimpleCoversheet.Controls
             IMeasureUnitsDependant mud = this.Parent as IMeasureUnitsDependant;
             if (mud != null)
                 this.MeasureUnits = mud.MeasureUnits;
+            base.OnParentChanged(e);
         }
         /// <summary>
         /// Scales the control unless its font is currently changing.
@@ -1635,9 +1640,9 @@ namespace SimpleCoversheet.Controls
         {
             if (this.BindingManager != null)
             {
-                // Null args mean the whole list is reloaded through SetItemsList. Otherwise only
-                // the one index is passed to SetItem.
-                if (e == null)
+                // Null args, or index -1 for a reset list, mean the whole list is reloaded through
+                // SetItemsList. Otherwise only the one index is passed to SetItem.
+                if (e == null || e.Index < 0)
                 {
                     //Update all indices
                     this.SetItemsList(this.BindingManager.List);

@@ -121,6 +121,40 @@ namespace FrontEnd.Tests.CoverSheet
                 source.WriteXml(writer);
             Assert.Contains("<DatabaseType />", text.ToString());
             Assert.Null(source.DatabaseType);
+
+            source.Refresh();
+            Assert.Empty(((IListSource)source).GetList());
+        }
+
+        [Fact]
+        public void ControlComesBackFromBinarySerializationWithItsProperties()
+        {
+            var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            var stream = new MemoryStream();
+            var control = new CCustomizedUserControl { SizeF = new SizeF(30, 10) };
+            formatter.Serialize(stream, control);
+            stream.Position = 0;
+
+            var copy = (CCustomizedUserControl)formatter.Deserialize(stream);
+            Assert.Equal(new SizeF(30, 10), copy.SizeF);
+            Assert.Equal(control.Size, copy.Size);
+        }
+
+        [Fact]
+        public void LabelInAFormFollowsItsParentAndItsBoundList()
+        {
+            using (Form form = new Form())
+            {
+                CTextLabel label = new CTextLabel();
+                bool parentChanged = false;
+                label.ParentChanged += delegate { parentChanged = true; };
+                form.Controls.Add(label);
+                Assert.True(parentChanged);
+
+                var names = new BindingList<string> { "Anna", "Bob" };
+                label.DataSource = names;
+                names.ResetBindings();
+            }
         }
 
         /// <summary>The ODBC data source "coversheet" on the local MariaDB (./run.sh services).</summary>
