@@ -838,13 +838,16 @@ namespace Simple.FileEditor.Client
             else { fileList = Folders.GetFiles(FolderPath, masks).ToList(); }
 
             // The current stop file is always added to the shared skip list, so it never appears
-            // in a listing.
-            if (!FileTypes.SkipFiles.Contains(StopFile.ToLower())) { FileTypes.SkipFiles.Add(StopFile.ToLower()); }
-            foreach (var skipFile in FileTypes.SkipFiles)
+            // in a listing. A background copy adds to the list too, so it is locked.
+            lock (FileTypes.SkipFiles)
             {
-                var fileToSkip = Path.Combine(FolderPath, skipFile);
-                fileList.RemoveAll(cFile => string.Equals(cFile, fileToSkip, StringComparison.OrdinalIgnoreCase));
+                if (!FileTypes.SkipFiles.Contains(StopFile.ToLower())) { FileTypes.SkipFiles.Add(StopFile.ToLower()); }
+                foreach (var skipFile in FileTypes.SkipFiles)
+                {
+                    var fileToSkip = Path.Combine(FolderPath, skipFile);
+                    fileList.RemoveAll(cFile => string.Equals(cFile, fileToSkip, StringComparison.OrdinalIgnoreCase));
 
+                }
             }
             //Remove OCR files when we're looking for specific files
             if (bSearchAll && JobSettings != null)
@@ -878,27 +881,28 @@ namespace Simple.FileEditor.Client
             var stopFileName = StopFile;
             if (string.IsNullOrWhiteSpace(stopFileName)) { stopFileName = _stopFileDefaullt; }
             // The copy runs on a background task, so this method returns before any file is
-            // copied. The stop-file name is captured first so the task does not read StopFile
-            // later.
+            // copied. The stop-file name and the last listing are captured first so the task does
+            // not read StopFile or a listing the host fetches later.
+            var lastFileList = _lastFileList;
             Task.Run(() => {
                 try
                 {
-                    // With a SourceFolder this call refreshes _lastFileList. Without one, the
+                    // With a SourceFolder the copy works from its own new listing. Without one, the
                     // listing from the last GetFileList call is used.
-                    if (!string.IsNullOrEmpty(SourceFolder)) { this.GetFileList(SourceFolder, "*", false, true); }
-                    if (_lastFileList == null) { return; }
+                    var fileList = string.IsNullOrEmpty(SourceFolder) ? lastFileList : this.GetFileList(SourceFolder, "*", false, true);
+                    if (fileList == null) { return; }
                     var fileBeingCopied = string.Empty;
                     var destFile = string.Empty;
                     var fileName = string.Empty;
-                    if (!FileTypes.SkipFiles.Contains(stopFileName.ToLower())) { FileTypes.SkipFiles.Add(stopFileName.ToLower()); }
+                    lock (FileTypes.SkipFiles) { if (!FileTypes.SkipFiles.Contains(stopFileName.ToLower())) { FileTypes.SkipFiles.Add(stopFileName.ToLower()); } }
                     var batch = JobSettings.ConfigFile.Job.Batch;
                     var useSplitData = batch.SplitDataFile && !string.IsNullOrWhiteSpace(batch.DataSplitPath);
                     // A file the scanner is still writing must not be moved - the move would
                     // either fail or yank the file out from under the scan and corrupt it.
-                    var stillWriting = FilesStillBeingWritten(_lastFileList);
+                    var stillWriting = FilesStillBeingWritten(fileList);
                     // Files are handled one by one. An error on one file is logged in its own
                     // catch and the rest of the list still goes.
-                    foreach (var f in _lastFileList)
+                    foreach (var f in fileList)
                     {
                         try
                         { 
@@ -1224,7 +1228,7 @@ namespace Simple.FileEditor.Client
                 else { doc.LoadXml(xmlFile); }
                 return doc.SelectSingleNode(xmlPath).InnerText;
             }
-            catch (Exception ex) { return ex.Message; }
+            catch (Exception ex) { Diag.Warn("Could not read " + xmlPath + " from the XML: " + ex.Message); return string.Empty; }
         }
 
         public string IsAnyDate(string value)
@@ -1597,6 +1601,7 @@ namespace Simple.FileEditor.Client
                     _asm = Assembly.LoadFile(src);
                     _tp = _asm.GetType(nameSpace);
                     _cAsm = src;
+                    _ssp = null;
                 }
                 if (_tp != null)
                 {
@@ -3082,7 +3087,7 @@ namespace Simple.FileEditor.Client
             string tmpFile;
             // With FirstPageOnly only page 1 is OCR'd, from a temp TIFF. The text goes to a .txt
             // sidecar beside DestFile instead of a new PDF.
-            if (FullPage && JobSettings.ConfigFile.Job.Ocr.FirstPageOnly)
+            if (FullPage && JobSettings != null && JobSettings.ConfigFile.Job.Ocr.FirstPageOnly)
             {
                 tmpFile = Files.TempFileExt("tif");
                 if (fc.SaveTiffPage(SourceFile, tmpFile, 1))
@@ -4134,10 +4139,20 @@ namespace Simple.FileEditor.Client
                 if (JobSettings == null) { JobSettings = new Simple.Settings.UserSettings(); }
                 JobSettings.OpenConfigFile(filename);
                 // The cached engines are dropped so each is rebuilt from the new job's settings on
-                // next use.
+                // next use. The file client starts afresh too, with the log and naming values the
+                // host set on the old one.
                 _imgOCR = null;
                 _bcEdit = null;
-                _fc = null; // recreated with the new job's settings on next use
+                var hostClient = _fc;
+                _fc = null;
+                if (hostClient != null)
+                {
+                    fc.ProcLog = hostClient.ProcLog;
+                    fc.FileNumberLength = hostClient.FileNumberLength;
+                    fc.NumberFirstFile = hostClient.NumberFirstFile;
+                    fc.FileSeparator = hostClient.FileSeparator;
+                    fc.PdfPassword = hostClient.PdfPassword;
+                }
                 Simple.OCRLlm.LlmFieldExtractor.ClearPromptCache();
                 JobSettings.ServerMode = ServerMode;
                 JobSettings.ProLicensed = ProLicensed;

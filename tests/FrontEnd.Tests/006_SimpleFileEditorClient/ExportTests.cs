@@ -516,10 +516,10 @@ namespace FrontEnd.Tests.FileEditorClientTests
 
         // ---- custom DLL export and autofill by reflection ----
 
-        private string LookupDll()
+        private string LookupDll(string name = "Lookup")
         {
-            var dll = Path.Combine(_dir, "Lookup.dll");
-            var source = "namespace Lookup { public class Customers {"
+            var dll = Path.Combine(_dir, name + ".dll");
+            var source = "namespace " + name + " { public class Customers {"
                 + " public void Upload(string path, string[] values) { System.IO.File.WriteAllText(path + \".sent\", string.Join(\"|\", values)); }"
                 + " public void Notify(string path) { System.IO.File.WriteAllText(path + \".notified\", \"\"); }"
                 + " public string[] Find(string a, string b, string c) { return new[] { \"ACME \" + a, b + c }; } } }";
@@ -542,6 +542,9 @@ namespace FrontEnd.Tests.FileEditorClientTests
             Assert.Equal(string.Empty, client.CustomExport(file, ref values));
             Assert.Equal("1001|Smith", File.ReadAllText(file + ".sent"));
             Assert.Equal(new[] { "ACME 7", "xy" }, client.CustomAutofill("7", "x", "y"));
+            var other = LookupDll("Other");                             // the next job's library
+            client.LoadSettings(Write("other.xml", "<SIMPLE_CONFIG><JALNONIX_JOB><AUTOFILL><MATCH_SOURCE>" + other + "</MATCH_SOURCE><MATCH_TABLE>Other.Customers|Find</MATCH_TABLE></AUTOFILL></JALNONIX_JOB></SIMPLE_CONFIG>"));
+            Assert.Equal(new[] { "ACME 8", "xy" }, client.CustomAutofill("8", "x", "y"));
 
             // a method of one parameter gets only the file
             Assert.Equal(string.Empty, Client("<ADVANCED><SHAREPOINT_URL>" + dll + "|Lookup.Customers|Notify</SHAREPOINT_URL></ADVANCED>").CustomExport(file, ref values));

@@ -117,6 +117,10 @@ namespace FrontEnd.Tests.FileEditorClientTests
                 var files = new[] { _job };
                 client.EmailFiles(ref files, "someone@example.com", "Batch", "Body", true);
                 Assert.Contains("Email is not licensed. Email will not be sent.", File.ReadAllText(log));
+                client.FileSeparator = "-";
+                client.LoadSettings(_job);                                    // the host's values stay
+                Assert.Equal(log, client.LogFile);
+                Assert.Equal("-", client.FileSeparator);
 
                 // the job's own log files lie in Logs/<job name> beside the job file
                 Assert.Equal(Path.Combine(_dir, "Logs", "job", "Index_2024-05-01.txt"), client.GetLogPath(1, "", new DateTime(2024, 5, 1)));

@@ -148,6 +148,9 @@ namespace FrontEnd.Tests.FileEditorClientTests
             Assert.Equal("B2 C3", _client.GetTextRegion("A1 B2 C3\nD4 E5 F6", 3, 0, 5, 1));
             var values = new[] { "abcd", "abed" };
             Assert.Equal("25.00", _client.GetFixedCheck("%COMPARE%FIELD1%%FIELD2%", ref values));
+            values = new[] { "<order><id>7</id></order>" };
+            Assert.Equal("7", _client.GetFixedCheck("%XML/order/id%", ref values));
+            Assert.Equal(string.Empty, _client.GetFixedCheck("%XML/order/total%", ref values));
         }
 
         [Fact]
