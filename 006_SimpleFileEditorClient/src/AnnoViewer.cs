@@ -359,15 +359,18 @@ namespace Simple.FileEditor.Client
             set
             {
                 // The two PDF decoders are swapped in the global registry, so the choice affects
-                // every decoder lookup in the process.
+                // every decoder lookup in the process. The chosen one is registered once, however
+                // often it is chosen.
                 if (value)
                 {
                     RegisteredDecoders.Decoders.Remove(_decPDF);
+                    RegisteredDecoders.Decoders.Remove(_pdfd);
                     RegisteredDecoders.Decoders.Add(_pdfd);
                 }
                 else
                 {
                     RegisteredDecoders.Decoders.Remove(_pdfd);
+                    RegisteredDecoders.Decoders.Remove(_decPDF);
                     RegisteredDecoders.Decoders.Add(_decPDF);
                 }
                 _UseAdvancedPDFDecoder = value;
@@ -809,7 +812,9 @@ namespace Simple.FileEditor.Client
                 if (_ctrl)
                 {
                     ataAnno.AutoZoom = AutoZoomMode.None;
-                    PageZoom = ataAnno.Zoom;
+                    // The shown zoom is turned back into PageZoom's scale, where values above 1
+                    // are powers of ten.
+                    PageZoom = ataAnno.Zoom > 1 ? Math.Log10(ataAnno.Zoom) + 1 : ataAnno.Zoom;
 
                     // Each wheel notch moves the zoom by 0.02 through PageZoom. A downward notch
                     // only shrinks while the zoom is above 0.02, which keeps the value positive.
@@ -1050,20 +1055,22 @@ namespace Simple.FileEditor.Client
                     using (FileStream fs = new FileStream(thumbnail.FilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
                     {
                         fs.Seek(0, SeekOrigin.Begin);
-                        // Wang data and XMP data are both loaded into the same layer, so a page
-                        // carrying both tags shows both sets. Either one marks the page as loaded.
+                        // Saving writes the whole layer, Wang annotations included, as XMP and
+                        // keeps the Wang tag, so Wang data is loaded only from a page without XMP
+                        // data. Either one marks the page as loaded.
                         TiffTag annoTag = Atalasoft.Imaging.Codec.TiffDecoder.GetTiffTag(WangAnnotationTag, fs, thumbnail.FrameIndex);
-                        if (annoTag != null)
-                        {
-                            ataAnno.Annotations.Load((byte[])annoTag.Data, currentLayer, AnnotationDataFormat.Wang);
-                            loaded = true;
-                        }
 
                         // GetTiffTag moved the stream, so it is rewound before the XMP parser
                         // reads the same page.
                         fs.Seek(0, SeekOrigin.Begin);
                         XmpParser parser = new XmpParser();
                         byte[] xmpBytesForPage = parser.BytesFromImage(fs, thumbnail.FrameIndex);
+                        if (annoTag != null && xmpBytesForPage == null)
+                        {
+                            ataAnno.Annotations.Load((byte[])annoTag.Data, currentLayer, AnnotationDataFormat.Wang);
+                            loaded = true;
+                        }
+
                         if (xmpBytesForPage != null)
                         {
                             ataAnno.Annotations.Load(xmpBytesForPage, currentLayer, AnnotationDataFormat.Xmp);
@@ -1524,12 +1531,13 @@ namespace Simple.FileEditor.Client
         private void thumbnailView1_ThumbnailCreated(object sender, ThumbnailEventArgs e)
         {
             // A thumbnail found in _tempImages is consumed once and skips annotation loading.
-            // Every other new thumbnail loads the annotations for its frame.
+            // The thumbnail of the page shown loads the annotations for its frame; those of
+            // other pages are loaded when their page is opened.
             if (_tempImages.Contains(e.Thumbnail))
             {
                 _tempImages.Remove(e.Thumbnail);
             }
-            else
+            else if (e.Thumbnail.FrameIndex == _PageNumber)
             {
                 LoadFileAnnotations(e.Thumbnail);
                 EnableDisableMenuAndToolbarItems();
@@ -1605,33 +1613,29 @@ namespace Simple.FileEditor.Client
                 av = this.ataAnno;
             }
 
-            try
+            if (av.Annotations.CurrentLayer != null)
             {
-                if (av.Annotations.CurrentLayer != null)
+                using (System.IO.FileStream fs = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite))
                 {
-                    using (System.IO.FileStream fs = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite))
-                    {
-                        PdfAnnotationDataExporter export = new PdfAnnotationDataExporter();
-                        export.AlwaysEmbedAnnotationData = true;//embed annotation data into the pdf
-                        AnnotationDataCollection annotationDataCollection = new AnnotationDataCollection();
-                        // Only the current layer is exported, onto a file expected to hold one
-                        // page, since the size and resolution arrays have one entry each.
-                        annotationDataCollection.Add(ataAnno.Annotations.CurrentLayer.Data);
+                    PdfAnnotationDataExporter export = new PdfAnnotationDataExporter();
+                    export.AlwaysEmbedAnnotationData = true;//embed annotation data into the pdf
+                    AnnotationDataCollection annotationDataCollection = new AnnotationDataCollection();
+                    // Only the current layer is exported, onto a file expected to hold one
+                    // page, since the size and resolution arrays have one entry each.
+                    annotationDataCollection.Add(ataAnno.Annotations.CurrentLayer.Data);
 
-                        Size sz = av.Image.Size;
-                        SizeF[] originalSize = new SizeF[1] { new SizeF(sz.Width, sz.Height) };
-                        Atalasoft.Imaging.Dpi[] currentResolution = new Atalasoft.Imaging.Dpi[1] { av.Image.Resolution };
-                        // Existing annotations in the file are replaced rather than added to.
-                        // Errors during export are swallowed.
-                        export.OverwriteExistingAnnotations = true;
-                        fs.Position = 0;
-                        // The page size is given in pixels together with the image resolution, so
-                        // the exporter can place annotations in inches.
-                        export.ExportOver(fs, originalSize, AnnotationUnit.Inch, currentResolution, annotationDataCollection);
-                    }
+                    Size sz = av.Image.Size;
+                    SizeF[] originalSize = new SizeF[1] { new SizeF(sz.Width, sz.Height) };
+                    Atalasoft.Imaging.Dpi[] currentResolution = new Atalasoft.Imaging.Dpi[1] { av.Image.Resolution };
+                    // Existing annotations in the file are replaced rather than added to.
+                    // An error during export reaches the caller, so the page is not saved.
+                    export.OverwriteExistingAnnotations = true;
+                    fs.Position = 0;
+                    // The page size is given in pixels together with the image resolution, so
+                    // the exporter can place annotations in inches.
+                    export.ExportOver(fs, originalSize, AnnotationUnit.Inch, currentResolution, annotationDataCollection);
                 }
             }
-            catch { }
 
         }
 
@@ -2544,7 +2548,6 @@ namespace Simple.FileEditor.Client
             this.toolStripPdfMarkup.Name = "toolStripPdfMarkup";
             this.toolStripPdfMarkup.Size = new System.Drawing.Size(23, 22);
             this.toolStripPdfMarkup.Text = "PDF Markup";
-            this.toolStripPdfMarkup.Click += new System.EventHandler(this.menuAddPdfHighlighter_Click);
             // 
             // toolStripPdfLine
             // 
@@ -2553,7 +2556,6 @@ namespace Simple.FileEditor.Client
             this.toolStripPdfLine.Name = "toolStripPdfLine";
             this.toolStripPdfLine.Size = new System.Drawing.Size(23, 22);
             this.toolStripPdfLine.Text = "PDF Line";
-            this.toolStripPdfLine.Click += new System.EventHandler(this.menuAddPdfLine_Click);
             // 
             // toolStripDropDownButton1
             // 

@@ -152,6 +152,15 @@ namespace FrontEnd.Tests.SimpleFileEditorClient
             Assert.Equal(2200, anno.Image.Height);                   // 11 inches at the PDF decoder's 200 dpi
             viewer.PageZoom = 2;
             Assert.Equal(10, anno.Zoom, 3);
+            typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(anno, new object[] { new KeyEventArgs(Keys.Control) });
+            typeof(Control).GetMethod("OnMouseWheel", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(anno, new object[] { new MouseEventArgs(MouseButtons.None, 0, 10, 10, 120) });
+            Assert.Equal(2.02, viewer.PageZoom, 3);                     // Ctrl+wheel: one step
+
+            viewer.UseAdvancedPDFDecoder = false;
+            viewer.UseAdvancedPDFDecoder = true;
+            viewer.UseAdvancedPDFDecoder = true;
+            Assert.Single(RegisteredDecoders.Decoders, d => d is AdvancedPdfDecoder);
+            Assert.DoesNotContain(RegisteredDecoders.Decoders, d => d.GetType() == typeof(Atalasoft.Imaging.Codec.Pdf.PdfDecoder));
         }
 
         [Fact]
@@ -229,6 +238,10 @@ namespace FrontEnd.Tests.SimpleFileEditorClient
             Drag(anno, At(anno, 190, 250), At(anno, 600, 290));
             Press(viewer, "toolStripPdfLine");
             Drag(anno, At(anno, 190, 400), At(anno, 600, 400));
+            Part<ToolStripMenuItem>(viewer, "PDFUnderlineToolStripMenuItem").PerformClick();
+            Drag(anno, At(anno, 190, 310), At(anno, 600, 340));
+            Press(viewer, "toolStripPdfMarkup");                        // the last markup type again
+            Drag(anno, At(anno, 190, 450), At(anno, 600, 480));
             viewer.Save();
 
             using (var doc = UglyToad.PdfPig.PdfDocument.Open(pdf))
@@ -236,11 +249,11 @@ namespace FrontEnd.Tests.SimpleFileEditorClient
                 Assert.Equal(2, doc.NumberOfPages);
                 var types = new List<string>();
                 foreach (var a in doc.GetPage(1).ExperimentalAccess.GetAnnotations()) types.Add(a.Type.ToString());
-                Assert.Equal(new[] { "Highlight", "Line" }, types.ToArray());
+                Assert.Equal(new[] { "Highlight", "Line", "Underline", "Underline" }, types.ToArray());
                 Assert.Contains("Invoice 1001", doc.GetPage(1).Text);
             }
             var again = Annotations(Show(pdf));
-            Assert.Equal(2, again.Count);
+            Assert.Equal(4, again.Count);
             Assert.Equal(PdfMarkupType.Highlight, Assert.IsType<PdfMarkupAnnotation>(again[0]).MarkupType);
             Assert.IsType<PdfLineAnnotation>(again[1]);
             Assert.InRange(again[0].Bounds.X, 188, 192);
@@ -287,6 +300,15 @@ namespace FrontEnd.Tests.SimpleFileEditorClient
                     Assert.Equal(Color.Black.ToArgb(), page.GetPixelColor(30 + 60 * new[] { 1, 2, 0 }[i], 30).ToArgb());
             var again = Show(tif);
             Assert.Empty(Annotations(again));
+            var form = new Form { Width = 900, Height = 700 };
+            var later = new AnnoViewer { Dock = DockStyle.Fill };
+            form.Controls.Add(later);
+            _forms.Add(form);
+            form.Show();
+            later.ShowThumbs = false;                                   // thumbnails shown after the file
+            later.Image = tif;
+            later.ShowThumbs = true;
+            Assert.Empty(Annotations(later));
             again.PageNumber = 3;
             Assert.IsType<RectangleAnnotation>(Assert.Single(Annotations(again)));
         }
