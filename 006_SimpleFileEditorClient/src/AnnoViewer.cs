@@ -1520,11 +1520,6 @@ namespace Simple.FileEditor.Client
                         }
                         break;
                     }
-                case "PDF Line":
-                    {
-                        AddNewAnnotation(new PdfLineAnnotation());
-                        break;
-                    }
             }
         }
 
@@ -2556,6 +2551,7 @@ namespace Simple.FileEditor.Client
             this.toolStripPdfLine.Name = "toolStripPdfLine";
             this.toolStripPdfLine.Size = new System.Drawing.Size(23, 22);
             this.toolStripPdfLine.Text = "PDF Line";
+            this.toolStripPdfLine.Click += new System.EventHandler(this.menuAddPdfLine_Click);
             // 
             // toolStripDropDownButton1
             // 
